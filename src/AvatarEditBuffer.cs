@@ -1,0 +1,10 @@
+using UnityEngine;
+using EasyGestureRecognizer;
+
+/// <summary>
+/// Pairs one edited voxel unit with a position.
+/// </summary>
+public class AvatarEditBuffer{
+	public VoxelEditData edit_unit;
+	public Vector3 pos;
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class DialogItem : MonoBehaviour
+{
+	public Text text;
+
+	public Image image;
+}

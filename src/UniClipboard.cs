@@ -1,0 +1,29 @@
+using UnityEngine;
+public class UniClipboard
+{
+    private static IBoard _board;
+    /// <summary>
+    /// Created on first use. This getter always returns an AndroidBoard, whatever the platform.
+    /// </summary>
+    private static IBoard board
+    {
+        get
+        {
+            if (_board == null)
+            {
+                _board = new AndroidBoard();
+            }
+            return _board;
+        }
+    }
+    public static void SetText(string str)
+    {
+            Debug.Log("SetText");
+        board.SetText(str);
+    }
+
+    public static string GetText()
+    {
+        return board.GetText();
+    }
+}
