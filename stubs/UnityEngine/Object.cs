@@ -1,0 +1,6 @@
+// Stand-in for the Unity engine (UnityEngine): Object, GameObject.
+namespace UnityEngine
+{
+    public class Object { }
+    public sealed class GameObject : Object { }
+}
