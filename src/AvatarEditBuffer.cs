@@ -1,5 +1,4 @@
 using UnityEngine;
-using EasyGestureRecognizer;
 
 /// <summary>
 /// Pairs one edited voxel unit with a position.

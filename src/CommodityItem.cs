@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using IxsaBex;
-using Logic;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -3,10 +3,8 @@ using System.Collections.Generic;
 using IxsaBex;
 using Rewired;
 using UnityEngine;
-using UnityEngine.PostProcessing;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using VRM;
 
 /// <summary>
 /// Modal prompt. mode 0 returns a bool through savedCallback; mode 2 returns the entered text

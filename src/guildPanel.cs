@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using DG.Tweening;
 
 /// <summary>
 /// Guild screen: tab 0 shows and collects sales gold, tab 1 shows the quest panel.

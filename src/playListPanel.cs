@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Collections;
 using UnityEngine.EventSystems;
-using static LeanTween;
 using System.Collections.Generic; // 追加
 
 public class wordHistoryData{

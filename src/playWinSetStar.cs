@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using DG.Tweening;
 
 /// <summary>
 /// Rating window: shows the stored stars and saves a new rating locally, then passes it on to

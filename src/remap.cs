@@ -1,11 +1,9 @@
-using Extensions;
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
 using System;
 using UnityEngine.SceneManagement;
 using System.Linq;
-using AndroidNative;
 using Rewired;
 
 /// <summary>

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using DG.Tweening;
 
 /// <summary>
 /// Cycles the text colour through the first seven entries of GM.CARDCOLOR.
