@@ -1,0 +1,19 @@
+// Stand-in for the launch-link plugin (LTUnity.Scripts.Scheme): the game is not started from a link here, so there is none.
+namespace LTUnity.Scripts
+{
+    public static class Scheme
+    {
+        public static string getLauncherURI()
+        {
+            return "";
+        }
+
+        /// <summary>The part of a link after "scheme://", without slashes at its ends.</summary>
+        public static string getTarget(string uri)
+        {
+            if (string.IsNullOrEmpty(uri)) return "";
+            int i = uri.IndexOf("://");
+            return (i < 0 ? uri : uri.Substring(i + 3)).Trim('/');
+        }
+    }
+}
