@@ -163,7 +163,7 @@ public class Idledata : BaseSavedata {
     /// Adds each market product not already owned. Its image arrives through a callback, so CB_All
     /// can run before any image is ready, and CB_perItem runs once for each new item.
     /// </summary>
-    public static void TranslateEquipData(MarketProduct[] products, Action CB_perItem, Action CB_All) {
+    public static void TranslateEquipData(MarketProduct[] products, Action CB_perItem = null, Action CB_All = null) {
         foreach (MarketProduct item in products) {
             SyncCardInfoFromServer(item);
 

@@ -147,7 +147,7 @@ public class TopUpList : MonoBehaviour
 
 	public void HideStart()
 	{
-		if (IxsaBex.Tools.IsTimeExpired(MSDKLogin.GetLoginRet().TokenExpire))
+		if (IxsaBex.Tools.IsTimeExpired(GCloud.MSDK.MSDKLogin.GetLoginRet().TokenExpire))
 		{
 			MSDKHelper.MSDKHandler.LoginFailed?.Invoke(arg1: false, "服务器连接断开，请重新登陆！");
 		}
