@@ -1,20 +1,326 @@
-// Stand-in for the Unity engine (UnityEngine): Application, PlayerPrefs, Resources, TextAsset, Debug, the inspector attributes.
+// Stand-in for the Unity engine (UnityEngine): Application, PlayerPrefs, Resources, TextAsset, Debug, the inspector attributes,
+// SceneManager (scenes are not in the repo: a scene loads with no content of its own).
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Text.Json;
+
 namespace UnityEngine
 {
-    public static class Application { }
-    public enum RuntimePlatform { }
-    public enum SystemLanguage { }
-    public static class PlayerPrefs { }
-    public static class Resources { }
-    public class TextAsset : Object { }
-    public static class Debug { }
-    public class SerializeField : System.Attribute { }
-    public class HideInInspector : System.Attribute { }
-    public class HeaderAttribute : System.Attribute { public HeaderAttribute(string header) { } }
-    public class ContextMenu : System.Attribute { public ContextMenu(string itemName) { } }
-    public class RequireComponent : System.Attribute { public RequireComponent(System.Type type) { } }
+    public static class Application
+    {
+        static string Env(string name) { var v = Environment.GetEnvironmentVariable(name); return string.IsNullOrEmpty(v) ? null : v; }
+
+        // the folder holding Resources/: env UNITY_DATA_PATH, else the first such folder up from the current directory or the program
+        public static string dataPath => Env("UNITY_DATA_PATH") ?? FindDataPath();
+        static string found;
+        static string FindDataPath()
+        {
+            if (found != null) return found;
+            foreach (var start in new[] { Directory.GetCurrentDirectory(), AppContext.BaseDirectory })
+                for (var d = new DirectoryInfo(start); d != null; d = d.Parent)
+                    if (Directory.Exists(Path.Combine(d.FullName, "Resources"))) return found = d.FullName;
+            return found = Directory.GetCurrentDirectory();
+        }
+        public static string streamingAssetsPath => Path.Combine(dataPath, "StreamingAssets");
+        public static string persistentDataPath => Env("UNITY_PERSISTENT_DATA_PATH") ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".local", "share", "voxeldungeon");
+        public static string temporaryCachePath => Env("UNITY_TEMPORARY_CACHE_PATH") ?? Path.Combine(Path.GetTempPath(), "voxeldungeon");
+        public static string version => Env("UNITY_APP_VERSION") ?? "1.0";
+        public static string productName => "voxeldungeon";
+        public static bool isPlaying => true;
+        public static int targetFrameRate { get; set; } = -1;
+        public static RuntimePlatform platform => OperatingSystem.IsWindows() ? RuntimePlatform.WindowsPlayer : OperatingSystem.IsMacOS() ? RuntimePlatform.OSXPlayer : RuntimePlatform.LinuxPlayer;
+
+        // env UNITY_SYSTEM_LANGUAGE (a SystemLanguage name), else the user's culture
+        public static SystemLanguage systemLanguage
+        {
+            get
+            {
+                if (Enum.TryParse(Env("UNITY_SYSTEM_LANGUAGE") ?? "", out SystemLanguage l)) return l;
+                var c = CultureInfo.CurrentUICulture;
+                switch (c.TwoLetterISOLanguageName)
+                {
+                    case "ja": return SystemLanguage.Japanese;
+                    case "ko": return SystemLanguage.Korean;
+                    case "ru": return SystemLanguage.Russian;
+                    case "fr": return SystemLanguage.French;
+                    case "de": return SystemLanguage.German;
+                    case "es": return SystemLanguage.Spanish;
+                    case "it": return SystemLanguage.Italian;
+                    case "pt": return SystemLanguage.Portuguese;
+                    case "zh": return c.Name.Contains("Hant") || c.Name.EndsWith("TW") || c.Name.EndsWith("HK") ? SystemLanguage.ChineseTraditional : SystemLanguage.ChineseSimplified;
+                    default: return SystemLanguage.English;
+                }
+            }
+        }
+
+        // no browser: the URL is logged
+        public static void OpenURL(string url) => Debug.Log("Application.OpenURL: " + url);
+
+        // ends the frame loop; PlayerPrefs are written
+        public static void Quit()
+        {
+            FrameLoop.Quit();
+            PlayerPrefs.Save();
+        }
+        public static void Quit(int exitCode) => Quit();
+    }
+
+    public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16 }
+
+    public enum SystemLanguage
+    {
+        Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English, Estonian, Faroese, Finnish,
+        French, German, Greek, Hebrew, Hugarian, Icelandic, Indonesian, Italian, Japanese, Korean, Latvian, Lithuanian, Norwegian, Polish,
+        Portuguese, Romanian, Russian, SerboCroatian, Slovak, Slovenian, Spanish, Swedish, Thai, Turkish, Ukrainian, Vietnamese,
+        ChineseSimplified, ChineseTraditional, Unknown
+    }
+
+    // kept in persistentDataPath/PlayerPrefs.json, read when first used (again when persistentDataPath moves), written by Save
+    public static class PlayerPrefs
+    {
+        static Dictionary<string, JsonElement> prefs;
+        static string loadedFrom;
+        static string FilePath => Path.Combine(Application.persistentDataPath, "PlayerPrefs.json");
+
+        static Dictionary<string, JsonElement> Prefs
+        {
+            get
+            {
+                string p = FilePath;
+                if (prefs == null || loadedFrom != p)
+                {
+                    loadedFrom = p;
+                    prefs = new Dictionary<string, JsonElement>();
+                    if (File.Exists(p))
+                    {
+                        try { prefs = JsonSerializer.Deserialize<Dictionary<string, JsonElement>>(File.ReadAllText(p)) ?? prefs; }
+                        catch (JsonException) { }
+                    }
+                }
+                return prefs;
+            }
+        }
+        static void Set(string key, object v) => Prefs[key] = JsonSerializer.SerializeToElement(v);
+
+        public static void SetInt(string key, int value) => Set(key, value);
+        public static void SetFloat(string key, float value) => Set(key, value);
+        public static void SetString(string key, string value) => Set(key, value ?? "");
+        public static int GetInt(string key) => GetInt(key, 0);
+        public static int GetInt(string key, int defaultValue) => Prefs.TryGetValue(key, out var e) && e.ValueKind == JsonValueKind.Number && e.TryGetInt32(out var i) ? i : defaultValue;
+        public static float GetFloat(string key) => GetFloat(key, 0f);
+        public static float GetFloat(string key, float defaultValue) => Prefs.TryGetValue(key, out var e) && e.ValueKind == JsonValueKind.Number ? e.GetSingle() : defaultValue;
+        public static string GetString(string key) => GetString(key, "");
+        public static string GetString(string key, string defaultValue) => Prefs.TryGetValue(key, out var e) && e.ValueKind == JsonValueKind.String ? e.GetString() : defaultValue;
+        public static bool HasKey(string key) => Prefs.ContainsKey(key);
+        public static void DeleteKey(string key) => Prefs.Remove(key);
+        public static void DeleteAll() => Prefs.Clear();
+        public static void Save()
+        {
+            var p = Prefs;
+            Directory.CreateDirectory(Path.GetDirectoryName(FilePath));
+            File.WriteAllText(FilePath, JsonSerializer.Serialize(p));
+        }
+    }
+
+    public static class Resources
+    {
+        static readonly Dictionary<(string, Type), Object> cache = new Dictionary<(string, Type), Object>();
+
+        // the file Resources/<path>.<any extension>, or null
+        static string FindFile(string path)
+        {
+            string full = Path.Combine(Application.dataPath, "Resources", path.Replace('\\', '/'));
+            string dir = Path.GetDirectoryName(full), file = Path.GetFileName(full);
+            if (!Directory.Exists(dir)) return null;
+            return Directory.GetFiles(dir, file + ".*").Where(f => !f.EndsWith(".meta")).OrderBy(f => f, StringComparer.Ordinal).FirstOrDefault();
+        }
+
+        public static Object Load(string path) => Load(path, typeof(Object));
+        public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
+        public static Object Load(string path, Type systemTypeInstance)
+        {
+            var key = (path, systemTypeInstance);
+            if (cache.TryGetValue(key, out var o) && o) return o;
+            string file = FindFile(path);
+            if (file != null && systemTypeInstance.IsAssignableFrom(typeof(TextAsset)))
+                o = new TextAsset(File.ReadAllBytes(file)) { name = Path.GetFileNameWithoutExtension(file) };
+            else if (systemTypeInstance == typeof(TextAsset))
+                return null;
+            else
+                o = Placeholder(path, systemTypeInstance);
+            if (o != null) cache[key] = o;
+            return o;
+        }
+
+        // the art is not in the repo: a blank object of the asked type (a GameObject when no type is asked)
+        static Object Placeholder(string path, Type type)
+        {
+            string n = path.Substring(path.LastIndexOf('/') + 1);
+            if (type == typeof(Object) || type == typeof(GameObject)) return GameObject.CreateAsset(n);
+            if (type.IsAbstract || type.GetConstructor(Type.EmptyTypes) == null) return null;
+            var o = (Object)Activator.CreateInstance(type);
+            o.name = n;
+            return o;
+        }
+
+        public static T[] LoadAll<T>(string path) where T : Object => LoadAll(path, typeof(T)).Cast<T>().ToArray();
+        public static Object[] LoadAll(string path) => LoadAll(path, typeof(Object));
+        public static Object[] LoadAll(string path, Type systemTypeInstance)
+        {
+            string dir = Path.Combine(Application.dataPath, "Resources", path);
+            if (!Directory.Exists(dir) || !systemTypeInstance.IsAssignableFrom(typeof(TextAsset))) return new Object[0];
+            return Directory.GetFiles(dir).Where(f => !f.EndsWith(".meta")).OrderBy(f => f, StringComparer.Ordinal)
+                .Select(f => (Object)new TextAsset(File.ReadAllBytes(f)) { name = Path.GetFileNameWithoutExtension(f) }).ToArray();
+        }
+
+        public static T[] FindObjectsOfTypeAll<T>() where T : Object
+        {
+            var list = new List<T>();
+            foreach (var go in GameObject.all.ToArray())
+            {
+                if (go is T g) list.Add(g);
+                list.AddRange(go.components.OfType<T>().Where(c => !c.destroyed));
+            }
+            return list.ToArray();
+        }
+
+        public static AsyncOperation UnloadUnusedAssets() { var op = new AsyncOperation(); op.Complete(); return op; }
+        public static void UnloadAsset(Object assetToUnload) { }
+    }
+
+    public class TextAsset : Object
+    {
+        readonly byte[] data;
+        public TextAsset() : this("") { }
+        public TextAsset(string text) { data = Encoding.UTF8.GetBytes(text ?? ""); }
+        internal TextAsset(byte[] bytes) { data = bytes; }
+        public byte[] bytes => data;
+        public string text
+        {
+            get
+            {
+                // like the engine: a UTF-8 byte order mark is not part of the text
+                int skip = data.Length >= 3 && data[0] == 0xEF && data[1] == 0xBB && data[2] == 0xBF ? 3 : 0;
+                return Encoding.UTF8.GetString(data, skip, data.Length - skip);
+            }
+        }
+        public override string ToString() => text;
+    }
+
+    public enum LogType { Error = 0, Assert = 1, Warning = 2, Log = 3, Exception = 4 }
+
+    public interface ILogger
+    {
+        bool logEnabled { get; set; }
+        LogType filterLogType { get; set; }
+    }
+
+    public class Logger : ILogger
+    {
+        public bool logEnabled { get; set; } = true;
+        public LogType filterLogType { get; set; } = LogType.Log;
+    }
+
+    // to the console (errors and warnings to the error stream)
+    public static class Debug
+    {
+        public static ILogger unityLogger { get; } = new Logger();
+        public static bool isDebugBuild => true;
+        static void Write(LogType type, object message)
+        {
+            if (!unityLogger.logEnabled) return;
+            string s = message == null ? "Null" : message.ToString();
+            if (type == LogType.Log) Console.Out.WriteLine(s);
+            else Console.Error.WriteLine((type == LogType.Warning ? "Warning: " : type == LogType.Exception ? "Exception: " : "Error: ") + s);
+        }
+        public static void Log(object message) => Write(LogType.Log, message);
+        public static void Log(object message, Object context) => Write(LogType.Log, message);
+        public static void LogFormat(string format, params object[] args) => Write(LogType.Log, string.Format(format, args));
+        public static void LogWarning(object message) => Write(LogType.Warning, message);
+        public static void LogWarning(object message, Object context) => Write(LogType.Warning, message);
+        public static void LogError(object message) => Write(LogType.Error, message);
+        public static void LogError(object message, Object context) => Write(LogType.Error, message);
+        public static void LogErrorFormat(string format, params object[] args) => Write(LogType.Error, string.Format(format, args));
+        public static void LogException(Exception exception) => Write(LogType.Exception, exception);
+        public static void LogException(Exception exception, Object context) => Write(LogType.Exception, exception);
+        public static void Break() { }
+        public static void DrawLine(Vector3 start, Vector3 end) { }
+        public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
+        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
+        public static void DrawRay(Vector3 start, Vector3 dir) { }
+        public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
+        public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration) { }
+    }
+
+    [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
+    [AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
+    [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public class HeaderAttribute : Attribute { public readonly string header; public HeaderAttribute(string header) { this.header = header; } }
+    [AttributeUsage(AttributeTargets.Method, AllowMultiple = true)] public sealed class ContextMenu : Attribute { public readonly string menuItem; public ContextMenu(string itemName) { menuItem = itemName; } }
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
+    public sealed class RequireComponent : Attribute
+    {
+        internal readonly Type[] types;
+        public RequireComponent(Type requiredComponent) { types = new[] { requiredComponent }; }
+        public RequireComponent(Type requiredComponent, Type requiredComponent2) { types = new[] { requiredComponent, requiredComponent2 }; }
+    }
 }
+
 namespace UnityEngine.SceneManagement
 {
-    public static class SceneManager { }
+    public enum LoadSceneMode { Single = 0, Additive = 1 }
+
+    public struct Scene
+    {
+        internal string m_name; internal int m_index;
+        public string name => m_name;
+        public int buildIndex => m_index;
+        public bool isLoaded => true;
+    }
+
+    // Scenes are not in the repo: loading one destroys every root object that DontDestroyOnLoad did not keep
+    // (at the end of the frame, as the engine does) and adds nothing.
+    public static class SceneManager
+    {
+        static Scene active = new Scene { m_name = "start", m_index = 0 };
+        static readonly List<(Scene scene, AsyncOperation op)> pending = new List<(Scene, AsyncOperation)>();
+        public static event Action<Scene, LoadSceneMode> sceneLoaded;
+
+        public static Scene GetActiveScene() => active;
+        public static void LoadScene(string sceneName) => Queue(new Scene { m_name = sceneName, m_index = -1 });
+        public static void LoadScene(int sceneBuildIndex) => Queue(new Scene { m_name = "scene" + sceneBuildIndex, m_index = sceneBuildIndex });
+        public static AsyncOperation LoadSceneAsync(string sceneName) => Queue(new Scene { m_name = sceneName, m_index = -1 });
+        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) => Queue(new Scene { m_name = "scene" + sceneBuildIndex, m_index = sceneBuildIndex });
+
+        static AsyncOperation Queue(Scene s)
+        {
+            var op = new AsyncOperation();
+            pending.Add((s, op));
+            return op;
+        }
+
+        internal static void ProcessPending()
+        {
+            while (pending.Count > 0)
+            {
+                var (scene, op) = pending[0];
+                pending.RemoveAt(0);
+                foreach (var go in GameObject.all.ToArray())
+                    if (go.transform.parent == null && !go.dontDestroyOnLoad) Object.DestroyNow(go);
+                active = scene;
+                Time.levelStart = Time.t;
+                op.Complete();
+                sceneLoaded?.Invoke(scene, LoadSceneMode.Single);
+            }
+        }
+
+        internal static void Reset()
+        {
+            pending.Clear();
+            active = new Scene { m_name = "start", m_index = 0 };
+        }
+    }
 }
