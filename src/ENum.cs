@@ -80,22 +80,24 @@ public enum EIdleQuestRewardType
     StaminaPotion,
 }
 
+namespace IdleFightLog {
 public enum EOwner
 {
     /// <summary>
-    /// Implicit values: gamer = 0, enemy = 1, none = 2.
+    /// Implicit values: Player = 0, Enemy = 1, none = 2.
     /// </summary>
-    gamer,
-    enemy,
+    Player,
+    Enemy,
     none
 }
 public enum EStandPosition
 {
     /// <summary>
-    /// Implicit values: front = 0, mid = 1, back = 2, none = 3.
+    /// Implicit values: Front = 0, Middle = 1, Back = 2, none = 3.
     /// </summary>
-    front,
-    mid,
-    back,
+    Front,
+    Middle,
+    Back,
     none
+}
 }

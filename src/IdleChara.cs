@@ -141,7 +141,7 @@ public class IdleChara : MonoBehaviour
 	public void Hit(IdleFightLog.LogItem fight_effect)
     {
         // HP is clamped at zero so IsDead and the HP == 0 death check both hold after overkill.
-        HP -= fight_effect.damage;
+        HP -= (float)fight_effect.damage;
         if (HP < 0)
             HP = 0;
 

@@ -199,7 +199,7 @@ public class playDungeonList : _UIbase {
 		// The old cards hold thumbnail textures, so unused assets are released after they are
 		// destroyed.
 		Resources.UnloadUnusedAssets();
-		GC.Collect ();
+		System.GC.Collect ();
 	}
 
 	private void deleteAll(){
@@ -218,7 +218,7 @@ public class playDungeonList : _UIbase {
 			wordHistory = null;
 		}
 		Resources.UnloadUnusedAssets();
-		GC.Collect ();
+		System.GC.Collect ();
 	}
 
 

@@ -163,7 +163,7 @@ public class topPanel : MonoBehaviour
 
         // The badge is shown only if at least one quest is complete with its reward not yet taken.
         // An empty list turns it off.
-        guildPnl.questPanel.UpdateData(successCallback: () =>
+        guildPnl.questPanel.UpdateData(callback: () =>
         {
             bool isGot = false;
             foreach (var item in guildPnl.questPanel.listItem)
@@ -177,7 +177,7 @@ public class topPanel : MonoBehaviour
 
             guildPnl.questPanel.UpdateUI();
             questCanComplete.SetActive(isGot);
-        }, isRefreshChapter: false);
+        });
     }
 
     public void show()
