@@ -123,6 +123,34 @@ public class GM : MonoBehaviour
     public static bool viewMode3D;
     //CSVから取り出した文字列
     public static string[] message;
+    //messageの番号 (DYING_MESSAGE_1 + n は n 番目の死亡メッセージ)
+    public enum messageCode
+    {
+        OK_COMMENT = 23,
+        SHARE_COMMENT = 28,
+        TIME_MIN = 258,
+        TIME_SEC = 259,
+        NGWORD_WARNING = 336,
+        MY_BEST = 364,
+        CLEAR_MESSAGE = 624,
+        RETURN_COMMENT = 625,
+        RETRY_COMMENT = 672,
+        QUIT_COMMENT = 673,
+        RIP = 674,
+        SCORE_INFO_1 = 675,
+        SCORE_INFO_2 = 676,
+        SAVE_COMMENT = 677,
+        PLACE_DYING = 678,
+        PAUSE_RE_START = 679,
+        PAUSE_RESET = 680,
+        MESSAGE_GET_COMPLETE = 681,
+        LEVEL_UP = 682,
+        COMBO = 683,
+        WARNING22 = 684,
+        DYING_COMMENT = 685,
+        DYING_CLEAR = 686,
+        DYING_MESSAGE_1 = 687,
+    }
     //shadow
     public static bool shadow;
     //slider sound bgm  //se

@@ -1,0 +1,9 @@
+/// <summary>
+/// When a ScheduleBar's background blinks.
+/// </summary>
+public enum EScheduleAnimate
+{
+    NoAnimation,
+    SwitchWhileZero,
+    SwitchWhileOne,
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// What a settings slider changes.
+/// </summary>
+public enum SliderTypeEnum
+{
+    Music,
+    Sound,
+    Touch,
+}
