@@ -244,7 +244,7 @@ public class AvatarMarket : MonoBehaviour
 	public void UpdateThumbnail()
 	{
 		playerCtrl.setChara();
-		playerCtrl.player.GetComponent<bodyData>().makeImage(cameraPreview, GC, isNoDisplayWeapon: true);
+		playerCtrl.player.GetComponent<bodyData>().makeImage(cameraPreview, GC, equip: true);
 	}
 
 	public void ClickTestGetGold()
@@ -620,7 +620,7 @@ public class AvatarMarket : MonoBehaviour
 		{
 			if (!IsPurchased(listProductShowing[i]))
 			{
-				CreateProduct(listProductShowing[i], nodeProductList.transform).Init(listProductShowing[i], is_in_cart: false, this);
+				CreateProduct(listProductShowing[i], nodeProductList.transform).Init(listProductShowing[i], _is_in_cart: false, this);
 				num++;
 			}
 		}
@@ -688,7 +688,7 @@ public class AvatarMarket : MonoBehaviour
 		for (int i = 0; i < listShoppingCart.Count; i++)
 		{
 			CommodityItem commodityItem = CreateProduct(listShoppingCart[i], nodeShoppingCart.transform);
-			commodityItem.Init(listShoppingCart[i], is_in_cart: true, this);
+			commodityItem.Init(listShoppingCart[i], _is_in_cart: true, this);
 			num += (float)commodityItem.product.SalePrice;
 			num2++;
 		}

@@ -487,8 +487,8 @@ public class makeAvatarListPanel : _UIbase
 	{
 		card.active = false;
 		card.id = 0L;
-		card.playCount = 0L;
-		card.clearCount = 0L;
+		card.playCount = 0;
+		card.clearCount = 0;
 		card.avaragePlayTime = 0;
 		card.star = 0f;
 		card.permit = true;
