@@ -3,67 +3,54 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 /// <summary>
-/// One slot card in the avatar list. A click opens the slot; a drag carries the card over the list
-/// and a drop on another slot of the same tab moves it there when that slot is empty.
+/// A slot of the avatar list's own costumes (setFileId) or of its published ones (setPunblicedId).
+/// The makeAvatarListPanel sits three parents up. A card can be dragged onto another slot.
 /// </summary>
 public class AvatarCardBtn : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler, IDropHandler
 {
 	public int myid;
-	bool published;
+
+	makeAvatarListPanel panel()
+	{
+		return transform.parent.parent.parent.gameObject.GetComponent<makeAvatarListPanel>();
+	}
 
 	public void setFileId(int id)
 	{
 		myid = id;
-		published = false;
-		GetComponent<Button>().onClick.AddListener(clickCard);
+		GetComponent<Button>().onClick.AddListener(() =>
+		{
+			panel().clickCard(myid);
+		});
 	}
 
 	public void setPunblicedId(int id)
 	{
 		myid = id;
-		published = true;
-		GetComponent<Button>().onClick.AddListener(clickCard);
-	}
-
-	public void clickCard()
-	{
-		if (published)
+		GetComponent<Button>().onClick.AddListener(() =>
 		{
-			listPanel().clickCardPublished(myid);
-		}
-		else
-		{
-			listPanel().clickCard(myid);
-		}
+			panel().clickCardPublished(myid);
+		});
 	}
 
-	public void OnBeginDrag(PointerEventData ped)
+	public void OnBeginDrag(PointerEventData eventData)
 	{
-		listPanel().setDragCard(myid, ped.position);
+		panel().setDragCard(myid, eventData.position);
 	}
 
-	public void OnDrag(PointerEventData ped)
+	public void OnDrag(PointerEventData eventData)
 	{
-		listPanel().setDragMove(ped.position);
-		listPanel().scrollPos(ped.position);
+		panel().setDragMove(eventData.position);
+		panel().scrollPos(eventData.position);
 	}
 
-	/// <summary>
-	/// Runs on the dragged card after any drop, so the drop target has already moved the card.
-	/// </summary>
-	public void OnEndDrag(PointerEventData ped)
+	public void OnEndDrag(PointerEventData eventData)
 	{
-		listPanel().endDragCard(myid);
+		panel().endDragCard(myid);
 	}
 
-	public void OnDrop(PointerEventData ped)
+	public void OnDrop(PointerEventData eventData)
 	{
-		listPanel().droppedCard(myid);
-	}
-
-	// The card is a child of filebox/GridGroup in the list panel.
-	makeAvatarListPanel listPanel()
-	{
-		return transform.parent.parent.parent.GetComponent<makeAvatarListPanel>();
+		panel().droppedCard(myid);
 	}
 }
