@@ -22,6 +22,14 @@ public class _localIO
 
     public string prefix;
 
+    [NonSerialized]
+    private string overrideName;//フォルダ名の一時的な上書き（保存されない）
+
+    public void SetOverrideName(string name)
+    {
+        overrideName = name;
+    }
+
     public void setPrefix()
     {
         prefix = getPrefix();
@@ -61,6 +69,15 @@ public class _localIO
         return save(GM.getPath());
 
     }
+
+    /// <summary>
+    /// Same as save(): the callers give no sign of what tempEmpty changes, so it changes nothing.
+    /// </summary>
+    public bool save(bool tempEmpty)
+    {
+        return save();
+    }
+
     /// <summary>
     /// dateModify is set before packing, so the time is stored inside the file. The data is packed
     /// with MsgPack and encrypted, then written to
@@ -146,11 +163,13 @@ public class _localIO
     }
 
     /// <summary>
-    /// The folder is prefix alone while dateMake is 0, otherwise prefix followed by the digits of
-    /// dateMake. Both must match the values used at save time, or the file is not found.
+    /// The folder is the name given to SetOverrideName if any, else prefix alone while dateMake is
+    /// 0, otherwise prefix followed by the digits of dateMake. Both must match the values used at
+    /// save time, or the file is not found.
     /// </summary>
     public string getName()
     {
+        if (!string.IsNullOrEmpty(overrideName)) return overrideName;
         string tt = dateMake.ToString();
 
         if (tt == "0") return prefix;

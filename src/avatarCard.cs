@@ -3,7 +3,7 @@ using UnityEngine;
 /// <summary>
 /// Card metadata for one avatar part, saved encrypted in its own folder.
 /// </summary>
-public class avatarCard : GM_localIO
+public class avatarCard : _localIO
 {
 	public long id;
 	public string productID;

@@ -4,7 +4,7 @@ using UnityEngine;
 /// Voxel payload for an avatar. A body (type 2) also carries its own arm voxels and the arm
 /// offsets.
 /// </summary>
-public class avatarDataLocal : GM_localIO
+public class avatarDataLocal : _localIO
 {
 	public long id;
 	public ushort xsize;

@@ -42,7 +42,7 @@ namespace MsgPack
         }
 
         // Instance fields, base class first and in declared order; fields of the engine's Object
-        // classes themselves, delegates and references to engine objects are left out.
+        // classes themselves, [NonSerialized] ones, delegates and references to engine objects are left out.
         static FieldInfo[] Fields(Type type)
         {
             return fieldCache.GetOrAdd(type, t =>
@@ -52,7 +52,7 @@ namespace MsgPack
                     chain.Insert(0, c);
                 return chain.SelectMany(c => c.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
                         .OrderBy(f => f.MetadataToken))
-                    .Where(f => !typeof(Delegate).IsAssignableFrom(f.FieldType) && !typeof(UnityEngine.Object).IsAssignableFrom(f.FieldType))
+                    .Where(f => !f.IsNotSerialized && !typeof(Delegate).IsAssignableFrom(f.FieldType) && !typeof(UnityEngine.Object).IsAssignableFrom(f.FieldType))
                     .ToArray();
             });
         }
