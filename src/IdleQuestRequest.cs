@@ -55,7 +55,7 @@ public class IdleQuestRequest : RequestBase<IdleQuestRequest>
         // Dungeon calls ignore the response body and call back only on success; with a null error
         // handler the callback never runs on failure.
         string url = URL_CompleteDungeon + "&mapid=" + dungeonID;
-        StartCoroutine(GetRequest(url, (data) =>
+        StartCoroutine(GetRequest(url, (string data) =>
         {
             Debug.Log(data);
             callback();
@@ -65,7 +65,7 @@ public class IdleQuestRequest : RequestBase<IdleQuestRequest>
     public void EnterDungeon(Action callback, long  dungeonID)
     {
         string url = URL_EnterDungeon + "&mapid=" + dungeonID;
-        StartCoroutine(GetRequest(url, (data) =>
+        StartCoroutine(GetRequest(url, (string data) =>
         {
             Debug.Log(data);
             callback();
@@ -75,7 +75,7 @@ public class IdleQuestRequest : RequestBase<IdleQuestRequest>
     public void UploadDungeon(Action callback, long dungeonID)
     {
         string url = URL_UploadDungeon + "&mapid=" + dungeonID;
-        StartCoroutine(GetRequest(url, (data) =>
+        StartCoroutine(GetRequest(url, (string data) =>
         {
             Debug.Log(data);
             callback();
@@ -85,7 +85,7 @@ public class IdleQuestRequest : RequestBase<IdleQuestRequest>
     public void LikeDungeon(Action callback, long dungeonID)
     {
         string url = URL_LikeDungeon + "&mapid=" + dungeonID;
-        StartCoroutine(GetRequest(url, (data) =>
+        StartCoroutine(GetRequest(url, (string data) =>
         {
             Debug.Log(data);
             callback();
@@ -95,7 +95,7 @@ public class IdleQuestRequest : RequestBase<IdleQuestRequest>
     public void UnlikeDungeon(Action callback, long dungeonID)
     {
         string url = URL_UnlikeDungeon + "&mapid=" + dungeonID;
-        StartCoroutine(GetRequest(url, (data) =>
+        StartCoroutine(GetRequest(url, (string data) =>
         {
             Debug.Log(data);
             callback();

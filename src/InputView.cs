@@ -21,7 +21,7 @@ public class InputView : MonoBehaviour {
     public void ClickSubmit() {
         // Closing runs only after the server accepts the text; otherwise the dialog stays open and
         // the message is shown.
-        SingletonBehaviour<LordeVelRequest>.Instance.CheckText(ECheckText.Search, inputContent.text, (bool res, string msg) => {
+        SingletonBehaviour<HealthyPlayRequest>.Instance.CheckText(ECheckText.Search, inputContent.text, (bool res, string msg) => {
             if (res) {
                 closeDialog(closeDialogueFinish);
             } else {

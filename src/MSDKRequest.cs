@@ -1,4 +1,5 @@
 using System;
+using MSDKHelper;
 using System.Security.Cryptography;
 using UnityEngine;
 using UnityEngine.UI;

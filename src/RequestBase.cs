@@ -106,15 +106,18 @@ public class RequestBase<T> : SingletonBehaviour<T> where T : MonoBehaviour
 
 	//获得-----------------------------------------
 
-	public IEnumerator GetRequest(string url, System.Action<string> Callback, System.Action OnError = null, bool showConnect = true, bool showErrorMessage = true ){
-        return GetRequest(url,(UnityEngine.Networking.DownloadHandler data )=>{ Callback((data as DownloadHandler).text); }, OnError, showConnect, showErrorMessage);
+	public IEnumerator GetRequest(string url, System.Action<string> Callback, System.Action OnError = null, bool showConnect = true, bool showErrorMessage = true, bool forcedReload = false, bool useWWW = false ){
+        if (useWWW) return GetRequestWWW(url, Callback, OnError, showConnect, showErrorMessage, forcedReload);
+        return GetRequest(url,(UnityEngine.Networking.DownloadHandler data )=>{ Callback((data as DownloadHandler).text); }, OnError, showConnect, showErrorMessage, forcedReload);
     }
 
-    public IEnumerator GetRequest(string url, System.Action<DownloadHandler> Callback, System.Action OnError = null, bool showConnect = true, bool showErrorMessage = true )
+    //DownloadHandler只来自UnityWebRequest，useWWW在此不可用
+    public IEnumerator GetRequest(string url, System.Action<DownloadHandler> Callback, System.Action OnError = null, bool showConnect = true, bool showErrorMessage = true, bool forcedReload = false, bool useWWW = false )
     {
         countdown += QuestInterval;
         yield return new WaitForSeconds(countdown - QuestInterval);
 
+        if (forcedReload) url = ReloadURL(url);
         Debug.Log(url);
 
         UnityWebRequest www = UnityWebRequest.Get(url);
@@ -135,6 +138,42 @@ public class RequestBase<T> : SingletonBehaviour<T> where T : MonoBehaviour
 
 		if (showConnect) HideConnectUI();
 	}
+
+
+    //经由WWW获得
+    IEnumerator GetRequestWWW(string url, System.Action<string> Callback, System.Action OnError, bool showConnect, bool showErrorMessage, bool forcedReload)
+    {
+        countdown += QuestInterval;
+        yield return new WaitForSeconds(countdown - QuestInterval);
+
+        if (forcedReload) url = ReloadURL(url);
+        Debug.Log(url);
+
+        WWW www = new WWW(url);
+
+        if (showConnect) ShowConnectUI();
+
+        yield return www;
+
+        if (!string.IsNullOrEmpty(www.error)) {
+            var err = string.Format("网络错误！:{0}\n{1}", www.error, www.url);
+            DebugTest.Log(err);
+            if(showErrorMessage)
+                main.View(err);
+            OnError?.Invoke();
+        } else {
+            Callback?.Invoke(www.text);
+        }
+        yield return null;
+
+        if (showConnect) HideConnectUI();
+    }
+
+    //强制重新读取：加上时间参数，避开缓存
+    static string ReloadURL(string url)
+    {
+        return url + (url.Contains("?") ? "&" : "?") + "t=" + System.DateTime.Now.Ticks;
+    }
 
 
     //错误处理------------------------------------------------

@@ -2,6 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using GCloud.MSDK;
+using MSDKHelper;
 using UnityEngine;
 using UnityEngine.UI;
 
