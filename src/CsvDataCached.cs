@@ -21,7 +21,7 @@ public class CsvDataCached
     {
         TextAsset asset = Resources.Load<TextAsset>(path);
         string[] lines = asset.text.Replace("\r\n", "\n").Split('\n');
-        string[] header = SplitLine(lines[0].TrimStart('\uFEFF'));
+        string[] header = SplitLine(lines[0]);
         Dictionary<int, T> table = new Dictionary<int, T>();
         for (int i = 1; i < lines.Length; i++)
         {

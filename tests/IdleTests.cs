@@ -1,0 +1,136 @@
+using System;
+using System.IO;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+// Idle battle data: the CSV tables, the fight log replay, the idle save data's rules.
+public class IdleTests
+{
+    static void LoadTablesAsMainDoes()
+    {
+        FrameLoop.Reset();
+        main m = new GameObject("main").AddComponent<main>();
+        typeof(main).GetMethod("CachedCsv", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(m, null);
+    }
+
+    [Fact]
+    public void TablesLoadAndARowIsFoundById()
+    {
+        LoadTablesAsMainDoes();
+
+        ConfigCsvData firstTopup = DictHelper.FindIn(CsvDataCached.GetCsvFileDatas<ConfigCsvData>(), 1);
+        Assert.True(CsvDataCached.GetCsvFileDatas<IdleBodyCsvData>().ContainsKey(int.Parse(firstTopup.Argument)));
+        QuestCsvData quest = DictHelper.FindIn(CsvDataCached.GetCsvFileDatas<QuestCsvData>(), 1002);
+        Assert.Equal(EdileQuestType.主线, quest.Type);
+        Assert.Equal(EIdleQuest.提交装扮一定次数, quest.Condition);
+        Assert.Equal(EIdleQuestRewardType.Equip, quest.RewardType);
+        Assert.Equal(0.8f, CsvDataCached.GetCsvFileDatas<IdleMonsterData>()[2].Scale);
+        Assert.Equal(15, CsvDataCached.GetCsvFileDatas<IdleLevelBackgroundCsvDataFront>()[1].Chip(15));
+        Assert.Contains("\r\n", TextHelper.GetConfigData(2));
+    }
+
+    [Fact]
+    public void EveryLevelPointsAtRowsThatExist()
+    {
+        LoadTablesAsMainDoes();
+        var bodies = CsvDataCached.GetCsvFileDatas<IdleBodyCsvData>();
+        var monsters = CsvDataCached.GetCsvFileDatas<IdleMonsterData>();
+        var lineups = CsvDataCached.GetCsvFileDatas<IdleLevelLineupData>();
+        var bosses = CsvDataCached.GetCsvFileDatas<IdleBossLineupData>();
+
+        foreach (IdleLevelData level in CsvDataCached.GetCsvFileDatas<IdleLevelData>().Values)
+        {
+            IdleLevelLineupData lineup = lineups[int.Parse(level.Lineup)];
+            foreach (string monster in new[] { lineup.Monster1, lineup.Monster2, lineup.Monster3, lineup.Monster4 })
+                Assert.True(monsters.ContainsKey(int.Parse(monster)));
+            IdleBossLineupData boss = bosses[int.Parse(level.BossLineup)];
+            Assert.True(bodies.ContainsKey(boss.Monster1) && bodies.ContainsKey(boss.Monster2) && bodies.ContainsKey(boss.Monster3));
+            Assert.True(CsvDataCached.GetCsvFileDatas<IdleLevelBackgroundCsvDataFront>().ContainsKey(level.Background));
+            Assert.True(CsvDataCached.GetCsvFileDatas<IdleLevelBackgroundCsvDataBack>().ContainsKey(level.Background2));
+        }
+        // Idledata.DefaultData equips these
+        foreach (int id in new[] { 1001, 1002, 1003, 2001, 2002, 2003 })
+            Assert.NotNull(Idledata.CSV2IdleEquip(id, true));
+    }
+
+    [Fact]
+    public void QuotedCellsKeepTheirCommasAndQuotes()
+    {
+        string root = Path.Combine(Path.GetTempPath(), "csvtest-" + Guid.NewGuid());
+        Directory.CreateDirectory(Path.Combine(root, "Resources", "CSV"));
+        File.WriteAllText(Path.Combine(root, "Resources", "CSV", "QuotedRows.csv"), "ID,Name,Shadio\n5,\"a, b\",\"say \"\"hi\"\"\"\n6,plain\n");
+        string dataPath = Environment.GetEnvironmentVariable("UNITY_DATA_PATH");
+        Environment.SetEnvironmentVariable("UNITY_DATA_PATH", root);
+        try
+        {
+            CsvDataCached.CachedCsvFile<MyCsvData>("CSV/QuotedRows");
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("UNITY_DATA_PATH", dataPath);
+        }
+
+        var rows = CsvDataCached.GetCsvFileDatas<MyCsvData>();
+        Assert.Equal("a, b", rows[5].Name);
+        Assert.Equal("say \"hi\"", rows[5].Shadio);
+        Assert.Equal("plain", rows[6].Name);
+    }
+
+    [Fact]
+    public void BossFightLogReplaysInOrderWithTheDeadState()
+    {
+        FrameLoop.Reset();
+        IdleBattle.actionlog.list.Clear();
+        string json = "{\"GamerCharacterInfo\":[{\"HP\":10,\"ATK\":4,\"DE\":1,\"Owner\":0,\"position\":0}]," +
+            "\"SysCharacterInfo\":[{\"HP\":5,\"ATK\":3,\"DE\":0,\"Owner\":1,\"position\":0}]," +
+            "\"fightlog\":[{\"Owner\":0,\"AtkIndex\":0,\"DeIndex\":0,\"damage\":2.5,\"IsCrit\":true}," +
+            "{\"Owner\":1,\"AtkIndex\":0,\"DeIndex\":0,\"damage\":3.0,\"IsBlock\":true}," +
+            "{\"Owner\":0,\"AtkIndex\":0,\"DeIndex\":0,\"damage\":4.0}],\"isPlayerWin\":true,\"State\":200}";
+        IdleFightLog.FightLogCommunication log = LitJson.JsonMapper.ToObject<IdleFightLog.FightLogCommunication>(json);
+        IdleChara player = MakeChara(log.GamerCharacterInfo[0]);
+        IdleChara enemy = MakeChara(log.SysCharacterInfo[0]);
+
+        foreach (IdleFightLog.LogItem item in log.fightlog)
+        {
+            IdleChara attacker = item.Owner == IdleFightLog.EOwner.Player ? player : enemy;
+            attacker.Attack(attacker == player ? enemy : player, item);
+        }
+
+        Assert.Equal(7f, player.HP);
+        Assert.Equal(0f, enemy.HP);
+        // each attack: prepare, strike, reaction, pause, then the target's heart; the last adds its death
+        float[] waits = { 0, 0.1f, 0.1f, 0.2f, 0, 0, 0.1f, 0.1f, 0.2f, 0, 0, 0.1f, 0.1f, 0.2f, 0, 0 };
+        Assert.Equal(waits.Length, IdleBattle.actionlog.Count);
+        for (int i = 0; i < waits.Length; i++)
+        {
+            IdleLogItem step = IdleBattle.actionlog.Pop();
+            Assert.Equal(waits[i], step.pretime);
+            Assert.Equal(i == waits.Length - 1 ? EIdleCharaState.Dead : EIdleCharaState.Normal, step.charaState);
+        }
+    }
+
+    static IdleChara MakeChara(IdleFightLog.CharacterInfo info)
+    {
+        IdleChara chara = new GameObject("chara").AddComponent<IdleChara>();
+        chara.HP = info.HP;
+        chara.Owner = info.Owner;
+        chara.pos = info.position;
+        return chara;
+    }
+
+    [Fact]
+    public void IdleLevelStaysAtLeastOneAndGrowthCompounds()
+    {
+        Idledata data = new Idledata();
+        data.level = 0;
+        Assert.Equal(1, data.level);
+        data.level = -4;
+        Assert.Equal(1, data.level);
+        data.level = 7;
+        Assert.Equal(7, data.level);
+
+        Assert.Equal(100, Idledata.GetGrewValue(100, 10, 1));
+        Assert.Equal(122, Idledata.GetGrewValue(100, 10, 3));
+    }
+}
