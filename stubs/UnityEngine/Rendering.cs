@@ -9,6 +9,7 @@ namespace UnityEngine
     {
         public Color color { get; set; } = Color.white;
         public Shader shader { get; set; }
+        public Texture mainTexture { get; set; }
         public void SetTextureOffset(string name, Vector2 value) { }
     }
 
