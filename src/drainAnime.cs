@@ -9,6 +9,8 @@ public class drainAnime : MonoBehaviour {
 	Transform targetTrans;
 	Vector3 localPos;
 	gameController GC;
+	// initialize(int) kinds
+	public enum DrainTarget { Blood = 1, Coin = 2 }
 
 	// Use this for initialization
 	void Start () {

@@ -427,7 +427,7 @@ captureWindow = false;
                     {
                         if (nowSelectedEvent != e)
                         {
-                            UnityEngine.Object.Instantiate(Resources.Load("maker/linkicon"), new Vector3(e.x * 1.6f, 0, e.y * -1.6f), Quaternion.Euler(0, 0, 0)).transform.SetParent(lineCanvas.transform);
+                            ((GameObject)UnityEngine.Object.Instantiate(Resources.Load("maker/linkicon"), new Vector3(e.x * 1.6f, 0, e.y * -1.6f), Quaternion.Euler(0, 0, 0))).transform.SetParent(lineCanvas.transform);
                         }
                     }
                 }

@@ -18,6 +18,8 @@ public class playerController : MonoBehaviour
 		[HideInInspector]
 		public float direction;
 		public int direction_code;
+		// direction_code values: 0 down (180), 1 left (270), 2 up (0), 3 right (90)
+		public enum dir { DOWN, LEFT, UP, RIGHT }
 		public bool nowMoving;
 		int lastxy;
 
