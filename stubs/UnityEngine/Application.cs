@@ -30,7 +30,6 @@ namespace UnityEngine
         public static string temporaryCachePath => Env("UNITY_TEMPORARY_CACHE_PATH") ?? Path.Combine(Path.GetTempPath(), "voxeldungeon");
         public static string version => Env("UNITY_APP_VERSION") ?? "1.0";
         public static string productName => "voxeldungeon";
-        public static bool isPlaying => true;
         public static int targetFrameRate { get; set; } = -1;
         public static RuntimePlatform platform => OperatingSystem.IsWindows() ? RuntimePlatform.WindowsPlayer : OperatingSystem.IsMacOS() ? RuntimePlatform.OSXPlayer : RuntimePlatform.LinuxPlayer;
 
@@ -66,7 +65,6 @@ namespace UnityEngine
             FrameLoop.Quit();
             PlayerPrefs.Save();
         }
-        public static void Quit(int exitCode) => Quit();
     }
 
     public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16 }
@@ -167,15 +165,6 @@ namespace UnityEngine
             return o;
         }
 
-        public static T[] LoadAll<T>(string path) where T : Object => LoadAll(path, typeof(T)).Cast<T>().ToArray();
-        public static Object[] LoadAll(string path) => LoadAll(path, typeof(Object));
-        public static Object[] LoadAll(string path, Type systemTypeInstance)
-        {
-            string dir = Path.Combine(Application.dataPath, "Resources", path);
-            if (!Directory.Exists(dir) || !systemTypeInstance.IsAssignableFrom(typeof(TextAsset))) return new Object[0];
-            return Directory.GetFiles(dir).Where(f => !f.EndsWith(".meta")).OrderBy(f => f, StringComparer.Ordinal)
-                .Select(f => (Object)new TextAsset(File.ReadAllBytes(f)) { name = Path.GetFileNameWithoutExtension(f) }).ToArray();
-        }
 
         public static T[] FindObjectsOfTypeAll<T>() where T : Object
         {
@@ -189,7 +178,6 @@ namespace UnityEngine
         }
 
         public static AsyncOperation UnloadUnusedAssets() { var op = new AsyncOperation(); op.Complete(); return op; }
-        public static void UnloadAsset(Object assetToUnload) { }
     }
 
     public class TextAsset : Object
@@ -216,20 +204,17 @@ namespace UnityEngine
     public interface ILogger
     {
         bool logEnabled { get; set; }
-        LogType filterLogType { get; set; }
     }
 
     public class Logger : ILogger
     {
         public bool logEnabled { get; set; } = true;
-        public LogType filterLogType { get; set; } = LogType.Log;
     }
 
     // to the console (errors and warnings to the error stream)
     public static class Debug
     {
         public static ILogger unityLogger { get; } = new Logger();
-        public static bool isDebugBuild => true;
         static void Write(LogType type, object message)
         {
             if (!unityLogger.logEnabled) return;
@@ -239,12 +224,10 @@ namespace UnityEngine
         }
         public static void Log(object message) => Write(LogType.Log, message);
         public static void Log(object message, Object context) => Write(LogType.Log, message);
-        public static void LogFormat(string format, params object[] args) => Write(LogType.Log, string.Format(format, args));
         public static void LogWarning(object message) => Write(LogType.Warning, message);
         public static void LogWarning(object message, Object context) => Write(LogType.Warning, message);
         public static void LogError(object message) => Write(LogType.Error, message);
         public static void LogError(object message, Object context) => Write(LogType.Error, message);
-        public static void LogErrorFormat(string format, params object[] args) => Write(LogType.Error, string.Format(format, args));
         public static void LogException(Exception exception) => Write(LogType.Exception, exception);
         public static void LogException(Exception exception, Object context) => Write(LogType.Exception, exception);
         public static void Break() { }
@@ -273,29 +256,24 @@ namespace UnityEngine
 
 namespace UnityEngine.SceneManagement
 {
-    public enum LoadSceneMode { Single = 0, Additive = 1 }
-
     public struct Scene
     {
-        internal string m_name; internal int m_index;
+        internal string m_name;
         public string name => m_name;
-        public int buildIndex => m_index;
-        public bool isLoaded => true;
     }
 
     // Scenes are not in the repo: loading one destroys every root object that DontDestroyOnLoad did not keep
     // (at the end of the frame, as the engine does) and adds nothing.
     public static class SceneManager
     {
-        static Scene active = new Scene { m_name = "start", m_index = 0 };
+        static Scene active = new Scene { m_name = "start" };
         static readonly List<(Scene scene, AsyncOperation op)> pending = new List<(Scene, AsyncOperation)>();
-        public static event Action<Scene, LoadSceneMode> sceneLoaded;
 
         public static Scene GetActiveScene() => active;
-        public static void LoadScene(string sceneName) => Queue(new Scene { m_name = sceneName, m_index = -1 });
-        public static void LoadScene(int sceneBuildIndex) => Queue(new Scene { m_name = "scene" + sceneBuildIndex, m_index = sceneBuildIndex });
-        public static AsyncOperation LoadSceneAsync(string sceneName) => Queue(new Scene { m_name = sceneName, m_index = -1 });
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) => Queue(new Scene { m_name = "scene" + sceneBuildIndex, m_index = sceneBuildIndex });
+        public static void LoadScene(string sceneName) => Queue(new Scene { m_name = sceneName });
+        public static void LoadScene(int sceneBuildIndex) => Queue(new Scene { m_name = "scene" + sceneBuildIndex });
+        public static AsyncOperation LoadSceneAsync(string sceneName) => Queue(new Scene { m_name = sceneName });
+        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) => Queue(new Scene { m_name = "scene" + sceneBuildIndex });
 
         static AsyncOperation Queue(Scene s)
         {
@@ -313,16 +291,14 @@ namespace UnityEngine.SceneManagement
                 foreach (var go in GameObject.all.ToArray())
                     if (go.transform.parent == null && !go.dontDestroyOnLoad) Object.DestroyNow(go);
                 active = scene;
-                Time.levelStart = Time.t;
                 op.Complete();
-                sceneLoaded?.Invoke(scene, LoadSceneMode.Single);
             }
         }
 
         internal static void Reset()
         {
             pending.Clear();
-            active = new Scene { m_name = "start", m_index = 0 };
+            active = new Scene { m_name = "start" };
         }
     }
 }

@@ -95,8 +95,6 @@ namespace UnityEngine
         internal bool m_isDone;
         public virtual bool isDone => m_isDone;
         public virtual float progress => isDone ? 1f : 0f;
-        public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
         public event Action<AsyncOperation> completed;
         internal void Complete() { m_isDone = true; completed?.Invoke(this); }
     }
@@ -104,21 +102,17 @@ namespace UnityEngine
     public static class Time
     {
         internal const double Frame = 1.0 / 60.0;
-        internal static double t, ut, levelStart;
+        internal static double t, ut;
         internal static float dt = (float)Frame;
         public static float time => (float)t;
         public static double timeAsDouble => t;
-        public static float unscaledTime => (float)ut;
         public static double unscaledTimeAsDouble => ut;
         public static float realtimeSinceStartup => (float)ut;
-        public static float timeSinceLevelLoad => (float)(t - levelStart);
         public static float deltaTime => dt;
         public static float unscaledDeltaTime => (float)Frame;
-        public static float smoothDeltaTime => dt;
-        public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; internal set; }
-        internal static void Reset() { t = ut = levelStart = 0; dt = (float)Frame; timeScale = 1f; frameCount = 0; }
+        internal static void Reset() { t = ut = 0; dt = (float)Frame; timeScale = 1f; frameCount = 0; }
     }
 
     public static class FrameLoop

@@ -19,7 +19,6 @@ namespace UnityEngine
             set { var c = this as Component; if (c != null && c.m_gameObject != null) c.m_gameObject.name = value; else m_name = value ?? ""; }
         }
 
-        public int GetInstanceID() => instanceId;
 
         static bool Alive(Object o) => !ReferenceEquals(o, null) && !o.destroyed;
         public static bool operator ==(Object a, Object b)
@@ -270,7 +269,6 @@ namespace UnityEngine
         public int layer { get; set; }
         public bool activeSelf => m_activeSelf;
         public bool activeInHierarchy => m_activeSelf && !destroyed && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
-        public bool isStatic { get; set; }
         public bool CompareTag(string tag) => this.tag == tag;
 
         public void SetActive(bool value)
@@ -280,20 +278,15 @@ namespace UnityEngine
             m_activeSelf = value;
             bool now = activeInHierarchy;
             if (was == now || !registered) return;
-            if (now) ActivateTree(); else DeactivateTree();
+            if (now) AwakeTree(); else DeactivateTree(true);
         }
 
-        void ActivateTree()
+        // the tree goes inactive in the hierarchy (children already inactive themselves are skipped)
+        internal void DeactivateTree(bool top)
         {
-            if (!m_activeSelf || destroyed) return;
-            foreach (var c in components.ToArray()) if (c.m_gameObject == this) c.OnActivated();
-            foreach (var ch in transform.children.ToArray()) ch.gameObject.ActivateTree();
-        }
-        void DeactivateTree()
-        {
-            if (!m_activeSelf) return;
+            if (!top && !m_activeSelf) return;
             foreach (var c in components.ToArray()) c.OnDeactivated();
-            foreach (var ch in transform.children.ToArray()) ch.gameObject.DeactivateTree();
+            foreach (var ch in transform.children.ToArray()) ch.gameObject.DeactivateTree(false);
         }
         internal void AwakeTree()
         {
@@ -334,8 +327,6 @@ namespace UnityEngine
             foreach (var c in components) if (!c.destroyed && type.IsInstanceOfType(c)) return c;
             return null;
         }
-        public Component GetComponent(string type) => components.FirstOrDefault(c => !c.destroyed && c.GetType().Name == type);
-        public bool TryGetComponent<T>(out T component) { component = GetComponent<T>(); return component != null; }
         public T[] GetComponents<T>() => GetComponents(typeof(T)).Cast<T>().ToArray();
         public Component[] GetComponents(Type type) => components.Where(c => !c.destroyed && type.IsInstanceOfType(c)).ToArray();
         public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
@@ -352,14 +343,6 @@ namespace UnityEngine
             for (Transform t = transform; t != null; t = t.parent)
                 if (t.gameObject.activeInHierarchy) { var c = t.gameObject.GetComponent(type); if (c != null) return c; }
             return null;
-        }
-        public T[] GetComponentsInParent<T>() => GetComponentsInParent<T>(false);
-        public T[] GetComponentsInParent<T>(bool includeInactive)
-        {
-            var list = new List<T>();
-            for (Transform t = transform; t != null; t = t.parent)
-                if (includeInactive || t.gameObject.activeInHierarchy) list.AddRange(t.gameObject.GetComponents<T>());
-            return list.ToArray();
         }
         IEnumerable<Component> InChildren(Type type, bool includeInactive)
         {
@@ -386,11 +369,6 @@ namespace UnityEngine
             }
             if (!found && options == SendMessageOptions.RequireReceiver)
                 Debug.LogError("SendMessage " + methodName + " has no receiver!");
-        }
-        public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            SendMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
-            foreach (var ch in transform.children.ToArray()) ch.gameObject.BroadcastMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
         }
         internal static MethodInfo FindMessage(Type t, string name, object value)
         {
