@@ -21,7 +21,7 @@ class Program
         FrameLoop.Run(seconds);
 
         Console.WriteLine("scene: " + SceneManager.GetActiveScene().name + ", frames: " + Time.frameCount + ", time: " + Time.time.ToString("0.00", CultureInfo.InvariantCulture) + "s" + (FrameLoop.QuitRequested ? ", quit" : ""));
-        Console.WriteLine("objects: " + string.Join(", ", Object.FindObjectsOfType<Transform>().Where(t => t.parent == null).Select(t => t.name)));
+        Console.WriteLine("objects: " + string.Join(", ", UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.parent == null).Select(t => t.name)));
         return 0;
     }
 
