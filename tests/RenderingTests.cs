@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -27,6 +28,12 @@ public class RenderingTests
             parent = t.gameObject;
         }
         return parent;
+    }
+
+    // A [SerializeField] value, as the scene sets it.
+    static void Inspector(object component, string field, object value)
+    {
+        component.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(component, value);
     }
 
     // The avatar editor captures its camera into a texture, clears the backdrop colour, saves a 256x256 PNG and keys the card to it.
@@ -84,9 +91,9 @@ public class RenderingTests
         rotator.mapCameraTarget = new GameObject("target");
         rotator.mapCameraTarget.transform.position = new Vector3(0, 8, 0);
         rotator.mapCamera = new GameObject("camera").AddComponent<Camera>();
-        typeof(EditAvatarCameraRotator).GetField("CameraHelper", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(rotator, new GameObject("helper"));
-        typeof(EditAvatarCameraRotator).GetField("defaultCameraPos", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(rotator, new Vector3(0, 20, -30));
-        typeof(EditAvatarCameraRotator).GetField("defaultDistance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(rotator, 40f);
+        Inspector(rotator, "CameraHelper", new GameObject("helper"));
+        Inspector(rotator, "defaultCameraPos", new Vector3(0, 20, -30));
+        Inspector(rotator, "defaultDistance", 40f);
         root.SetActive(true);
         FrameLoop.Step();
 
