@@ -1,0 +1,177 @@
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+// Editing an avatar (the voxel model, its undo, its files), the avatar market's purchases and equipping them.
+public class AvatarTests
+{
+    static void Fresh()
+    {
+        FrameLoop.Reset();
+        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(Path.GetTempPath(), "avatartest-" + Guid.NewGuid()));
+        PlayerPrefs.DeleteAll();
+        GM.MyData = new savedata();
+        Avatardata.Instance = new Avatardata();
+    }
+
+    static VoxelEditData Part(Transform parent, Vector3 position)
+    {
+        GameObject go = new GameObject("part");
+        go.transform.SetParent(parent);
+        go.transform.localPosition = position;
+        go.AddComponent<BoxCollider>();
+        VoxelEditData part = go.AddComponent<VoxelEditData>();
+        part.vRender = go.AddComponent<VoxelRenderer>();
+        return part;
+    }
+
+    static GameObject Child(GameObject parent, string name)
+    {
+        GameObject go = new GameObject(name);
+        go.transform.SetParent(parent.transform);
+        return go;
+    }
+
+    // The editor's parts are wired before it wakes, as in the scene.
+    static VoxelEditor Editor()
+    {
+        GameObject root = new GameObject("voxelEditor");
+        root.SetActive(false);
+        VoxelEditor editor = root.AddComponent<VoxelEditor>();
+        editor.partBody = Part(root.transform, Vector3.zero);
+        editor.partRightArm = Part(root.transform, new Vector3(-20, 0, 0));
+        editor.partLeftArm = Part(root.transform, new Vector3(20, 0, 0));
+        root.SetActive(true);
+        return editor;
+    }
+
+    // A ray hit on the given face of a cell of the part.
+    static RaycastHit Hit(VoxelEditData part, Vector3 cell, Vector3 face)
+    {
+        return new RaycastHit { collider = part.GetComponent<Collider>(), point = part.transform.TransformPoint(cell + face * 0.5f), normal = face };
+    }
+
+    [Fact]
+    public void CellsAreAddedRecolouredErasedAndUndoneAsOneStep()
+    {
+        Fresh();
+        VoxelEditor editor = Editor();
+        avatarDataLocal sword = editor.LoadDefaultSwordData();
+        editor.SetData(sword);
+        editor.Init();
+        int before = sword.data.cell.Count;
+
+        editor.SaveUndo();
+        editor.BrushAtPos(Hit(editor.partBody, Vector3.zero, Vector3.back), 3);
+        editor.SetColorAtPos(Hit(editor.partBody, Vector3.zero, Vector3.up), 2);
+        editor.SetMirrorState(true);
+        editor.partBody.AddCell(new Vector3(2, 3, 0), 1);
+        editor.partBody.AddCell(new Vector3(0, 9, 0), 1);
+
+        Assert.Equal(3, sword.data.cell.Find(c => c.position == new Vector3(0, 0, -1)).color);
+        Assert.Equal(2, sword.data.baseColor[0]);
+        Assert.NotNull(sword.data.cell.Find(c => c.position == new Vector3(-2, 3, 0)));
+        Assert.Equal(before + 3, sword.data.cell.Count);
+
+        editor.EraseAtPos(Hit(editor.partBody, new Vector3(-2, 3, 0), Vector3.right));
+        Assert.Equal(before + 1, sword.data.cell.Count);
+
+        avatarDataLocal undone = editor.Undo();
+        Assert.Equal(before, undone.data.cell.Count);
+        Assert.Equal(0, undone.data.baseColor[0]);
+        Assert.False(editor.CanUndo());
+    }
+
+    [Fact]
+    public void NewBodyIsSavedAndLoadsBackWithItsArms()
+    {
+        Fresh();
+        VoxelEditor editor = Editor();
+        GameObject panel = new GameObject("editAvatar");
+        panel.SetActive(false);
+        editAvatarController controller = panel.AddComponent<editAvatarController>();
+        controller.voxelEditor = editor;
+
+        avatarDataLocal avatar = controller.newFile("knight", "", AvatarType.BODY);
+        avatar.left_arm_offseet = new Vector3(6, -4, 1);
+        avatar.right_arm_offseet = new Vector3(-4, -3, 0);
+        avatar.normal_arm_data.cell.Add(new VCell { position = new Vector3(1, -3, 0), color = 2 });
+        Assert.True(controller.card.save(true));
+        Assert.True(avatar.saveData());
+
+        string folder = GM.getPath() + controller.card.getName() + "/";
+        Assert.True(File.Exists(folder + "avatarcard.bin") && File.Exists(folder + "avatar.bin"));
+        avatarDataLocal loaded = avatarDataLocal.LoadDataByName(controller.card.getName());
+        Assert.Equal(2, loaded.avatar_type);
+        Assert.Equal(avatar.data.cell.Count, loaded.data.cell.Count);
+        Assert.Equal(new Vector3(1, -3, 0), loaded.normal_arm_data.FindFrontier(Vector3.down));
+        Assert.Equal(new Vector3(6, -4, 1), avatarDataLocal.FixArmOffset(loaded.left_arm_offseet, false));
+        Assert.Equal(avatarDataLocal.SWORD_ARM_OFFSET, avatarDataLocal.FixArmOffset(loaded.right_arm_offseet, true));
+
+        editor.SetData(loaded);
+        editor.AlignParts(true);
+        Assert.Equal(new Vector3(6, -4, 1), editor.partLeftArm.transform.localPosition);
+        editor.AlignParts(false);
+        Assert.Equal(new Vector3(20, 0, 0), editor.partLeftArm.transform.localPosition);
+    }
+
+    [Fact]
+    public void OwnedProductsAreKeptAndWhatIsNotBoughtIsTakenOff()
+    {
+        Fresh();
+        GM.MyData.avatarData.AddPurchasedItem("P0000001");
+        GM.MyData.avatarData.AddPurchasedItem("P0000002");
+        Idledata.allMyEquip.Clear();
+        foreach (string id in new[] { "P0000001", "P0000002", "1001" })
+        {
+            Idledata.allMyEquip.Add(new IdleEquipData { productID = id });
+        }
+        MarketProduct[] owned = { new MarketProduct { Productid = "P0000001" }, new MarketProduct { Productid = "P0000003" } };
+
+        AvatarCloset.SyncPurchasedItem(owned);
+        Idledata.ClearUnpurchasedEquip(owned);
+
+        string[] purchased = GM.MyData.avatarData.purchasedAvatar;
+        Assert.Contains("P0000001", purchased);
+        Assert.Contains("P0000003", purchased);
+        Assert.DoesNotContain("P0000002", purchased);
+        Assert.Equal(new[] { "P0000001", "1001" }, Idledata.allMyEquip.Select(e => e.productID));
+    }
+
+    [Fact]
+    public void BoughtCostumeIsWornFromTheCloset()
+    {
+        Fresh();
+        avatarCard card = new avatarCard("blade", "", AvatarType.SWORD);
+        card.productID = "P0000001";
+        card.active = true;
+        card.prefix = "P0000001";
+        card.dateMake = 0;
+        card.save(false);
+        GM.MyData.avatarData.AddPurchasedItem("P0000001");
+        GM.MyData.sword = 3;
+
+        GameObject item = new GameObject("purchasedAvatar");
+        PurchasedAvatar prefab = item.AddComponent<PurchasedAvatar>();
+        prefab.imageBase = item.AddComponent<Image>();
+        prefab.imgAvatarThumb = Child(item, "thumb").AddComponent<RawImage>();
+        prefab.Name = Child(item, "name").AddComponent<Text>();
+        AvatarCloset closet = new GameObject("closet").AddComponent<AvatarCloset>();
+        closet.purchasedAvatar = prefab;
+        closet.nodeCloset = new GameObject("list").transform;
+
+        closet.UpdateCloset();
+        PurchasedAvatar shown = closet.nodeCloset.GetChild(0).GetComponent<PurchasedAvatar>();
+        Assert.Equal("blade", shown.Name.text);
+        Assert.Equal(GM.COL_GRAY, shown.imageBase.color);
+
+        shown.ClickDress();
+        FrameLoop.Step();
+        Assert.Equal("P0000001", GM.MyData.avatarData.EquiptingSword);
+        Assert.Equal(-1, GM.MyData.sword);
+        Assert.Equal(GM.COL_ORANGE, closet.nodeCloset.GetChild(0).GetComponent<PurchasedAvatar>().imageBase.color);
+    }
+}
