@@ -68,11 +68,11 @@ public class parts
 	}
 
 	/// <summary>
-	/// Parts with more than one colour have a prefab per colour: res followed by the colour.
+	/// res names the prefab; a {0} in it stands for the colour c.
 	/// </summary>
 	public GameObject getEventResouce(int c)
 	{
-		return (GameObject)Resources.Load(color > 1 ? res + c : res);
+		return (GameObject)Resources.Load(string.Format(res, c));
 	}
 }
 

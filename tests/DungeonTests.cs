@@ -1,0 +1,194 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+// Map editor and dungeon: a map made as the editor makes it, compiled for test play, placed by the dungeon builder; the editor's undo.
+public class DungeonTests
+{
+    static void Fresh()
+    {
+        FrameLoop.Reset();
+        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(Path.GetTempPath(), "dungeontest-" + Guid.NewGuid()));
+        PlayerPrefs.DeleteAll();
+        GM.MyData = new savedata();
+    }
+
+    // As editMapController.putEvents adds a part to the map.
+    static localEvent Put(mapDataLocal map, mapparts catalogue, int id, int x, int y)
+    {
+        parts p = catalogue.getPartsByID(id);
+        localEvent e = new localEvent(p.id, x, y, 0, p.nowColor, x + y * map.xsize, p.dualput, p.originalID, p.link, p.linkhole, p.raftput);
+        map.eventData.Add(e);
+        return e;
+    }
+
+    static mapTable Chip(int id, bool walkable)
+    {
+        return new mapTable { id = id, chip = new int[] { 1 }, rand = new int[] { 10000 }, walkable = new bool[] { walkable }, pitfall = new bool[] { false } };
+    }
+
+    static eventAction ActionAt(mapData md, int xy)
+    {
+        return md.eventTableData[md.events[xy] - 1].eventActions[0];
+    }
+
+    [Fact]
+    public void EditedMapCompilesWithItsLinksAndPlacesWithPlacementErrors()
+    {
+        Fresh();
+        dungeonCard card = new dungeonCard("cave", "", 6, 4);
+        mapDataLocal map = new mapDataLocal(card);
+        mapparts catalogue = new mapparts();
+        for (int i = 0; i < 12; i++)
+        {
+            map.mapchip[i] = 1;
+        }
+        map.mapchip[7] = 3;
+        localEvent button = Put(map, catalogue, 1002, 1, 0);
+        localEvent door = Put(map, catalogue, 1004, 3, 0);
+        button.linkTarget = door;
+        Put(map, catalogue, 1005, 4, 0);
+        Put(map, catalogue, 1014, 1, 1);
+        Put(map, catalogue, 1060, 5, 3);
+        Assert.True(map.saveMapData());
+
+        Assert.True(new BQMcompiler(card).compileAndSave());
+
+        MsgPack.ObjectPacker packer = new MsgPack.ObjectPacker();
+        mapData md = packer.Unpack<mapData>(new mapData(card).load());
+        Assert.Equal(3, md.mapchip[7]);
+        Assert.Equal(0, md.mapchip[23]);
+        eventAction doorAction = ActionAt(md, 3);
+        Assert.Equal((int)EventActionHelper.ID.SIDE_DOOR, doorAction.action);
+        Assert.Equal(1, doorAction.option[0]);
+        Assert.Equal(1, doorAction.option[2]);
+        Assert.Equal((int)EventActionHelper.ID.BUTTON, ActionAt(md, 1).action);
+        Assert.Equal(1, ActionAt(md, 1).option[0]);
+        Assert.Equal(catalogue.getPartsByID(1005).op, ActionAt(md, 4).option[1]);
+
+        dungeonController builder = new GameObject("dungeon").AddComponent<dungeonController>();
+        builder.map = md;
+        builder.mapTableData = new List<mapTable> { Chip(1, true), Chip(2, true), Chip(3, false) };
+        md.initialize();
+        builder.checkEvent(md.events[3], 3, 0, 0);
+        builder.checkEvent(md.events[7], 1, 1, 0);
+        builder.checkEvent(md.events[23], 5, 3, 0);
+
+        Assert.False(builder.placeErr[0]);
+        Assert.Single(builder.activeEvents);
+        Assert.True(builder.placeErr[1]);
+        Assert.True(builder.placeErr[7]);
+        Assert.Equal(0, md.events[23]);
+    }
+
+    [Fact]
+    public void EveryEventPartCompilesToAnEvent()
+    {
+        Fresh();
+        mapparts catalogue = new mapparts();
+        List<parts> events = catalogue.partsList.FindAll(p => p.mode == 1);
+        dungeonCard card = new dungeonCard("all", "", events.Count, 1);
+        mapDataLocal map = new mapDataLocal(card);
+        for (int i = 0; i < events.Count; i++)
+        {
+            Put(map, catalogue, events[i].id, i, 0);
+        }
+        Assert.True(map.saveMapData());
+
+        Assert.True(new BQMcompiler(card).compileAndSave());
+
+        mapData md = new MsgPack.ObjectPacker().Unpack<mapData>(new mapData(card).load());
+        for (int i = 0; i < events.Count; i++)
+        {
+            Assert.True(md.events[i] != 0, "part " + events[i].id + " compiled to nothing");
+        }
+    }
+
+    static object Call(object o, string name, params object[] args)
+    {
+        foreach (MethodInfo m in o.GetType().GetMethods(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public))
+        {
+            if (m.Name == name && m.GetParameters().Length == args.Length)
+            {
+                return m.Invoke(o, args);
+            }
+        }
+        throw new MissingMethodException(name);
+    }
+
+    static void Set(object o, string name, object value)
+    {
+        o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(o, value);
+    }
+
+    static GameObject Child(GameObject parent, string path)
+    {
+        foreach (string name in path.Split('/'))
+        {
+            Transform t = parent.transform.Find(name);
+            if (t == null)
+            {
+                t = new GameObject(name).transform;
+                t.SetParent(parent.transform);
+            }
+            parent = t.gameObject;
+        }
+        return parent;
+    }
+
+    // A stroke is painted as drawMapChip paints it (each cell's old chip kept, then the part put), closed as one undo step, and undone.
+    [Fact]
+    public void UndoOfAPaintStrokeRestoresTheChips()
+    {
+        Fresh();
+        GameObject gcObj = new GameObject("gameController");
+        gcObj.SetActive(false);
+        gameController GC = gcObj.AddComponent<gameController>();
+        GC.audioSource = gcObj.AddComponent<AudioSource>();
+        GC.SE = new AudioClip[100];
+        GC.SE[70] = new AudioClip();
+        GameObject canvas = new GameObject("canvas");
+        Child(canvas, "winParts");
+        GameObject panel = Child(canvas, "editMap");
+        Child(panel, "bottompanel/bar/barbtn");
+        Child(panel, "bottompanel/permition");
+        Child(panel, "toppanel/undo").AddComponent<Image>();
+        editMapController editor = panel.AddComponent<editMapController>();
+        editor.GC = GC;
+        editor.mapEdit = new GameObject("mapEdit");
+        Child(editor.mapEdit, "mapLayer");
+        editor.card = new dungeonCard("cave", "", 4, 3);
+        editor.map = new mapDataLocal(editor.card);
+        editor.mapParts = new mapparts();
+        GameObject chip = new GameObject("m1");
+        chip.AddComponent<MeshRenderer>();
+        Set(editor, "mapchip", new GameObject[] { chip });
+        Set(editor, "mapTableData", new List<mapTable> { Chip(1, true), Chip(2, true), Chip(3, false) });
+        Set(editor, "undoData", new List<undo>());
+        editor.currentParts = editor.mapParts.getPartsByID(1);
+        Call(editor, "putParts", new Vector3(0f, 0f, 0f), 0, 0, false);
+
+        Set(editor, "putxy", new List<paintPoint>());
+        editor.currentParts = editor.mapParts.getPartsByID(3);
+        for (int x = 0; x < 2; x++)
+        {
+            Call(editor, "saveMapToolUndo", x, 0, (int)editor.map.mapchip[x]);
+            Call(editor, "putParts", new Vector3(x * 1.6f, 0f, 0f), x, 0);
+        }
+        Call(editor, "saveMapToolUndoDone");
+        Assert.Equal(3, editor.map.mapchip[0]);
+        Assert.Equal(3, editor.map.mapchip[1]);
+
+        editor.clickUndo();
+
+        Assert.Equal(1, editor.map.mapchip[0]);
+        Assert.Equal(0, editor.map.mapchip[1]);
+        Assert.NotNull(editor.mapEdit.transform.Find("mapLayer/m0"));
+        Assert.Null(editor.mapEdit.transform.Find("mapLayer/m1"));
+        Assert.Equal(3, editor.currentParts.id);
+    }
+}
