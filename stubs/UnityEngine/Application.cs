@@ -77,14 +77,15 @@ namespace UnityEngine
         ChineseSimplified, ChineseTraditional, Unknown
     }
 
-    // kept in persistentDataPath/PlayerPrefs.json, read when first used (again when persistentDataPath moves), written by Save
+    // kept in persistentDataPath/PlayerPrefs.json as key: [kind, value], read when first used (again when persistentDataPath
+    // moves), written by Save; a key holds one kind (int, float or string), asking for another kind gives the default
     public static class PlayerPrefs
     {
-        static Dictionary<string, JsonElement> prefs;
+        static Dictionary<string, string[]> prefs;
         static string loadedFrom;
         static string FilePath => Path.Combine(Application.persistentDataPath, "PlayerPrefs.json");
 
-        static Dictionary<string, JsonElement> Prefs
+        static Dictionary<string, string[]> Prefs
         {
             get
             {
@@ -92,27 +93,22 @@ namespace UnityEngine
                 if (prefs == null || loadedFrom != p)
                 {
                     loadedFrom = p;
-                    prefs = new Dictionary<string, JsonElement>();
-                    if (File.Exists(p))
-                    {
-                        try { prefs = JsonSerializer.Deserialize<Dictionary<string, JsonElement>>(File.ReadAllText(p)) ?? prefs; }
-                        catch (JsonException) { }
-                    }
+                    prefs = File.Exists(p) ? JsonSerializer.Deserialize<Dictionary<string, string[]>>(File.ReadAllText(p)) : new Dictionary<string, string[]>();
                 }
                 return prefs;
             }
         }
-        static void Set(string key, object v) => Prefs[key] = JsonSerializer.SerializeToElement(v);
+        static string Get(string key, string kind) => Prefs.TryGetValue(key, out var e) && e[0] == kind ? e[1] : null;
 
-        public static void SetInt(string key, int value) => Set(key, value);
-        public static void SetFloat(string key, float value) => Set(key, value);
-        public static void SetString(string key, string value) => Set(key, value ?? "");
+        public static void SetInt(string key, int value) => Prefs[key] = new[] { "int", value.ToString(CultureInfo.InvariantCulture) };
+        public static void SetFloat(string key, float value) => Prefs[key] = new[] { "float", value.ToString("R", CultureInfo.InvariantCulture) };
+        public static void SetString(string key, string value) => Prefs[key] = new[] { "string", value ?? "" };
         public static int GetInt(string key) => GetInt(key, 0);
-        public static int GetInt(string key, int defaultValue) => Prefs.TryGetValue(key, out var e) && e.ValueKind == JsonValueKind.Number && e.TryGetInt32(out var i) ? i : defaultValue;
+        public static int GetInt(string key, int defaultValue) { var v = Get(key, "int"); return v == null ? defaultValue : int.Parse(v, CultureInfo.InvariantCulture); }
         public static float GetFloat(string key) => GetFloat(key, 0f);
-        public static float GetFloat(string key, float defaultValue) => Prefs.TryGetValue(key, out var e) && e.ValueKind == JsonValueKind.Number ? e.GetSingle() : defaultValue;
+        public static float GetFloat(string key, float defaultValue) { var v = Get(key, "float"); return v == null ? defaultValue : float.Parse(v, CultureInfo.InvariantCulture); }
         public static string GetString(string key) => GetString(key, "");
-        public static string GetString(string key, string defaultValue) => Prefs.TryGetValue(key, out var e) && e.ValueKind == JsonValueKind.String ? e.GetString() : defaultValue;
+        public static string GetString(string key, string defaultValue) => Get(key, "string") ?? defaultValue;
         public static bool HasKey(string key) => Prefs.ContainsKey(key);
         public static void DeleteKey(string key) => Prefs.Remove(key);
         public static void DeleteAll() => Prefs.Clear();
@@ -127,6 +123,7 @@ namespace UnityEngine
     public static class Resources
     {
         static readonly Dictionary<(string, Type), Object> cache = new Dictionary<(string, Type), Object>();
+        internal static void ClearCache() => cache.Clear();
 
         // the file Resources/<path>.<any extension>, or null
         static string FindFile(string path)

@@ -199,6 +199,7 @@ namespace UnityEngine
             quitRequested = false;
             Time.Reset();
             SceneManagement.SceneManager.Reset();
+            Resources.ClearCache();
         }
 
         internal static void Quit()
