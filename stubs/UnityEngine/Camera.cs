@@ -10,7 +10,6 @@ namespace UnityEngine
         public bool orthographic { get; set; }
         public float orthographicSize { get; set; } = 5f;
         public float nearClipPlane { get; set; } = 0.3f;
-        public float depth { get; set; }
         public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
         public Color backgroundColor { get; set; } = new Color(0.19f, 0.3f, 0.47f, 0f);
         public RenderTexture targetTexture { get; set; }
@@ -34,9 +33,9 @@ namespace UnityEngine
 
         float targetWidth => targetTexture != null ? targetTexture.width : Screen.width;
         float targetHeight => targetTexture != null ? targetTexture.height : Screen.height;
-        public float pixelWidth => targetWidth * rect.width;
-        public float pixelHeight => targetHeight * rect.height;
-        public float aspect => pixelWidth / pixelHeight;
+        float pixelWidth => targetWidth * rect.width;
+        float pixelHeight => targetHeight * rect.height;
+        float aspect => pixelWidth / pixelHeight;
 
         public Vector3 ScreenToViewportPoint(Vector3 position) =>
             new Vector3((position.x - rect.x * targetWidth) / pixelWidth, (position.y - rect.y * targetHeight) / pixelHeight, position.z);
