@@ -156,8 +156,8 @@ namespace UnityEngine
         {
             string n = path.Substring(path.LastIndexOf('/') + 1);
             if (type == typeof(Object) || type == typeof(GameObject)) return GameObject.CreateAsset(n);
-            if (type.IsAbstract || type.GetConstructor(Type.EmptyTypes) == null) return null;
-            var o = (Object)Activator.CreateInstance(type);
+            if (type.IsAbstract || type.GetConstructor(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic, null, Type.EmptyTypes, null) == null) return null;
+            var o = (Object)Activator.CreateInstance(type, true);
             o.name = n;
             return o;
         }
