@@ -14,13 +14,15 @@ namespace UnityEngine
     {
         static string Env(string name) { var v = Environment.GetEnvironmentVariable(name); return string.IsNullOrEmpty(v) ? null : v; }
 
-        // the folder holding Resources/: env UNITY_DATA_PATH, else the first such folder up from the current directory or the program
+        // the folder holding Resources/: env UNITY_DATA_PATH, else the first such folder up from the current directory, the
+        // program, or (for builds kept outside the checkout) this source file
         public static string dataPath => Env("UNITY_DATA_PATH") ?? FindDataPath();
         static string found;
+        static string SourceFolder([System.Runtime.CompilerServices.CallerFilePath] string file = "") => Path.GetDirectoryName(file);
         static string FindDataPath()
         {
             if (found != null) return found;
-            foreach (var start in new[] { Directory.GetCurrentDirectory(), AppContext.BaseDirectory })
+            foreach (var start in new[] { Directory.GetCurrentDirectory(), AppContext.BaseDirectory, SourceFolder() })
                 for (var d = new DirectoryInfo(start); d != null; d = d.Parent)
                     if (Directory.Exists(Path.Combine(d.FullName, "Resources"))) return found = d.FullName;
             return found = Directory.GetCurrentDirectory();
