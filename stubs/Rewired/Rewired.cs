@@ -5,11 +5,11 @@ using System.Collections.Generic;
 
 namespace Rewired
 {
-    public enum ControllerType { Keyboard, Mouse, Joystick }
+    public enum ControllerType { Keyboard, Joystick }
 
-    public enum InputActionType { Axis, Button }
+    public enum InputActionType { Button }
 
-    public enum AxisRange { Full, Positive, Negative }
+    public enum AxisRange { Positive }
 
     public class ControllerStatusChangedEventArgs : EventArgs { }
 
