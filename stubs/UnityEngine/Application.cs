@@ -158,6 +158,7 @@ namespace UnityEngine
         {
             string n = path.Substring(path.LastIndexOf('/') + 1);
             if (type == typeof(Object) || type == typeof(GameObject)) return GameObject.CreateAsset(n);
+            if (type == typeof(Texture2D)) return new Texture2D(2, 2) { name = n };
             if (type.IsAbstract || type.GetConstructor(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic, null, Type.EmptyTypes, null) == null) return null;
             var o = (Object)Activator.CreateInstance(type, true);
             o.name = n;
