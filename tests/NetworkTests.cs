@@ -1,0 +1,236 @@
+using System;
+using System.Collections.Generic;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Threading;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+// Server calls: RequestBase services and apiController against a listener on 127.0.0.1 that the test starts.
+public class NetworkTests
+{
+    // answers every request with the next queued (status, body) and keeps what it was sent
+    sealed class Server : IDisposable
+    {
+        readonly HttpListener listener = new HttpListener();
+        public readonly Queue<(int, byte[])> replies = new Queue<(int, byte[])>();
+        public readonly List<(string path, System.Collections.Specialized.NameValueCollection headers, string body)> got = new List<(string, System.Collections.Specialized.NameValueCollection, string)>();
+        public readonly string Prefix;
+
+        public Server(int port = 0)
+        {
+            Prefix = "http://127.0.0.1:" + (port == 0 ? FreePort() : port);
+            listener.Prefixes.Add(Prefix + "/");
+            listener.Start();
+            new Thread(Serve) { IsBackground = true }.Start();
+        }
+
+        public void Reply(int status, string body) => Reply(status, Encoding.UTF8.GetBytes(body));
+        public void Reply(int status, byte[] body) { lock (replies) replies.Enqueue((status, body)); }
+
+        void Serve()
+        {
+            try
+            {
+                while (true)
+                {
+                    var ctx = listener.GetContext();
+                    string body = new System.IO.StreamReader(ctx.Request.InputStream, Encoding.UTF8).ReadToEnd();
+                    (int status, byte[] data) reply;
+                    lock (replies) reply = replies.Count > 0 ? replies.Dequeue() : (404, new byte[0]);
+                    lock (got) got.Add((ctx.Request.Url.PathAndQuery, ctx.Request.Headers, body));
+                    ctx.Response.StatusCode = reply.status;
+                    ctx.Response.OutputStream.Write(reply.data, 0, reply.data.Length);
+                    ctx.Response.Close();
+                }
+            }
+            catch (Exception) { } // stopped
+        }
+
+        public void Dispose() => listener.Close();
+    }
+
+    static int FreePort()
+    {
+        var l = new TcpListener(IPAddress.Loopback, 0);
+        l.Start();
+        int port = ((IPEndPoint)l.LocalEndpoint).Port;
+        l.Stop();
+        return port;
+    }
+
+    // a multipart form field's value
+    static string Field(string body, string name)
+    {
+        var m = Regex.Match(body, "name=\"?" + name + "\"?\r\n(?:.*\r\n)*?\r\n(.*?)\r\n--");
+        return m.Success ? m.Groups[1].Value : null;
+    }
+
+    // the "connecting" overlay that requests with showConnect show, on a gameController that is never started
+    static gameController ConnectingScreen()
+    {
+        var screenGo = new GameObject("blackScreen");
+        screenGo.AddComponent<Image>();
+        new GameObject("connect").transform.SetParent(screenGo.transform);
+        var screen = screenGo.AddComponent<blackScreen>();
+        screen.enabled = false;
+        screen.screen = screenGo.AddComponent<CanvasGroup>();
+        var gcGo = new GameObject("gameController");
+        gcGo.SetActive(false);
+        var gc = gcGo.AddComponent<gameController>();
+        gc.blackScreen = screen;
+        return gc;
+    }
+
+    static void Fresh()
+    {
+        FrameLoop.Reset();
+        GM.MyData = new savedata();
+        GM.MyData.userName = "tester";
+        GM.NOSTEAM = true;
+        GM.tokenMSDK = "gamer-token";
+    }
+
+    [Fact]
+    public void SendUserIdPostsTheFormAndCallsBackTrue()
+    {
+        Fresh();
+        GM.MyData.userId = "u42";
+        using var server = new Server();
+        server.Reply(200, "ok");
+        RequestBase<CloudRequest>.URLPrefix = server.Prefix;
+        var cloud = new GameObject("cloud").AddComponent<CloudRequest>();
+        bool? sent = null;
+
+        cloud.SendUserId("me", "g1", "open1", r => sent = r);
+
+        Assert.True(FrameLoop.RunUntil(() => sent != null, 10));
+        Assert.True(sent);
+        var (path, _, body) = server.got[0];
+        Assert.Equal("/SysApi/SetUserID", path);
+        Assert.Equal("g1", Field(body, "gamerid"));
+        Assert.Equal("me345", Field(body, "userid"));
+        Assert.Equal("open1", Field(body, "openid"));
+        Assert.Equal("tester", Field(body, "name"));
+        Assert.Equal("u42", Field(body, "id"));
+    }
+
+    [Fact]
+    public void SendUserIdToARefusedPortCallsBackFalse()
+    {
+        Fresh();
+        RequestBase<CloudRequest>.URLPrefix = "http://127.0.0.1:" + FreePort();
+        var cloud = new GameObject("cloud").AddComponent<CloudRequest>();
+        bool? sent = null;
+
+        cloud.SendUserId("me", "g1", "open1", r => sent = r);
+
+        Assert.True(FrameLoop.RunUntil(() => sent != null, 10));
+        Assert.False(sent);
+    }
+
+    [Fact]
+    public void GetSavePrefersReadsThroughWWW()
+    {
+        Fresh();
+        using var server = new Server();
+        server.Reply(200, "{\"State\":200}");
+        RequestBase<CloudRequest>.URLPrefix = server.Prefix;
+        var cloud = new GameObject("cloud").AddComponent<CloudRequest>();
+        cloud.GC = ConnectingScreen();
+        string data = null;
+
+        cloud.GetSavePrefers(d => data = d);
+
+        Assert.True(FrameLoop.RunUntil(() => data != null, 10));
+        Assert.Equal("{\"State\":200}", data);
+        Assert.Equal("/SysApi/GetGamerFile?gamerid=gamer-token", server.got[0].path);
+    }
+
+    // apiController's local server is fixed at 127.0.0.1:31111 (GM.DEBUG && GM.LOCAL): the test listens there
+    [Fact]
+    public void RecommendTagListSendsHeadersAndUnpacksTheReply()
+    {
+        Fresh();
+        GM.VERSION = 123;
+        GM.MyData.userId = "u42";
+        using var server = new Server(31111);
+        server.Reply(200, new Crypt.AES().EncryptAES(new MsgPack.ObjectPacker().Pack(new[] { "cave", "boss" })));
+        var api = new GameObject("api").AddComponent<apiController>();
+        string[] tags = null;
+
+        GM.DEBUG = GM.LOCAL = true;
+        try
+        {
+            api.StartCoroutine(api.getRecommendTagList(t => tags = t, () => { }));
+            Assert.True(FrameLoop.RunUntil(() => tags != null, 10));
+        }
+        finally { GM.DEBUG = GM.LOCAL = false; }
+        Assert.Equal(new[] { "cave", "boss" }, tags);
+        var (path, headers, _) = server.got[0];
+        Assert.Equal("/Api/Tag/getRecommendList", path);
+        Assert.Equal("u42", headers["app-user-id"]);
+        Assert.Equal("123", headers["app-ver"]);
+    }
+
+    [Fact]
+    public void CheckTextPassesOnTheServersRefusal()
+    {
+        Fresh();
+        using var server = new Server();
+        server.Reply(200, "{\"State\":403,\"Msg\":\"含有违规内容\"}");
+        RequestBase<HealthyPlayRequest>.URLPrefix = server.Prefix;
+        var healthy = new GameObject("healthy").AddComponent<HealthyPlayRequest>();
+        bool? ok = null;
+        string msg = null;
+
+        healthy.CheckText(ECheckText.Search, "bad words", (r, m) => { ok = r; msg = m; });
+
+        Assert.True(FrameLoop.RunUntil(() => ok != null, 10));
+        Assert.False(ok);
+        Assert.Equal("含有违规内容", msg);
+        var (path, headers, body) = server.got[0];
+        Assert.Equal("/SysApi/CheckText", path);
+        Assert.Equal("gamer-token", headers["app-user-id"]);
+        Assert.Equal("6", Field(body, "type"));
+        Assert.Equal("bad words", Field(body, "text"));
+    }
+
+    [Fact]
+    public void LoginReplyWithState200SetsTheTokenAndAnotherStateDoesNot()
+    {
+        Fresh();
+        GM.tokenMSDK = null;
+        using var server = new Server();
+        server.Reply(200, "{\"State\":500,\"Msg\":\"busy\"}");
+        server.Reply(200, "{\"State\":200,\"token\":\"t-200\",\"Money\":7}");
+        RequestBase<MSDKRequest>.URLPrefix = server.Prefix;
+        // the login also touches main's connecting overlay and test panel
+        var gc = ConnectingScreen();
+        var m = new GameObject("main").AddComponent<main>();
+        m.enabled = false;
+        m.blackscreen = gc.blackScreen;
+        m.TestPanel = new GameObject("panel").AddComponent<InputField>();
+        new GameObject("msdk").AddComponent<MSDKRequest>().GC = gc;
+        string failed = null;
+        bool succeeded = false;
+        MSDKHelper.MSDKHandler.IsLoggedIn = false;
+        MSDKHelper.MSDKHandler.LoginSuccess = () => succeeded = true;
+        MSDKHelper.MSDKHandler.LoginFailed = (quit, msg) => failed = msg;
+        // the sign-in service's answer, handed to the handler as its event would (other tests subscribe to that event too)
+        var ret = new GCloud.MSDK.MSDKLoginRet { MethodNameId = 110, OpenId = "open1", Token = "tk", TokenExpire = DateTimeOffset.UtcNow.AddHours(1).ToUnixTimeSeconds(), ChannelId = 3, ChannelInfo = "{}" };
+        var onLoginRet = typeof(MSDKHelper.MSDKHandler).GetMethod("OnLoginRetEvent", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+
+        onLoginRet.Invoke(null, new object[] { ret });
+        Assert.True(FrameLoop.RunUntil(() => failed != null, 10));
+        Assert.Null(GM.tokenMSDK);
+
+        onLoginRet.Invoke(null, new object[] { ret });
+        Assert.True(FrameLoop.RunUntil(() => succeeded, 10));
+        Assert.Equal("t-200", GM.tokenMSDK);
+        Assert.StartsWith("/Api/Login?openid=open1&token=tk&", server.got[1].path);
+    }
+}
