@@ -728,7 +728,7 @@ public class IdleBattle : MonoBehaviour
 
         // After a win, a single level-0 hero is placed from the player's main outfit. It is kept
         // only in P1.
-        P1 = GenerateChara(IdleFightLog.EStandPosition.Front, true, 0, GM.MyData.nowBody + Idledata.BodyIDFix, GM.MyData.sword + Idledata.WeaponIDFix, GM.MyData.shield + Idledata.ShieldIDFix
+        P1 = GenerateChara(IdleFightLog.EStandPosition.Front, true, 0, GM.MyData.nowBody + Idledata.BodyIDFix, GM.MyData.sword + 1, GM.MyData.shield + 1
             ,GM.MyData.avatarData.EquiptingBody,GM.MyData.avatarData.EquiptingShield, GM.MyData.avatarData.EquiptingSword);
     }
 
