@@ -306,6 +306,7 @@ public class IdleBattle : MonoBehaviour
         var csv_body = CsvDataCached.GetCsvFileDatas<IdleBodyCsvData>();
 
         IdleChara p1 = Instantiate<IdleChara>(this.prefab, this.transform);
+        p1.level = level;
 
         if (csv_body.ContainsKey(selectedBody))
         {
@@ -341,7 +342,6 @@ public class IdleBattle : MonoBehaviour
                 }
             }
         }
-        p1.level = level;
 
         // This removes a leftover "hero/player" object so that only one remains under this
         // transform.
