@@ -11,6 +11,14 @@ public class AvatarCloset : MonoBehaviour
 	public Transform nodeCloset;
 
 	/// <summary>
+	/// Filled each time the equip panel opens, before any item there is clicked.
+	/// </summary>
+	void OnEnable()
+	{
+		UpdateCloset();
+	}
+
+	/// <summary>
 	/// Built anew each time, so equipping a classic item greys the costume it replaced.
 	/// </summary>
 	public void UpdateCloset()

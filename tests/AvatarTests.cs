@@ -159,11 +159,13 @@ public class AvatarTests
         prefab.imageBase = item.AddComponent<Image>();
         prefab.imgAvatarThumb = Child(item, "thumb").AddComponent<RawImage>();
         prefab.Name = Child(item, "name").AddComponent<Text>();
-        AvatarCloset closet = new GameObject("closet").AddComponent<AvatarCloset>();
+        GameObject shelf = new GameObject("closet");
+        shelf.SetActive(false);
+        AvatarCloset closet = shelf.AddComponent<AvatarCloset>();
         closet.purchasedAvatar = prefab;
         closet.nodeCloset = new GameObject("list").transform;
 
-        closet.UpdateCloset();
+        shelf.SetActive(true); // the equip panel opens
         PurchasedAvatar shown = closet.nodeCloset.GetChild(0).GetComponent<PurchasedAvatar>();
         Assert.Equal("blade", shown.Name.text);
         Assert.Equal(GM.COL_GRAY, shown.imageBase.color);
