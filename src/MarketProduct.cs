@@ -95,6 +95,8 @@ public class MarketProduct {
 
                 avatar.normal_arm_data = productdata.normal_arm_data;
                 avatar.shield_arm_data = productdata.shield_arm_data;
+                avatar.left_arm_offseet = productdata.left_arm_offseet;
+                avatar.right_arm_offseet = productdata.right_arm_offseet;
                 // 下载之后再保存，如果放到下载之前，将会出现数据不全的情况
                 avatar.save(false);
                 card.save(false);

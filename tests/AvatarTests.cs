@@ -1,6 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -116,6 +120,65 @@ public class AvatarTests
         Assert.Equal(new Vector3(6, -4, 1), editor.partLeftArm.transform.localPosition);
         editor.AlignParts(false);
         Assert.Equal(new Vector3(20, 0, 0), editor.partLeftArm.transform.localPosition);
+    }
+
+    // A listener on 127.0.0.1 that answers each request with the bytes kept for its path; its address goes to URLPrefix.
+    static HttpListener Serve<T>(Dictionary<string, byte[]> files) where T : RequestBase<T>
+    {
+        TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+        probe.Start();
+        string prefix = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port;
+        probe.Stop();
+        HttpListener listener = new HttpListener();
+        listener.Prefixes.Add(prefix + "/");
+        listener.Start();
+        new Thread(() =>
+        {
+            try
+            {
+                while (true)
+                {
+                    HttpListenerContext ctx = listener.GetContext();
+                    byte[] body = files.TryGetValue(ctx.Request.Url.AbsolutePath, out byte[] b) ? b : new byte[0];
+                    ctx.Response.StatusCode = body.Length > 0 ? 200 : 404;
+                    ctx.Response.OutputStream.Write(body, 0, body.Length);
+                    ctx.Response.Close();
+                }
+            }
+            catch (Exception) { } // closed
+        }) { IsBackground = true }.Start();
+        RequestBase<T>.URLPrefix = prefix;
+        new GameObject(typeof(T).Name).AddComponent<T>();
+        return listener;
+    }
+
+    // The market fetches a product's model and thumbnail into a folder named after it, where the avatar is then loaded from.
+    [Fact]
+    public void MarketProductIsFetchedIntoItsFolderWithTheBodysArmOffsets()
+    {
+        Fresh();
+        avatarDataLocal body = new avatarDataLocal(new avatarCard("knight", "", AvatarType.BODY));
+        body.left_arm_offseet = new Vector3(6, -4, 1);
+        body.right_arm_offseet = new Vector3(-6, -2, 0);
+        body.normal_arm_data.cell.Add(new VCell { position = new Vector3(0, -2, 0), color = 1 });
+        using HttpListener server = Serve<MarketRequest>(new Dictionary<string, byte[]>
+        {
+            ["/m/knight.bin"] = new Crypt.AES().EncryptAESLocal(new MsgPack.ObjectPacker().Pack(body)),
+            ["/m/knight.png"] = new Texture2D(8, 8).EncodeToPNG(),
+        });
+        MarketProduct product = new MarketProduct { Productid = "P0000007", ProductName = "knight", FileAddress = "/m/knight.bin", ImgAddress = "/m/knight.png" };
+        bool? ok = null;
+
+        product.GenerateLocalData(r => ok = r);
+
+        Assert.True(FrameLoop.RunUntil(() => ok != null, 10));
+        Assert.True(ok);
+        Assert.True(File.Exists(GM.getPath() + "P0000007/thumb.png"));
+        Assert.Equal(AvatarType.BODY, makeAvatarListPanel.loadLocalFile("P0000007").avatarType);
+        avatarDataLocal saved = avatarDataLocal.LoadDataByName("P0000007");
+        Assert.Equal(new Vector3(0, -2, 0), saved.normal_arm_data.FindFrontier(Vector3.down));
+        Assert.Equal(new Vector3(6, -4, 1), avatarDataLocal.FixArmOffset(saved.left_arm_offseet, false));
+        Assert.Equal(new Vector3(-6, -2, 0), avatarDataLocal.FixArmOffset(saved.right_arm_offseet, true));
     }
 
     [Fact]
