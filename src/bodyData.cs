@@ -44,7 +44,6 @@ public class bodyData : MonoBehaviour {
         GameObject body = GC.playerScript.initChara(ID,equip);
         if(body != null)
         {
-            body.name = string.Format("ID_{0}", ID);
             body.transform.SetParent(parent);
             body.transform.localPosition = new Vector3(0, captureYoffset, 0);
             body.transform.localScale = new Vector3(captureSize, captureSize, captureSize);
