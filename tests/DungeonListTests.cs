@@ -1,0 +1,137 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Text;
+using System.Threading;
+using UnityEngine;
+using Xunit;
+
+// The maker's own dungeons and their publishing, the dungeon lists: local folders, and apiController against a listener on 127.0.0.1:31111.
+public class DungeonListTests
+{
+    static void Fresh()
+    {
+        FrameLoop.Reset();
+        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(Path.GetTempPath(), "listtest-" + Guid.NewGuid()));
+        PlayerPrefs.DeleteAll();
+        GM.MyData = new savedata();
+        GM.MyData.userId = "u7";
+        GM.MyData.userName = "maker";
+    }
+
+    // apiController's local server (GM.DEBUG && GM.LOCAL): answers one request with body and keeps what it was sent
+    sealed class Server : IDisposable
+    {
+        readonly HttpListener listener = new HttpListener();
+        public string path, body;
+
+        public Server(byte[] reply)
+        {
+            listener.Prefixes.Add("http://127.0.0.1:31111/");
+            listener.Start();
+            new Thread(() =>
+            {
+                try
+                {
+                    var ctx = listener.GetContext();
+                    body = new StreamReader(ctx.Request.InputStream, Encoding.UTF8).ReadToEnd();
+                    path = ctx.Request.Url.AbsolutePath;
+                    ctx.Response.OutputStream.Write(reply, 0, reply.Length);
+                    ctx.Response.Close();
+                }
+                catch (Exception) { } // stopped
+            }) { IsBackground = true }.Start();
+        }
+
+        public void Dispose() => listener.Close();
+    }
+
+    static byte[] Packed(object o)
+    {
+        return new Crypt.AES().EncryptAES(new MsgPack.ObjectPacker().Pack(o));
+    }
+
+    static void Run(Func<apiController, System.Collections.IEnumerator> call, Func<bool> done)
+    {
+        apiController api = new GameObject("api").AddComponent<apiController>();
+        GM.DEBUG = GM.LOCAL = true;
+        try
+        {
+            api.StartCoroutine(call(api));
+            Assert.True(FrameLoop.RunUntil(done, 10));
+        }
+        finally { GM.DEBUG = GM.LOCAL = false; }
+    }
+
+    static dungeonCard SavedDungeon(string name)
+    {
+        dungeonCard card = new dungeonCard(name, "", 5, 5);
+        Assert.True(card.save());
+        Assert.True(new mapDataLocal(card).saveMapData());
+        return card;
+    }
+
+    // As the login runs it: a folder missing its map or unreadable is deleted unless a slot still names it.
+    [Fact]
+    public void BrokenFoldersNoSlotNamesAreDeletedAtLogin()
+    {
+        Fresh();
+        string good = SavedDungeon("good").getName();
+        string kept = SavedDungeon("kept").getName();
+        string lost = SavedDungeon("lost").getName();
+        File.Delete(GM.getPath() + kept + "/map.bin");
+        File.WriteAllBytes(GM.getPath() + lost + "/card.bin", new byte[] { 1, 2, 3 });
+        GM.MyData.myBox[0] = good;
+        GM.MyData.publishedBox[2] = kept;
+        makeListPanel list = new GameObject("makeList").AddComponent<makeListPanel>();
+
+        list.checkLocalFolderAndAdd();
+
+        Assert.True(Directory.Exists(GM.getPath() + good));
+        Assert.True(Directory.Exists(GM.getPath() + kept));
+        Assert.False(Directory.Exists(GM.getPath() + lost));
+        Assert.Equal("good", list.loadLocalFile(good).name);
+    }
+
+    // makeWinPublished.clickPost: the saved card, map, compiled map and thumbnail go up; the server's id and date come back.
+    [Fact]
+    public void PublishUploadsTheDungeonAndGetsItsIdAndDate()
+    {
+        Fresh();
+        dungeonCard card = SavedDungeon("cave");
+        string name = card.getName();
+        Assert.True(new BQMcompiler(card).compileAndSave());
+        File.WriteAllText(GM.getPath() + name + "/thumb.png", "thumb-bytes");
+        using var server = new Server(Packed(new[] { "77", "1700000000" }));
+        long id = 0, date = 0;
+
+        Run(api => api.publishMap(name, (i, d) => { id = i; date = d; }, () => { }, () => { }), () => id != 0);
+
+        Assert.Equal(77, id);
+        Assert.Equal(1700000000, date);
+        Assert.Equal("/Api/Dungeon/publish", server.path);
+        Assert.Contains("filename=mapData.bin", server.body.Replace("\"", ""));
+        Assert.Contains("thumb-bytes", server.body);
+    }
+
+    // playDungeonList.loadDungeonCardData: a search sends its word and page and gets the page of cards with their extensions.
+    [Fact]
+    public void SearchSendsItsWordAndPageAndGetsThePage()
+    {
+        Fresh();
+        List<dungeonCard> cards = new List<dungeonCard> { new dungeonCard("found", "", 6) };
+        List<extendCard> ext = new List<extendCard> { new extendCard(0) };
+        ext[0].stringData.Add("first");
+        using var server = new Server(Packed(new searchList(2, 3, cards, ext)));
+        searchList got = null;
+
+        Run(api => api.getDungeonList("search", "#dark", 2, l => got = l, () => { }, () => { }), () => got != null);
+
+        Assert.Equal("/Api/Dungeon/getList3", server.path);
+        Assert.Contains("#dark", server.body);
+        Assert.Equal(2, got.currentPage);
+        Assert.Equal("found", got.cards[0].name);
+        Assert.Equal("first", got.extCards[0].stringData[0]);
+    }
+}
