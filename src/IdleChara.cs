@@ -45,7 +45,7 @@ public class IdleChara : MonoBehaviour
         {
             animatorArm= this.transform.Find("body/arm").GetComponent<Animator>();
         }
-        else if (this.transform.Find("body/right/arm"))  //机器人奴隶
+        else if (this.Player.transform.Find("body/right/arm"))  //机器人奴隶
         {
             animatorArm = this.Player.transform.Find("body/right/arm").GetComponent<Animator>();
         }

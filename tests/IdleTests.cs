@@ -133,4 +133,44 @@ public class IdleTests
         Assert.Equal(100, Idledata.GetGrewValue(100, 10, 1));
         Assert.Equal(122, Idledata.GetGrewValue(100, 10, 3));
     }
+
+    [Fact]
+    public void HeroArmSwingsWithTheAttack()
+    {
+        FrameLoop.Reset();
+        IdleBattle.actionlog.list.Clear();
+        // the hero model as playerController.initChara builds it: player/body/right/arm
+        IdleChara hero = new GameObject("chara").AddComponent<IdleChara>();
+        hero.Player = new GameObject("player");
+        hero.Player.transform.SetParent(hero.transform);
+        GameObject body = new GameObject("body");
+        body.AddComponent<Animator>();
+        body.transform.SetParent(hero.Player.transform);
+        GameObject right = new GameObject("right");
+        right.transform.SetParent(body.transform);
+        GameObject arm = new GameObject("arm");
+        Animator armAnimator = arm.AddComponent<Animator>();
+        arm.transform.SetParent(right.transform);
+        hero.init();
+
+        hero.Attack(new GameObject("monster").AddComponent<IdleChara>(), new IdleFightLog.LogItem { damage = 1 });
+        IdleBattle.actionlog.Pop().action();
+
+        Assert.True(armAnimator.GetBool("isPrepare"));
+    }
+
+    [Fact]
+    public void TeamLevelComesFromExpAndTheTopLevelHasItsRow()
+    {
+        LoadTablesAsMainDoes();
+        GM.MyData = new savedata();
+        IdleBattlePanel panel = new GameObject("panel").AddComponent<IdleBattlePanel>();
+        MethodInfo levelByExp = typeof(IdleBattlePanel).GetMethod("GetLevelByExp", BindingFlags.NonPublic | BindingFlags.Instance);
+
+        Assert.Equal(3, levelByExp.Invoke(panel, new object[] { 350 }));
+        Assert.Equal(50, GM.MyData.idledata.team_exp);
+        int top = (int)levelByExp.Invoke(panel, new object[] { int.MaxValue });
+        // UpdateUI reads the bar's length from the team level's row
+        Assert.True(CsvDataCached.GetCsvFileDatas<TeamLevelData>().ContainsKey(top));
+    }
 }
