@@ -134,4 +134,23 @@ public class DungeonListTests
         Assert.Equal("found", got.cards[0].name);
         Assert.Equal("first", got.extCards[0].stringData[0]);
     }
+
+    // rankingPanel.loadRankData: the tab and period go as the board's type and kind; the board comes back with the player's place.
+    [Fact]
+    public void RankingAsksForTheTabsBoardAndPeriod()
+    {
+        Fresh();
+        ranking board = new ranking(4, 900);
+        board.ranklist.Add(new rankdata(1, "best", "u1", 2000));
+        using var server = new Server(Packed(board));
+        ranking got = null;
+
+        Run(api => api.getRanking(3, 1, r => got = r, () => { }, () => { }), () => got != null);
+
+        Assert.Equal("/Api/Ranking/getList", server.path);
+        Assert.Contains("first", server.body);
+        Assert.Contains("last_week", server.body);
+        Assert.Equal(4, got.myRank);
+        Assert.Equal("best", got.ranklist[0].name);
+    }
 }
