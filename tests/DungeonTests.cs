@@ -191,4 +191,141 @@ public class DungeonTests
         Assert.Null(editor.mapEdit.transform.Find("mapLayer/m1"));
         Assert.Equal(3, editor.currentParts.id);
     }
+
+    // Play side: a compiled map built cell by cell as makeMap builds it, on a game controller and a player that are
+    // never started (their scene objects are missing); the art's child objects are added where the code looks for them.
+    static mapData Compiled(dungeonCard card, mapDataLocal map)
+    {
+        Assert.True(map.saveMapData());
+        Assert.True(new BQMcompiler(card).compileAndSave());
+        return new MsgPack.ObjectPacker().Unpack<mapData>(new mapData(card).load());
+    }
+
+    static gameController Play(mapData md)
+    {
+        GameObject gcObj = new GameObject("gameController");
+        gameController GC = gcObj.AddComponent<gameController>();
+        GC.enabled = false;
+        GC.audioSource = gcObj.AddComponent<AudioSource>();
+        GC.SE = new AudioClip[100];
+        for (int i = 0; i < GC.SE.Length; i++)
+        {
+            GC.SE[i] = new AudioClip();
+        }
+        GC.mainCameraRef = new GameObject("camera").AddComponent<camera>();
+        GC.mainCameraRef.enabled = false;
+        GC.damagePanel = new GameObject("damagePanel");
+        GC.panel_gold = new GameObject("gold").AddComponent<Text>();
+        GC.keyNumber = new GameObject("key").AddComponent<Text>();
+        foreach (string item in new[] { "itemPanel_arrow", "itemPanel_bom", "itemPanel_wand", "itemPanel_box" })
+        {
+            GameObject panel = new GameObject(item);
+            panel.AddComponent<Image>();
+            panel.AddComponent<Button>();
+            Child(panel, "Text").AddComponent<Text>();
+            Set(GC, item, panel);
+        }
+        GameObject itemGet = new GameObject("itemGetText");
+        itemGet.AddComponent<UIitemGet>();
+        Child(itemGet, "number").AddComponent<Text>();
+        for (int i = 1; i <= 6; i++)
+        {
+            Child(itemGet, "img" + i);
+        }
+        Set(GC, "itemGetText", itemGet);
+
+        GameObject plObj = new GameObject("playerController");
+        playerController pl = plObj.AddComponent<playerController>();
+        pl.enabled = false;
+        Set(pl, "GC", GC);
+        GC.playerScript = pl;
+        GC.player = plObj;
+
+        dungeonController dungeon = gcObj.AddComponent<dungeonController>();
+        dungeon.map = md;
+        dungeon.playerScript = pl;
+        dungeon.mapTableData = new List<mapTable> { Chip(1, true), Chip(2, true), Chip(3, false) };
+        Set(dungeon, "GC", GC);
+        GC.newdungeon = dungeon;
+        md.initialize();
+        for (int i = 0; i < md.xsize * md.ysize; i++)
+        {
+            md.monsterXY[i] = -1;
+            md.walkable[i] = md.mapchip[i] == 0 || dungeon.mapTableData[md.mapchip[i] - 1].walkable[0];
+            md.pitfall[i] = md.mapchip[i] == 0;
+            if (md.events[i] > 0)
+            {
+                dungeon.checkEvent(md.events[i], i % md.xsize, i / md.xsize, md.rotateEv[i]);
+            }
+        }
+        return GC;
+    }
+
+    static void StepOn(gameController GC, int x, int y)
+    {
+        GC.playerScript.x = x;
+        GC.playerScript.y = y;
+        GC.playerScript.checkDropItem();
+        GC.playerScript.checkEvent(x + y * GC.newdungeon.map.xsize);
+    }
+
+    static mapDataLocal Floor(dungeonCard card)
+    {
+        mapDataLocal map = new mapDataLocal(card);
+        for (int i = 0; i < map.mapchip.Length; i++)
+        {
+            map.mapchip[i] = 1;
+        }
+        return map;
+    }
+
+    // A switch linked to a door: stepping on it opens the door, stepping off closes it again.
+    [Fact]
+    public void SteppingOnASwitchOpensItsLinkedDoor()
+    {
+        Fresh();
+        dungeonCard card = new dungeonCard("switch", "", 5, 1);
+        mapDataLocal map = Floor(card);
+        mapparts catalogue = new mapparts();
+        localEvent button = Put(map, catalogue, 1002, 1, 0);
+        button.linkTarget = Put(map, catalogue, 1004, 3, 0);
+        mapData md = Compiled(card, map);
+        gameController GC = Play(md);
+        eventAction switchAction = ActionAt(md, 1);
+        Child(switchAction.eventObj, "switch").AddComponent<Animator>();
+        Child(GC.newdungeon.activeEvents[0].eventObj, "door").AddComponent<Animator>();
+        Assert.False(md.walkable[3]);
+
+        StepOn(GC, 1, 0);
+        Assert.True(md.walkable[3]);
+        Assert.True(switchAction.eventObj.transform.Find("switch").GetComponent<Animator>().GetBool("onswitch"));
+
+        StepOn(GC, 0, 0);
+        GC.checkAfterEvents(switchAction, true);
+        Assert.False(md.walkable[3]);
+    }
+
+    // Items lying on the map are picked up when the player reaches their cell, once.
+    [Fact]
+    public void WalkingOntoAnItemPicksItUp()
+    {
+        Fresh();
+        dungeonCard card = new dungeonCard("items", "", 4, 1);
+        mapDataLocal map = Floor(card);
+        mapparts catalogue = new mapparts();
+        Put(map, catalogue, 1007, 1, 0);
+        Put(map, catalogue, 1006, 2, 0);
+        gameController GC = Play(Compiled(card, map));
+        Assert.Equal(2, GC.newdungeon.dropItems.Count);
+
+        StepOn(GC, 1, 0);
+        StepOn(GC, 2, 0);
+        StepOn(GC, 1, 0);
+
+        Assert.Equal(1, GC.MyItemArrow);
+        Assert.Equal(1, GC.key);
+        Assert.Equal("1", GC.itemPanel_arrow.transform.Find("Text").GetComponent<Text>().text);
+        Assert.Equal("1", GC.keyNumber.text);
+        Assert.True(GC.itemPanel_arrow.GetComponent<Button>().interactable);
+    }
 }
