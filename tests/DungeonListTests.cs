@@ -13,20 +13,24 @@ public class DungeonListTests
     static void Fresh()
     {
         FrameLoop.Reset();
-        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(Path.GetTempPath(), "listtest-" + Guid.NewGuid()));
+        string dir = Path.Combine(Path.GetTempPath(), "listtest-" + Guid.NewGuid());
+        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", dir);
+        Environment.SetEnvironmentVariable("UNITY_TEMPORARY_CACHE_PATH", Path.Combine(dir, "tmp"));
         PlayerPrefs.DeleteAll();
         GM.MyData = new savedata();
         GM.MyData.userId = "u7";
         GM.MyData.userName = "maker";
     }
 
-    // apiController's local server (GM.DEBUG && GM.LOCAL): answers one request with body and keeps what it was sent
+    // apiController's local server (GM.DEBUG && GM.LOCAL): answers each path with reply(path), 404 for null, and keeps the last request
     sealed class Server : IDisposable
     {
         readonly HttpListener listener = new HttpListener();
         public string path, body;
 
-        public Server(byte[] reply)
+        public Server(byte[] reply) : this(p => reply) { }
+
+        public Server(Func<string, byte[]> reply)
         {
             listener.Prefixes.Add("http://127.0.0.1:31111/");
             listener.Start();
@@ -34,11 +38,16 @@ public class DungeonListTests
             {
                 try
                 {
-                    var ctx = listener.GetContext();
-                    body = new StreamReader(ctx.Request.InputStream, Encoding.UTF8).ReadToEnd();
-                    path = ctx.Request.Url.AbsolutePath;
-                    ctx.Response.OutputStream.Write(reply, 0, reply.Length);
-                    ctx.Response.Close();
+                    while (true)
+                    {
+                        var ctx = listener.GetContext();
+                        body = new StreamReader(ctx.Request.InputStream, Encoding.UTF8).ReadToEnd();
+                        path = ctx.Request.Url.AbsolutePath;
+                        byte[] data = reply(path);
+                        ctx.Response.StatusCode = data == null ? 404 : 200;
+                        ctx.Response.OutputStream.Write(data ?? new byte[0], 0, data?.Length ?? 0);
+                        ctx.Response.Close();
+                    }
                 }
                 catch (Exception) { } // stopped
             }) { IsBackground = true }.Start();
@@ -152,5 +161,23 @@ public class DungeonListTests
         Assert.Contains("last_week", server.body);
         Assert.Equal(4, got.myRank);
         Assert.Equal("best", got.ranklist[0].name);
+    }
+
+    // playWinCardDetail.clickPlay: a dungeon not in the cache is downloaded (card, compiled map, thumbnail) into its cache folder.
+    [Fact]
+    public void PlayingFromTheListDownloadsTheDungeonIntoItsCacheFolder()
+    {
+        Fresh();
+        using var server = new Server(p => p.StartsWith("/up/bin/map/00000003000/3077/") ? Encoding.UTF8.GetBytes(p.Substring(29)) : null);
+        bool? done = null;
+
+        Run(api => api.getDungeon(3077, false, () => done = true, () => done = false), () => done != null);
+
+        Assert.True(done);
+        string folder = GM.getCashPath() + "3077/";
+        Assert.Equal("card.bin", File.ReadAllText(folder + "card.bin"));
+        Assert.Equal("mapData.bin", File.ReadAllText(folder + "mapData.bin"));
+        Assert.Equal("thumb.png", File.ReadAllText(folder + "thumb.png"));
+        Assert.False(File.Exists(folder + "map.bin"));
     }
 }
