@@ -65,7 +65,7 @@ public class ReportView : MonoBehaviour
 			gc.mainController.mainMessage.view("举报成功\n\n\n\u3000\u3000\u3000\u3000客服QQ: 123456789", true);
 			return;
 		}
-		gc.mainController.mainMessage.view("请求异常,错误:" + (int)jsonData["State"] + (string)jsonData["Message"], true);
+		gc.mainController.mainMessage.view("请求异常,错误:" + (int)jsonData["State"] + (string)jsonData["Msg"], true);
 	}
 
 	private void ResetSelection()

@@ -233,4 +233,115 @@ public class NetworkTests
         Assert.Equal("t-200", GM.tokenMSDK);
         Assert.StartsWith("/Api/Login?openid=open1&token=tk&", server.got[1].path);
     }
+
+    [Fact]
+    public void ReportSendsTheTickedReasonsAndShowsTheServersRefusal()
+    {
+        Fresh();
+        using var server = new Server();
+        server.Reply(200, "{\"State\":500,\"Msg\":\"busy\"}");
+        RequestBase<ReportRequest>.URLPrefix = server.Prefix;
+        // messageView finds the gameController by name, so it stays active with the component off
+        var gc = ConnectingScreen();
+        gc.enabled = false;
+        gc.gameObject.SetActive(true);
+        gc.audioSource = gc.gameObject.AddComponent<AudioSource>();
+        gc.SE = new AudioClip[100];
+        gc.SE[(int)SEType.Back] = new AudioClip();
+        var m = new GameObject("main").AddComponent<main>();
+        m.enabled = false;
+        gc.mainController = m;
+        m.mainMessage = new GameObject("message").AddComponent<messageView>();
+        m.mainMessage.comment = new GameObject("comment").AddComponent<Text>();
+        new GameObject("report").AddComponent<ReportRequest>().GC = gc;
+        var view = new GameObject("reportView").AddComponent<ReportView>();
+        view.gc = gc;
+        view.imgCheckPorn = new GameObject("porn");
+        view.imgCheckPoli = new GameObject("poli");
+
+        view.Show("42", false);
+        view.ClickCheckBox(true);
+        view.ClickReport();
+
+        Assert.True(FrameLoop.RunUntil(() => !string.IsNullOrEmpty(m.mainMessage.comment.text), 10));
+        Assert.Equal("请求异常,错误:500busy", m.mainMessage.comment.text);
+        Assert.False(view.gameObject.activeSelf);
+        string path = Uri.UnescapeDataString(server.got[0].path);
+        Assert.StartsWith("/SysApi/TipOff?gamerid=gamer-token&key=42&tiptyper=涉嫌政治敏感内容,涉嫌色情内容。&t=", path);
+    }
+
+    [Fact]
+    public void MailsAreListedAndLightTheBadge()
+    {
+        Fresh();
+        using var server = new Server();
+        server.Reply(200, "[{\"id\":3,\"kind\":100,\"message\":\"gift\"}]");
+        RequestBase<MailBox>.URLPrefix = server.Prefix;
+        var box = new GameObject("mailBox").AddComponent<MailBox>();
+        box.tips = new GameObject("tips");
+        box.tips.SetActive(false);
+
+        box.GetMails();
+
+        Assert.True(FrameLoop.RunUntil(() => box.mails.Count > 0, 10));
+        Assert.True(box.tips.activeSelf);
+        Assert.Equal(100, box.mails[0].kind);
+        Assert.Equal("gift", box.mails[0].message);
+        Assert.Equal("/SysApi/GetGamerMails?gamerid=gamer-token", server.got[0].path);
+    }
+
+    [Fact]
+    public void QuestProgressIsMatchedToTheQuestTable()
+    {
+        Fresh();
+        CsvDataCached.CachedCsvFile<QuestCsvData>("CSV/IdleQuest");
+        using var server = new Server();
+        server.Reply(200, "[{\"OldID\":2001,\"FinishCount\":1},{\"OldID\":1001,\"FinishCount\":1,\"IsTakeReward\":true},{\"OldID\":77,\"FinishCount\":5}]");
+        RequestBase<IdleQuestRequest>.URLPrefix = server.Prefix;
+        new GameObject("questRequest").AddComponent<IdleQuestRequest>();
+        var panelGo = new GameObject("questPanel");
+        panelGo.SetActive(false);
+        var panel = panelGo.AddComponent<IdleQuestPanel>();
+        bool done = false;
+
+        panel.UpdateData(() => done = true);
+
+        Assert.True(FrameLoop.RunUntil(() => done, 10));
+        // in table order; a server entry with no row is dropped
+        Assert.Equal(new[] { 1001, 2001 }, panel.listItem.ConvertAll(q => q.csvdata.ID));
+        Assert.True(panel.listItem[0].IsComplelte() && panel.listItem[0].IsTakeReward);
+        Assert.False(panel.listItem[1].IsComplelte());
+        Assert.Equal("/SysApi/GetGamerMissions?gamerid=gamer-token", server.got[0].path);
+    }
+
+    [Fact]
+    public void CloudLoadPutsTheDownloadedIdleSaveAndDatabaseInPlace()
+    {
+        Fresh();
+        string dir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "cloudtest-" + Guid.NewGuid());
+        System.IO.Directory.CreateDirectory(dir);
+        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", dir);
+        using var server = new Server();
+        server.Reply(200, "{\"State\":200,\"Msg\":\"\",\"files\":[" +
+            "{\"filepath\":\"" + server.Prefix + "/f/1\",\"filetype\":\"idledata\",\"filekey\":\"prefs\",\"ts\":\"1\"}," +
+            "{\"filepath\":\"" + server.Prefix + "/f/2\",\"filetype\":\"flag\",\"filekey\":\"prefs\",\"ts\":\"1\"}]}");
+        server.Reply(200, new Crypt.AES().EncryptAESLocal(new MsgPack.ObjectPacker().Pack(new Idledata { team_lv = 7 })));
+        server.Reply(200, "flags");
+        RequestBase<CloudRequest>.URLPrefix = server.Prefix;
+        new GameObject("cloudRequest").AddComponent<CloudRequest>().GC = ConnectingScreen();
+        new GameObject("testRequest").AddComponent<TestRequest>();
+        var cloud = new GameObject("cloudSave").AddComponent<CloudSave>();
+        bool? ok = null;
+
+        cloud.Load((r, msg) => ok = r);
+
+        try
+        {
+            Assert.True(FrameLoop.RunUntil(() => ok != null, 10));
+            Assert.True(ok);
+            Assert.Equal(7, Idledata.Instance.team_lv);
+            Assert.Equal("flags", System.IO.File.ReadAllText(System.IO.Path.Combine(dir, "flag.db")));
+        }
+        finally { Idledata.Instance = null; }
+    }
 }
