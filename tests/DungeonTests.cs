@@ -328,4 +328,37 @@ public class DungeonTests
         Assert.Equal("1", GC.keyNumber.text);
         Assert.True(GC.itemPanel_arrow.GetComponent<Button>().interactable);
     }
+
+    // A grave left by another player: reaching its cell shows its message once at a time and hands over its gold once.
+    [Fact]
+    public void AGraveShowsItsMessageAndGivesItsGoldOnce()
+    {
+        Fresh();
+        bool graves = GM.gravestoneMSG;
+        GM.gravestoneMSG = true;
+        dungeonCard card = new dungeonCard("grave", "", 4, 1);
+        gameController GC = Play(Compiled(card, Floor(card)));
+        GameObject message = (GameObject)Resources.Load("UIparts/dyingMessage");
+        message.AddComponent<Text>();
+        message.AddComponent<dyingMessage>();
+        GameObject coin = new GameObject("goldChip");
+        coin.AddComponent<drainAnime>();
+        Set(GC, "goldChip", coin);
+        dyingMessageData grave = new dyingMessageData("beware", 2, 0);
+        grave.gold = 3;
+        grave.goldObject = new GameObject("kira");
+        GC.newdungeon.dyingMessages = new List<dyingMessageData> { grave };
+
+        StepOn(GC, 1, 0);
+        Assert.Null(GC.damagePanel.transform.Find("DM2"));
+        StepOn(GC, 2, 0);
+        StepOn(GC, 2, 0);
+        FrameLoop.Run(1f);
+        GM.gravestoneMSG = graves;
+
+        Assert.Equal("beware", GC.damagePanel.transform.Find("DM2").GetComponent<Text>().text);
+        Assert.Equal(3, GC.tempGold);
+        Assert.Equal("003", GC.panel_gold.text);
+        Assert.Equal(0, grave.gold);
+    }
 }
