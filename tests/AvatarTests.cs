@@ -32,11 +32,19 @@ public class AvatarTests
         return part;
     }
 
-    static GameObject Child(GameObject parent, string name)
+    static GameObject Child(GameObject parent, string path)
     {
-        GameObject go = new GameObject(name);
-        go.transform.SetParent(parent.transform);
-        return go;
+        foreach (string name in path.Split('/'))
+        {
+            Transform t = parent.transform.Find(name);
+            if (t == null)
+            {
+                t = new GameObject(name).transform;
+                t.SetParent(parent.transform);
+            }
+            parent = t.gameObject;
+        }
+        return parent;
     }
 
     // The editor's parts are wired before it wakes, as in the scene.
@@ -179,6 +187,64 @@ public class AvatarTests
         Assert.Equal(new Vector3(0, -2, 0), saved.normal_arm_data.FindFrontier(Vector3.down));
         Assert.Equal(new Vector3(6, -4, 1), avatarDataLocal.FixArmOffset(saved.left_arm_offseet, false));
         Assert.Equal(new Vector3(-6, -2, 0), avatarDataLocal.FixArmOffset(saved.right_arm_offseet, true));
+    }
+
+    // A costume in a published slot is put on sale: its avatar.bin goes up, and the slot then shows the card on sale under the product id.
+    [Fact]
+    public void PublishedCostumeIsUploadedAndItsSlotShowsItOnSale()
+    {
+        Fresh();
+        GM.MyData.userName = "tester";
+        GM.NOSTEAM = true;
+        GM.tokenMSDK = "gamer-token";
+        avatarCard card = new avatarCard("blade", "sharp", AvatarType.SWORD);
+        Assert.True(card.save(true) && new avatarDataLocal(card).saveData());
+        File.WriteAllBytes(GM.getPath() + card.getName() + "/thumb.png", new Texture2D(4, 4).EncodeToPNG());
+        GM.MyData.avatarData.publishedAvatar[0] = card.getName(); // as makeAvatarWinDetail.movePublic leaves it
+        using HttpListener server = Serve<MarketRequest>(new Dictionary<string, byte[]> { ["/Api/UploadProduct"] = System.Text.Encoding.UTF8.GetBytes("{\"State\":200,\"productid\":\"P0000042\"}") });
+        GameObject screen = new GameObject("blackScreen");
+        screen.AddComponent<Image>();
+        Child(screen, "connect");
+        GameObject gc = new GameObject("gameController");
+        gc.SetActive(false);
+        MarketRequest.Instance.GC = gc.AddComponent<gameController>();
+        MarketRequest.Instance.GC.blackScreen = screen.AddComponent<blackScreen>();
+        MarketRequest.Instance.GC.blackScreen.enabled = false;
+        MarketRequest.Instance.GC.blackScreen.screen = screen.AddComponent<CanvasGroup>();
+        new GameObject("cloud").AddComponent<CloudSave>();
+        GameObject canvas = new GameObject("canvas"); // the screens are not started, only called
+        canvas.SetActive(false);
+        GameObject panel = Child(canvas, "makeAvatar");
+        GameObject slot = Child(panel, "filebox/GridGroup/card0");
+        slot.AddComponent<Image>();
+        Child(slot, "name").AddComponent<Text>();
+        Child(slot, "white");
+        Child(slot, "Imagebase");
+        Child(slot, "image").AddComponent<RawImage>();
+        Child(panel, "tablist/GridGroup/btn1/tx").AddComponent<Text>();
+        Child(panel, "tablist/GridGroup/btn2/tx").AddComponent<Text>();
+        makeAvatarListPanel list = panel.AddComponent<makeAvatarListPanel>();
+        list.nowSelectedTab = 1;
+        makeAvatarWinPublished win = Child(canvas, "winPublished").AddComponent<makeAvatarWinPublished>();
+        win.mainController = Child(canvas, "main").AddComponent<main>();
+        win.makeListPanelRef = list;
+        win.TxtName = win.gameObject.AddComponent<InputField>();
+        win.TxtIntro = Child(win.gameObject, "intro").AddComponent<InputField>();
+        win.TxtPrice = Child(win.gameObject, "price").AddComponent<Text>();
+        win.ImgThumb = Child(win.gameObject, "thumb").AddComponent<RawImage>();
+        win.nodeActive = Child(win.gameObject, "onSale");
+        win.nodeNonactive = Child(win.gameObject, "notOnSale");
+        typeof(makeAvatarWinPublished).GetField("card", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(win, card); // as showStart keeps it
+
+        win.clickPost();
+
+        Assert.True(FrameLoop.RunUntil(() => GM.MyData.avatarData.publishedAvatar[0] == "P0000042", 10));
+        avatarCard onSale = makeAvatarListPanel.loadLocalFile("P0000042");
+        Assert.True(onSale.active);
+        Assert.Equal(0, onSale.price);
+        Assert.Equal(GM.COL_YELLOW, slot.GetComponent<Image>().color);
+        Assert.NotNull(slot.transform.Find("image").GetComponent<RawImage>().texture);
+        Assert.True(win.nodeActive.activeSelf && !win.nodeNonactive.activeSelf);
     }
 
     [Fact]
