@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 // Idle battle data: the CSV tables, the fight log replay, the idle save data's rules.
@@ -172,5 +173,33 @@ public class IdleTests
         int top = (int)levelByExp.Invoke(panel, new object[] { int.MaxValue });
         // UpdateUI reads the bar's length from the team level's row
         Assert.True(CsvDataCached.GetCsvFileDatas<TeamLevelData>().ContainsKey(top));
+    }
+
+    [Fact]
+    public void StageRewardShowsTheLevelsDiamonds()
+    {
+        LoadTablesAsMainDoes();
+        Idledata.Instance = new Idledata { level = 2 };
+        GameObject go = new GameObject("rewardPanel");
+        new GameObject("waku").transform.SetParent(go.transform);
+        IdleRewardPanel panel = go.AddComponent<IdleRewardPanel>();
+        panel.canvasGroup = go.AddComponent<CanvasGroup>();
+        panel.panelLevel = new GameObject("level").GetComponent<RectTransform>();
+        panel.nodeItem = new GameObject("items").GetComponent<RectTransform>();
+        panel.prefabItem = new GameObject("item");
+        IdleReward prefab = panel.prefabItem.AddComponent<IdleReward>();
+        prefab.image = panel.prefabItem.AddComponent<Image>();
+        prefab.text = new GameObject("text").AddComponent<Text>();
+        prefab.text.transform.SetParent(panel.prefabItem.transform);
+        go.SetActive(false);
+
+        try
+        {
+            panel.ShowStart();
+
+            Assert.True(go.activeSelf);
+            Assert.Equal("10代币", panel.nodeItem.GetChild(0).GetComponent<IdleReward>().text.text);
+        }
+        finally { Idledata.Instance = null; }
     }
 }
