@@ -361,4 +361,65 @@ public class DungeonTests
         Assert.Equal("003", GC.panel_gold.text);
         Assert.Equal(0, grave.gold);
     }
+
+    // The main screen's parts that the end of a run reaches: the input cursor, the front canvas, the shipped messages.
+    static main Main(gameController GC)
+    {
+        GM.message = new MsgPack.ObjectPacker().Unpack<string[]>(new Crypt.AES().DecryptAES(new localData().load("_Data/message/English")));
+        main m = new GameObject("main").AddComponent<main>();
+        m.enabled = false;
+        m.frontCanvas = new GameObject("frontCanvas");
+        Child(m.frontCanvas, "viewButton");
+        m.IC = new GameObject("IC").AddComponent<inputController>();
+        m.IC.enabled = false;
+        m.IC.GC = GC;
+        m.IC.CursorObj = new GameObject("cursor");
+        for (int i = 0; i < 24; i++)
+        {
+            m.IC.savedPoint.Add(null);
+        }
+        GC.Player0 = Rewired.ReInput.players.GetPlayer(0);
+        GC.mainController = m;
+        return m;
+    }
+
+    // The player dies: the death is counted and, once the body has fallen, the game-over panel offers a retry at the card's price.
+    [Fact]
+    public void DyingEndsTheRunOnTheGameOverPanel()
+    {
+        Fresh();
+        dungeonCard card = new dungeonCard("death", "", 4, 1);
+        card.price = 7;
+        gameController GC = Play(Compiled(card, Floor(card)));
+        Main(GC);
+        GC.card = card;
+        GC.playerStatus = new jobLibrary();
+        GC.nowPlaying = true;
+        GC.gameOverPanel = new GameObject("gameOverPanel");
+        GC.gameOverPanel.SetActive(false);
+        GC.gameOverPanel.AddComponent<CanvasGroup>();
+        foreach (string text in new[] { "QuitButton/Text", "retryButton/Text", "shareButton/tx", "retryButton/price/tx", "score" })
+        {
+            Child(GC.gameOverPanel, text).AddComponent<Text>();
+        }
+        Child(GC.gameOverPanel, "shareButton/thumbMask/thumbnail").AddComponent<RawImage>();
+        playerController pl = GC.playerScript;
+        pl.playPad = new GameObject("playPad");
+        pl.player = Child(pl.gameObject, "player");
+        pl.blood = new GameObject("blood");
+        pl.blood.AddComponent<ParticleSystem>();
+        ulong deaths = GM.MyData.counter[4];
+
+        pl.dead();
+        pl.dead();
+
+        Assert.Equal(deaths + 1, GM.MyData.counter[4]);
+        Assert.Equal(0, GC.playerStatus.hp);
+        Assert.False(GC.gameOverPanel.activeSelf);
+        FrameLoop.Run(1.5f);
+        Assert.True(GC.gameOverPanel.activeSelf);
+        Assert.True(GC.gameOverPanel.transform.Find("retryButton").gameObject.activeSelf);
+        Assert.Equal("7", GC.gameOverPanel.transform.Find("retryButton/price/tx").GetComponent<Text>().text);
+        Assert.Equal(7, GC.mainController.IC.scene);
+    }
 }
