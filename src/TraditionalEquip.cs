@@ -86,7 +86,7 @@ public class TraditionalEquip
     }
 
     /// <summary>
-    /// Null when there is no body prefab for this index.
+    /// Null when there is no body prefab for this index (or only a blank one, without its bodyData).
     /// </summary>
     public static Sprite GetBodyImage(int index)
     {
@@ -95,7 +95,7 @@ public class TraditionalEquip
             return bodyImages[index];
         }
         GameObject prefab = (GameObject)Resources.Load("players/p" + index + "/player");
-        if (prefab == null)
+        if (prefab == null || prefab.GetComponent<bodyData>() == null)
         {
             return null;
         }

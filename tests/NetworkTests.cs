@@ -296,7 +296,7 @@ public class NetworkTests
         Fresh();
         CsvDataCached.CachedCsvFile<QuestCsvData>("CSV/IdleQuest");
         using var server = new Server();
-        server.Reply(200, "[{\"OldID\":2001,\"FinishCount\":1},{\"OldID\":1001,\"FinishCount\":1,\"IsTakeReward\":true},{\"OldID\":77,\"FinishCount\":5}]");
+        server.Reply(200, "[{\"OldID\":2001,\"FinishCount\":1},{\"OldID\":1002},{\"OldID\":1001,\"FinishCount\":1,\"IsTakeReward\":true},{\"OldID\":77,\"FinishCount\":5}]");
         RequestBase<IdleQuestRequest>.URLPrefix = server.Prefix;
         new GameObject("questRequest").AddComponent<IdleQuestRequest>();
         var panelGo = new GameObject("questPanel");
@@ -307,10 +307,10 @@ public class NetworkTests
         panel.UpdateData(() => done = true);
 
         Assert.True(FrameLoop.RunUntil(() => done, 10));
-        // in table order; a server entry with no row is dropped
-        Assert.Equal(new[] { 1001, 2001 }, panel.listItem.ConvertAll(q => q.csvdata.ID));
+        // in table order; a server entry with no row is dropped; 1002 rewards a body, whose picture is blank art here
+        Assert.Equal(new[] { 1001, 1002, 2001 }, panel.listItem.ConvertAll(q => q.csvdata.ID));
         Assert.True(panel.listItem[0].IsComplelte() && panel.listItem[0].IsTakeReward);
-        Assert.False(panel.listItem[1].IsComplelte());
+        Assert.False(panel.listItem[2].IsComplelte());
         Assert.Equal("/SysApi/GetGamerMissions?gamerid=gamer-token", server.got[0].path);
     }
 
