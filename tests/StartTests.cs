@@ -1,0 +1,252 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+// Start-up, the top panel and its login route, presents, settings and the healthy-play time limit.
+public class StartTests
+{
+    // answers each request by its path and keeps the paths asked for
+    sealed class Listener : IDisposable
+    {
+        readonly HttpListener http = new HttpListener();
+        public readonly string Prefix;
+        public readonly List<string> got = new List<string>();
+
+        public Listener(Func<string, string> answer)
+        {
+            var free = new TcpListener(IPAddress.Loopback, 0);
+            free.Start();
+            Prefix = "http://127.0.0.1:" + ((IPEndPoint)free.LocalEndpoint).Port;
+            free.Stop();
+            http.Prefixes.Add(Prefix + "/");
+            http.Start();
+            new Thread(() =>
+            {
+                try
+                {
+                    while (true)
+                    {
+                        var c = http.GetContext();
+                        lock (got) got.Add(c.Request.Url.PathAndQuery);
+                        byte[] b = Encoding.UTF8.GetBytes(answer(c.Request.Url.AbsolutePath));
+                        c.Response.OutputStream.Write(b, 0, b.Length);
+                        c.Response.Close();
+                    }
+                }
+                catch (Exception) { } // closed
+            }) { IsBackground = true }.Start();
+        }
+
+        public void Dispose() => http.Close();
+    }
+
+    // the child at path, made where missing
+    static GameObject Child(GameObject parent, string path)
+    {
+        foreach (string n in path.Split('/'))
+        {
+            Transform t = parent.transform.Find(n);
+            if (t == null)
+            {
+                t = new GameObject(n).transform;
+                t.SetParent(parent.transform);
+            }
+            parent = t.gameObject;
+        }
+        return parent;
+    }
+
+    // main with what the scene wires to it: gameController (never started), the input controller and the message box
+    static main Scene()
+    {
+        FrameLoop.Reset();
+        // the engine makes the folder before the game starts
+        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "start-" + Guid.NewGuid())).FullName);
+        PlayerPrefs.DeleteAll();
+        GM.MyData = new savedata();
+        GM.tokenMSDK = null;
+        GM.transitLock = GM.winbaseON = false;
+        var m = new GameObject("main").AddComponent<main>();
+        m.enabled = false;
+        var gc = new GameObject("gameController").AddComponent<gameController>();
+        gc.enabled = false;
+        gc.mainController = m;
+        m.GC = gc;
+        gc.Player0 = Rewired.ReInput.players.GetPlayer(0);
+        gc.audioSource = gc.gameObject.AddComponent<AudioSource>();
+        gc.audioSourceBGM = gc.gameObject.AddComponent<AudioSource>();
+        gc.SE = gc.BGM = Enumerable.Range(0, 100).Select(i => new AudioClip()).ToArray();
+        m.frontCanvas = new GameObject("frontCanvas");
+        m.IC = Child(m.frontCanvas, "inputController").AddComponent<inputController>();
+        m.IC.GC = gc;
+        m.IC.mainController = m;
+        m.IC.CursorObj = new GameObject("cursor");
+        m.IC.savedPoint = Enumerable.Repeat(new GameObject("button").AddComponent<controllerButton>(), 31).ToList(); // one a scene, as the scene holds them
+        m.mainMessage = new GameObject("message").AddComponent<messageView>();
+        m.mainMessage.comment = Child(m.mainMessage.gameObject, "comment").AddComponent<Text>();
+        return m;
+    }
+
+    static topPanel TopPanel(main m)
+    {
+        GameObject go = Child(m.frontCanvas, "topPanel");
+        go.SetActive(false);
+        foreach (string n in new[] { "backSky/sora", "bank/fukidashi", "mine" }) Child(go, n);
+        Child(go, "gold/info").AddComponent<Text>();
+        Child(go, "gold").AddComponent<goldviewer>();
+        var top = go.AddComponent<topPanel>();
+        top.mainController = m;
+        m.topPanel = top;
+        m.api = new GameObject("api").AddComponent<apiController>();
+        top.diamondViewer = Child(go, "diamond").AddComponent<DiamondViewer>();
+        top.diamondViewer.topUpList = new GameObject("topUpList").AddComponent<TopUpList>();
+        new GameObject("MSDKRequest").AddComponent<MSDKRequest>();
+        return top;
+    }
+
+    [Fact]
+    public void TheStartSceneHandsOverToTheDungeonSceneAndTheServicesStay()
+    {
+        FrameLoop.Reset();
+        new GameObject("StartSceneDirector").AddComponent<StartSceneDirector>();
+        var healthy = new GameObject("HealthyPlayRequest").AddComponent<HealthyPlayRequest>();
+
+        FrameLoop.RunFrames(3);
+
+        Assert.Equal("dungeon", SceneManager.GetActiveScene().name);
+        Assert.Same(healthy, HealthyPlayRequest.Instance);
+    }
+
+    [Fact]
+    public void TheTopPanelSendsAPlayerWhoNeverSignedInToTheLoginScreen()
+    {
+        main m = Scene();
+        topPanel top = TopPanel(m);
+        new GameObject("CloudSave").AddComponent<CloudSave>();
+        var login = new GameObject("msdk_login");
+        login.SetActive(false);
+        top.msdk_login = login.AddComponent<MSDKLogin>();
+        top.msdk_login.LoginButton = Child(login, "buttons");
+        top.msdk_login.LoginButton.SetActive(false);
+        top.msdk_login.perMissionObject = top.msdk_login.objFirstProtocol = top.msdk_login.objGameCenterButton = top.msdk_login.objGuestButton = Child(login, "other");
+        top.msdk_login.toggleRead = Child(login, "read").AddComponent<Toggle>();
+        MSDKHelper.MSDKHandler.IsLoggedIn = false;
+
+        top.show();
+
+        Assert.True(login.activeSelf && top.msdk_login.LoginButton.activeSelf);
+        Assert.Equal(MSDKLogin.sceneID, m.IC.scene);
+        Assert.False(m.startGame);
+    }
+
+    [Fact]
+    public void PresentsAreGrantedOnceAndNotOfferedAgain()
+    {
+        main m = Scene();
+        TopPanel(m);
+        m.loadMessage();
+        CsvDataCached.CachedCsvFile<MappartsCsvData>("CSV/Mapparts");
+        var row = (GameObject)Resources.Load("UIparts/present"); // the list row the window copies
+        Child(row, "title").AddComponent<Text>();
+        Child(row, "amount").AddComponent<Text>();
+        Child(row, "Image").AddComponent<Image>();
+        GameObject go = Child(m.frontCanvas, "presentWin");
+        go.SetActive(false);
+        foreach (string n in new[] { "infobox/OK/Text", "infobox/title", "infobox/desc" }) Child(go, n).AddComponent<Text>();
+        Child(go, "infobox/list");
+        var win = go.AddComponent<presentWin>();
+        win.mainController = m;
+        win.GC = m.GC;
+        var gifts = new presentData { description = "gifts", presentlist = new List<present> { new present("3", 0, 900), new present("4", 0, 500), new present("7", 2, 31) } };
+        GM.MyData.counter[11] = 3;
+        int closed = 0;
+
+        win.showStart(() => closed++, gifts);
+        Assert.Equal(2, go.transform.Find("infobox/list").childCount);
+        FrameLoop.Run(0.5f);
+        win.clickReceive();
+        FrameLoop.Run(0.5f);
+
+        Assert.Equal(1, closed);
+        Assert.Equal(1500, GM.MyData.gold);
+        Assert.True(GM.MyData.checkParts(31));
+        Assert.Equal(7UL, GM.MyData.counter[11]);
+        win.showStart(() => closed++, gifts);
+        Assert.Equal(2, closed);
+        Assert.False(go.activeSelf);
+    }
+
+    [Fact]
+    public void SettingsSavedByTheConfigPanelAreReadBackAtTheNextStart()
+    {
+        main m = Scene();
+        var editMap = new GameObject("editMap");
+        editMap.SetActive(false);
+        m.editMap = editMap.AddComponent<editMapController>();
+        var cam = new GameObject("camera");
+        cam.AddComponent<MK.Glow.MKGlowFree>();
+        m.editMap.mapCamera = m.editMap.capCamera = cam.AddComponent<Camera>();
+        m.GC.mainCameraRef = cam.AddComponent<camera>();
+        config Panel()
+        {
+            var go = new GameObject("configPanel");
+            go.SetActive(false);
+            Child(go, "configGroup/pnl/history/input").AddComponent<InputField>();
+            Child(go, "configGroup/pnl/language/drop").AddComponent<Dropdown>();
+            var c = go.AddComponent<config>();
+            c.mainController = m;
+            return c;
+        }
+        config before = Panel();
+        before.transform.Find("configGroup/pnl/history/input").GetComponent<InputField>().text = "50";
+        GM.sound = false;
+        GM.bgmVolume = 0.7f;
+        GM.LANGUAGE = "繁体中文";
+
+        before.setPref(); // as closing the panel does
+        GM.sound = true;
+        GM.bgmVolume = 0.2f;
+        GM.CACHEMAX = 24;
+        Panel().initialize();
+
+        Assert.False(GM.sound);
+        Assert.Equal(0f, AudioListener.volume);
+        Assert.Equal(0.7f, m.GC.audioSourceBGM.volume);
+        Assert.Equal(50, GM.CACHEMAX);
+        // main.Start turns the stored name back into the language
+        Assert.Equal("ChineseTraditional", PlayerPrefs.GetString("configLanguage"));
+    }
+
+    [Fact]
+    public void PlayTimeOverDuringADungeonIsShownAndTheQuitWaitsForTheRunToEnd()
+    {
+        main m = Scene();
+        GM.NOSTEAM = true;
+        GM.tokenMSDK = "gamer";
+        using var server = new Listener(path => path == "/SysApi/StartPlay" ? "{\"State\":200,\"Msg\":\"\"}" : "{\"State\":403,\"Msg\":\"游戏时间已到\"}");
+        RequestBase<HealthyPlayRequest>.URLPrefix = server.Prefix;
+        var healthy = new GameObject("HealthyPlayRequest").AddComponent<HealthyPlayRequest>();
+        healthy.keepPlayInterval = 0.1f;
+        // as gameController.startDungeon sets them
+        HealthyPlayRequest.State = ERestartProtectType.Dungeon;
+        HealthyPlayRequest.OnQuitMessage = res => { };
+        bool? started = null;
+
+        healthy.StartPlay((res, msg) => started = res);
+
+        Assert.True(FrameLoop.RunUntil(() => HealthyPlayRequest.State == ERestartProtectType.WaitingQuit, 10));
+        HealthyPlayRequest.State = ERestartProtectType.Normal;
+        Assert.True(started);
+        Assert.Equal("游戏时间已到", m.mainMessage.comment.text);
+        Assert.Contains("/SysApi/KeepPlay?gamerid=gamer", server.got);
+    }
+}
