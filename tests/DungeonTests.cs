@@ -422,4 +422,47 @@ public class DungeonTests
         Assert.Equal("7", GC.gameOverPanel.transform.Find("retryButton/price/tx").GetComponent<Text>().text);
         Assert.Equal(7, GC.mainController.IC.scene);
     }
+
+    // Another player's dungeon cleared in 83.5 s (a challenge run, which sends nothing to the server): the time becomes
+    // the best record, and the gold found plus the clear prize go to the save data.
+    [Fact]
+    public void ClearingRecordsTheBestTimeAndPaysThePrize()
+    {
+        Fresh();
+        dungeonCard card = new dungeonCard("clear", "", 4, 1);
+        card.id = 42;
+        card.price = 10;
+        card.userID = "456";
+        GM.MyData.userId = "usr123";
+        gameController GC = Play(Compiled(card, Floor(card)));
+        main m = Main(GC);
+        m.SteamController = m.gameObject.AddComponent<SteamController>();
+        m.gameObject.AddComponent<CloudSave>();
+        GC.card = card;
+        Set(GC, "challengeMode", true);
+        GC.audioSourceBGM = GC.gameObject.AddComponent<AudioSource>();
+        GC.BGM = GC.SE;
+        GC.clearPanel = new GameObject("clearPanel");
+        foreach (string text in new[] { "score", "ttl1", "ttl2", "mybest", "mybest/name", "fastesttime", "fastesttime/name", "newrecord", "gold", "gold2" })
+        {
+            Child(GC.clearPanel, "backblack/tmb/" + text).AddComponent<Text>();
+        }
+        Child(GC.clearPanel, "backblack/QuitButton/Text").AddComponent<Text>();
+        Child(GC.clearPanel, "backblack/clearMessage").AddComponent<Text>();
+        Child(GC.clearPanel, "backblack/shareButton/thumbMask/thumbnail").AddComponent<RawImage>();
+        GC.dungeonTimeMax = 300;
+        GC.dungeonTime = 216.5f;
+        GC.tempGold = 4;
+        int gold = GM.MyData.gold;
+
+        GC.clearGame();
+
+        Assert.Equal(8350, new connectRecordDB().getFastest(42));
+        Transform tmb = GC.clearPanel.transform.Find("backblack/tmb");
+        Assert.True(tmb.Find("newrecord").gameObject.activeSelf);
+        Assert.Equal("1" + GM.message[(int)GM.messageCode.TIME_MIN] + "23" + GM.message[(int)GM.messageCode.TIME_SEC] + "50", tmb.Find("mybest").GetComponent<Text>().text);
+        int prize = int.Parse(tmb.Find("gold2").GetComponent<Text>().text);
+        Assert.InRange(prize, 15, 20);
+        Assert.Equal(gold + 4 + prize, GM.MyData.gold);
+    }
 }
