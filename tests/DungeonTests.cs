@@ -465,4 +465,63 @@ public class DungeonTests
         Assert.InRange(prize, 15, 20);
         Assert.Equal(gold + 4 + prize, GM.MyData.gold);
     }
+
+    // A monster linked to a door: killed by the player, its cell is freed, its blood levels the player up, and the door opens.
+    [Fact]
+    public void KillingALinkedMonsterOpensTheDoorAndLevelsUp()
+    {
+        Fresh();
+        GM.monsterLibraryData = new MsgPack.ObjectPacker().Unpack<List<monsterLibrary>>(new Crypt.AES().DecryptAES(new localData().load("_Data/monster/Japanese")));
+        GameObject monsterArt = (GameObject)Resources.Load("monsters/mon" + GM.monsterLibraryData[0].objectID);
+        monsterArt.AddComponent<monsterController>();
+        Child(monsterArt, "body").AddComponent<MeshRenderer>();
+        monsterArt.transform.Find("body").gameObject.AddComponent<Animator>();
+        ((GameObject)Resources.Load("effects/plane")).AddComponent<MeshRenderer>();
+        GameObject levelUp = (GameObject)Resources.Load("UIparts/levelUp");
+        levelUp.AddComponent<Text>();
+        levelUp.AddComponent<levelUP>();
+        dungeonCard card = new dungeonCard("monster", "", 5, 1);
+        mapDataLocal map = Floor(card);
+        mapparts catalogue = new mapparts();
+        localEvent slime = Put(map, catalogue, 1001, 1, 0);
+        slime.linkTarget = Put(map, catalogue, 1004, 3, 0);
+        gameController GC = Play(Compiled(card, map));
+        main m = Main(GC);
+        m.SteamController = m.gameObject.AddComponent<SteamController>();
+        Child(GC.newdungeon.activeEvents[0].eventObj, "door").AddComponent<Animator>();
+        GameObject eye = new GameObject("mainCamera");
+        eye.AddComponent<Camera>();
+        eye.tag = "MainCamera";
+        GameObject canvas = new GameObject("canvas");
+        canvas.AddComponent<Canvas>();
+        GC.damagePanel.transform.SetParent(Child(canvas, "game").transform);
+        GameObject number = new GameObject("damageN");
+        number.AddComponent<Text>();
+        number.AddComponent<UInumber>();
+        GC.damageN = number;
+        GameObject blood = new GameObject("bloodChip");
+        blood.AddComponent<drainAnime>();
+        Set(GC, "bloodChip", blood);
+        GC.HUD = new GameObject("HUD");
+        Child(GC.HUD, "bloodBar/level").AddComponent<Text>();
+        Child(GC.HUD, "l");
+        Child(GC.HUD, "r");
+        GC.expCircle = new GameObject("exp").AddComponent<Image>();
+        Child(GC.playerScript.gameObject, "player").AddComponent<bodyData>();
+        GC.playerStatus = new jobLibrary();
+        GC.level = 1;
+        monsterController monster = GC.newdungeon.monster[0];
+        Assert.Equal(0, GC.newdungeon.map.monsterXY[1]);
+        ulong kills = GM.MyData.counter[3];
+
+        Assert.True(monster.attackedFromPlayer(1000));
+        FrameLoop.Run(2f);
+
+        Assert.Equal(-1, GC.newdungeon.map.monsterXY[1]);
+        Assert.Equal(1, GC.newdungeon.defeated);
+        Assert.Equal(kills + 1, GM.MyData.counter[3]);
+        Assert.True(GC.newdungeon.map.walkable[3]);
+        Assert.Equal(2, GC.level);
+        Assert.Equal("2", GC.HUD.transform.Find("bloodBar/level").GetComponent<Text>().text);
+    }
 }
