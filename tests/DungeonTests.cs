@@ -376,7 +376,7 @@ public class DungeonTests
         m.IC.CursorObj = new GameObject("cursor");
         for (int i = 0; i < 24; i++)
         {
-            m.IC.savedPoint.Add(null);
+            m.IC.savedPoint.Add(new GameObject("point").AddComponent<controllerButton>());
         }
         GC.Player0 = Rewired.ReInput.players.GetPlayer(0);
         GC.mainController = m;
@@ -423,10 +423,11 @@ public class DungeonTests
         Assert.Equal(7, GC.mainController.IC.scene);
     }
 
-    // Another player's dungeon cleared in 83.5 s (a challenge run, which sends nothing to the server): the time becomes
-    // the best record, and the gold found plus the clear prize go to the save data.
+    // Another player's dungeon: the player reaches the goal stairs 83.5 s in and confirms the clear question (a challenge
+    // run, which sends nothing to the server): the time becomes the best record, and the gold found plus the clear prize
+    // go to the save data.
     [Fact]
-    public void ClearingRecordsTheBestTimeAndPaysThePrize()
+    public void ReachingTheGoalRecordsTheBestTimeAndPaysThePrize()
     {
         Fresh();
         dungeonCard card = new dungeonCard("clear", "", 4, 1);
@@ -434,10 +435,22 @@ public class DungeonTests
         card.price = 10;
         card.userID = "456";
         GM.MyData.userId = "usr123";
-        gameController GC = Play(Compiled(card, Floor(card)));
+        mapDataLocal map = Floor(card);
+        Put(map, new mapparts(), 1101, 2, 0);
+        gameController GC = Play(Compiled(card, map));
         main m = Main(GC);
         m.SteamController = m.gameObject.AddComponent<SteamController>();
         m.gameObject.AddComponent<CloudSave>();
+        m.mainDialog = new GameObject("dialog").AddComponent<dialog>();
+        m.mainDialog.comment = Child(m.mainDialog.gameObject, "comment").AddComponent<Text>();
+        m.mainDialog.nodeItemList = Child(m.mainDialog.gameObject, "items");
+        m.mainDialog.gameObject.AddComponent<CanvasGroup>();
+        foreach (string part in new[] { "waku/input", "waku/page", "waku/OK/Text", "waku/CANCEL/Text" })
+        {
+            Child(m.mainDialog.gameObject, part).AddComponent<Text>();
+        }
+        m.mainDialog.transform.Find("waku/OK").gameObject.AddComponent<controllerButton>();
+        m.mainDialog.transform.Find("waku/CANCEL").gameObject.AddComponent<controllerButton>();
         GC.card = card;
         Set(GC, "challengeMode", true);
         GC.audioSourceBGM = GC.gameObject.AddComponent<AudioSource>();
@@ -453,9 +466,15 @@ public class DungeonTests
         GC.dungeonTimeMax = 300;
         GC.dungeonTime = 216.5f;
         GC.tempGold = 4;
+        GC.nowPlaying = true;
         int gold = GM.MyData.gold;
 
-        GC.clearGame();
+        StepOn(GC, 2, 0);
+        FrameLoop.Run(0.5f);
+        Assert.True(GC.pause);
+        Assert.Equal(GM.message[164], m.mainDialog.comment.text);
+        m.mainDialog.clickOK();
+        FrameLoop.Run(1.5f);
 
         Assert.Equal(8350, new connectRecordDB().getFastest(42));
         Transform tmb = GC.clearPanel.transform.Find("backblack/tmb");
