@@ -543,4 +543,32 @@ public class DungeonTests
         Assert.Equal(2, GC.level);
         Assert.Equal("2", GC.HUD.transform.Find("bloodBar/level").GetComponent<Text>().text);
     }
+
+    // A jump panel linked to a switch: while the switch is off it holds the player; once it is on, stepping onto the
+    // panel throws the player to the panel's target.
+    [Fact]
+    public void AJumpPanelThrowsThePlayerOnlyWhileItsSwitchIsOn()
+    {
+        Fresh();
+        ((GameObject)Resources.Load("event/jump")).AddComponent<jumpPanel>();
+        dungeonCard card = new dungeonCard("jump", "", 6, 1);
+        mapDataLocal map = Floor(card);
+        mapparts catalogue = new mapparts();
+        localEvent button = Put(map, catalogue, 1003, 1, 0);
+        localEvent jump = Put(map, catalogue, 1033, 3, 0);
+        jump.targetx = 5;
+        jump.targety = 0;
+        button.linkTarget = jump;
+        gameController GC = Play(Compiled(card, map));
+        Child(ActionAt(GC.newdungeon.map, 1).eventObj, "switch").AddComponent<Animator>();
+
+        StepOn(GC, 3, 0);
+        FrameLoop.Run(0.2f);
+        Assert.Equal(3, GC.playerScript.x);
+
+        StepOn(GC, 1, 0);
+        StepOn(GC, 3, 0);
+        FrameLoop.Run(0.2f);
+        Assert.Equal(5, GC.playerScript.x);
+    }
 }
