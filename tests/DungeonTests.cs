@@ -279,9 +279,9 @@ public class DungeonTests
         return map;
     }
 
-    // A switch linked to a door: stepping on it opens the door, stepping off closes it again.
+    // A switch linked to a door: the player walks onto it and the door opens; walking off it closes the door again.
     [Fact]
-    public void SteppingOnASwitchOpensItsLinkedDoor()
+    public void WalkingOntoASwitchOpensItsLinkedDoor()
     {
         Fresh();
         dungeonCard card = new dungeonCard("switch", "", 5, 1);
@@ -291,17 +291,27 @@ public class DungeonTests
         button.linkTarget = Put(map, catalogue, 1004, 3, 0);
         mapData md = Compiled(card, map);
         gameController GC = Play(md);
+        GC.playerStatus = new jobLibrary();
+        playerController pl = GC.playerScript;
+        pl.player = Child(pl.gameObject, "player");
+        Set(pl, "rightArm", Child(pl.player, "body/right"));
+        Set(pl, "leftArm", Child(pl.player, "body/left"));
         eventAction switchAction = ActionAt(md, 1);
         Child(switchAction.eventObj, "switch").AddComponent<Animator>();
         Child(GC.newdungeon.activeEvents[0].eventObj, "door").AddComponent<Animator>();
         Assert.False(md.walkable[3]);
 
-        StepOn(GC, 1, 0);
+        pl.direction = 90;
+        pl.moveCharactor(90);
+        FrameLoop.Run(0.5f);
+        Assert.Equal(1, pl.x);
         Assert.True(md.walkable[3]);
         Assert.True(switchAction.eventObj.transform.Find("switch").GetComponent<Animator>().GetBool("onswitch"));
 
-        StepOn(GC, 0, 0);
-        GC.checkAfterEvents(switchAction, true);
+        pl.direction = 270;
+        pl.moveCharactor(270);
+        FrameLoop.Run(0.5f);
+        Assert.Equal(0, pl.x);
         Assert.False(md.walkable[3]);
     }
 
