@@ -8,16 +8,14 @@ using System.Threading;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static TestWorld;
 
 // Editing an avatar (the voxel model, its undo, its files), the avatar market's purchases and equipping them.
 public class AvatarTests
 {
     static void Fresh()
     {
-        FrameLoop.Reset();
-        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(Path.GetTempPath(), "avatartest-" + Guid.NewGuid()));
-        PlayerPrefs.DeleteAll();
-        GM.MyData = new savedata();
+        TestWorld.Fresh("avatartest");
         Avatardata.Instance = new Avatardata();
     }
 
@@ -32,20 +30,6 @@ public class AvatarTests
         return part;
     }
 
-    static GameObject Child(GameObject parent, string path)
-    {
-        foreach (string name in path.Split('/'))
-        {
-            Transform t = parent.transform.Find(name);
-            if (t == null)
-            {
-                t = new GameObject(name).transform;
-                t.SetParent(parent.transform);
-            }
-            parent = t.gameObject;
-        }
-        return parent;
-    }
 
     // The editor's parts are wired before it wakes, as in the scene.
     static VoxelEditor Editor()

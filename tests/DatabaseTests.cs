@@ -2,22 +2,16 @@ using System;
 using System.IO;
 using UnityEngine;
 using Xunit;
+using static TestWorld;
 
 // The SQLite files in persistentDataPath: favourites, play/clear counts and best times.
 public class DatabaseTests
 {
-    static void FreshFolder()
-    {
-        FrameLoop.Reset();
-        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(Path.GetTempPath(), "dbtest-" + Guid.NewGuid()));
-        PlayerPrefs.DeleteAll();
-        GM.MyData = new savedata();
-    }
 
     [Fact]
     public void FavouritesUpToTheLimitAreAddedListedAndRemoved()
     {
-        FreshFolder();
+        TestWorld.Fresh("dbtest");
         connectFavDB fav = new connectFavDB();
         for (int i = 0; i < 12; i++)
         {
@@ -39,7 +33,7 @@ public class DatabaseTests
     [Fact]
     public void PlayAndClearCountsAndBestTimeAreKeptPerDungeon()
     {
-        FreshFolder();
+        TestWorld.Fresh("dbtest");
         connectDB db = new connectDB();
         Assert.Equal(-1, db.getClear(5));
         db.addPlay(5);

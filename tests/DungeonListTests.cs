@@ -12,12 +12,8 @@ public class DungeonListTests
 {
     static void Fresh()
     {
-        FrameLoop.Reset();
-        string dir = Path.Combine(Path.GetTempPath(), "listtest-" + Guid.NewGuid());
-        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", dir);
+        string dir = TestWorld.Fresh("listtest");
         Environment.SetEnvironmentVariable("UNITY_TEMPORARY_CACHE_PATH", Path.Combine(dir, "tmp"));
-        PlayerPrefs.DeleteAll();
-        GM.MyData = new savedata();
         GM.MyData.userId = "u7";
         GM.MyData.userName = "maker";
     }

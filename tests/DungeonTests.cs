@@ -5,17 +5,11 @@ using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static TestWorld;
 
 // Map editor and dungeon: a map made as the editor makes it, compiled for test play, placed by the dungeon builder; the editor's undo.
 public class DungeonTests
 {
-    static void Fresh()
-    {
-        FrameLoop.Reset();
-        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(Path.GetTempPath(), "dungeontest-" + Guid.NewGuid()));
-        PlayerPrefs.DeleteAll();
-        GM.MyData = new savedata();
-    }
 
     // As editMapController.putEvents adds a part to the map.
     static localEvent Put(mapDataLocal map, mapparts catalogue, int id, int x, int y)
@@ -39,7 +33,7 @@ public class DungeonTests
     [Fact]
     public void EditedMapCompilesWithItsLinksAndPlacesWithPlacementErrors()
     {
-        Fresh();
+        TestWorld.Fresh("dungeontest");
         dungeonCard card = new dungeonCard("cave", "", 6, 4);
         mapDataLocal map = new mapDataLocal(card);
         mapparts catalogue = new mapparts();
@@ -88,7 +82,7 @@ public class DungeonTests
     [Fact]
     public void EveryEventPartCompilesToAnEvent()
     {
-        Fresh();
+        TestWorld.Fresh("dungeontest");
         mapparts catalogue = new mapparts();
         List<parts> events = catalogue.partsList.FindAll(p => p.mode == 1);
         dungeonCard card = new dungeonCard("all", "", events.Count, 1);
@@ -120,31 +114,13 @@ public class DungeonTests
         throw new MissingMethodException(name);
     }
 
-    static void Set(object o, string name, object value)
-    {
-        o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(o, value);
-    }
 
-    static GameObject Child(GameObject parent, string path)
-    {
-        foreach (string name in path.Split('/'))
-        {
-            Transform t = parent.transform.Find(name);
-            if (t == null)
-            {
-                t = new GameObject(name).transform;
-                t.SetParent(parent.transform);
-            }
-            parent = t.gameObject;
-        }
-        return parent;
-    }
 
     // A stroke is painted as drawMapChip paints it (each cell's old chip kept, then the part put), closed as one undo step, and undone.
     [Fact]
     public void UndoOfAPaintStrokeRestoresTheChips()
     {
-        Fresh();
+        TestWorld.Fresh("dungeontest");
         GameObject gcObj = new GameObject("gameController");
         gcObj.SetActive(false);
         gameController GC = gcObj.AddComponent<gameController>();
@@ -283,7 +259,7 @@ public class DungeonTests
     [Fact]
     public void WalkingOntoASwitchOpensItsLinkedDoor()
     {
-        Fresh();
+        TestWorld.Fresh("dungeontest");
         dungeonCard card = new dungeonCard("switch", "", 5, 1);
         mapDataLocal map = Floor(card);
         mapparts catalogue = new mapparts();
@@ -319,7 +295,7 @@ public class DungeonTests
     [Fact]
     public void WalkingOntoAnItemPicksItUp()
     {
-        Fresh();
+        TestWorld.Fresh("dungeontest");
         dungeonCard card = new dungeonCard("items", "", 4, 1);
         mapDataLocal map = Floor(card);
         mapparts catalogue = new mapparts();
@@ -343,7 +319,7 @@ public class DungeonTests
     [Fact]
     public void AGraveShowsItsMessageAndGivesItsGoldOnce()
     {
-        Fresh();
+        TestWorld.Fresh("dungeontest");
         bool graves = GM.gravestoneMSG;
         GM.gravestoneMSG = true;
         dungeonCard card = new dungeonCard("grave", "", 4, 1);
@@ -397,7 +373,7 @@ public class DungeonTests
     [Fact]
     public void DyingEndsTheRunOnTheGameOverPanel()
     {
-        Fresh();
+        TestWorld.Fresh("dungeontest");
         dungeonCard card = new dungeonCard("death", "", 4, 1);
         card.price = 7;
         gameController GC = Play(Compiled(card, Floor(card)));
@@ -439,7 +415,7 @@ public class DungeonTests
     [Fact]
     public void ReachingTheGoalRecordsTheBestTimeAndPaysThePrize()
     {
-        Fresh();
+        TestWorld.Fresh("dungeontest");
         dungeonCard card = new dungeonCard("clear", "", 4, 1);
         card.id = 42;
         card.price = 10;
@@ -499,7 +475,7 @@ public class DungeonTests
     [Fact]
     public void KillingALinkedMonsterOpensTheDoorAndLevelsUp()
     {
-        Fresh();
+        TestWorld.Fresh("dungeontest");
         GM.monsterLibraryData = new MsgPack.ObjectPacker().Unpack<List<monsterLibrary>>(new Crypt.AES().DecryptAES(new localData().load("_Data/monster/Japanese")));
         GameObject monsterArt = (GameObject)Resources.Load("monsters/mon" + GM.monsterLibraryData[0].objectID);
         monsterArt.AddComponent<monsterController>();
@@ -559,7 +535,7 @@ public class DungeonTests
     [Fact]
     public void AJumpPanelThrowsThePlayerOnlyWhileItsSwitchIsOn()
     {
-        Fresh();
+        TestWorld.Fresh("dungeontest");
         ((GameObject)Resources.Load("event/jump")).AddComponent<jumpPanel>();
         dungeonCard card = new dungeonCard("jump", "", 6, 1);
         mapDataLocal map = Floor(card);

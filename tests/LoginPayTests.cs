@@ -6,6 +6,7 @@ using MSDKHelper;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static TestWorld;
 
 // Sign-in (J2) through MSDKHandler with the sign-in stand-in, and a top-up (J20) answered by the billing stand-in.
 public class LoginPayTests
@@ -14,10 +15,7 @@ public class LoginPayTests
     // run and MSDKRequest's login request is never sent
     static main Game()
     {
-        FrameLoop.Reset();
-        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(Path.GetTempPath(), "loginpay-" + Guid.NewGuid()));
-        PlayerPrefs.DeleteAll();
-        GM.MyData = new savedata();
+        TestWorld.Fresh("loginpay");
         MSDKHandler.userOpenId = "";
         var m = new GameObject("main").AddComponent<main>();
         m.blackscreen = new GameObject("blackScreen").AddComponent<blackScreen>();

@@ -4,43 +4,18 @@ using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static TestWorld;
 
 // Thumbnails and screenshots as PNG files, and the camera math the editors rest on.
 public class RenderingTests
 {
-    static void Fresh()
-    {
-        FrameLoop.Reset();
-        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(Path.GetTempPath(), "renderingtest-" + Guid.NewGuid()));
-        GM.MyData = new savedata();
-    }
 
-    static GameObject Child(GameObject parent, string path)
-    {
-        foreach (string name in path.Split('/'))
-        {
-            Transform t = parent.transform.Find(name);
-            if (t == null)
-            {
-                t = new GameObject(name).transform;
-                t.SetParent(parent.transform);
-            }
-            parent = t.gameObject;
-        }
-        return parent;
-    }
-
-    // A [SerializeField] value, as the scene sets it.
-    static void Inspector(object component, string field, object value)
-    {
-        component.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(component, value);
-    }
 
     // The avatar editor captures its camera into a texture, clears the backdrop colour, saves a 256x256 PNG and keys the card to it.
     [Fact]
     public void AvatarThumbnailIsSavedAsA256PngWithAClearBackdropAndTheCardKeyedToIt()
     {
-        Fresh();
+        TestWorld.Fresh("renderingtest");
         GameObject gcObj = new GameObject("gameController");
         gcObj.SetActive(false);
         gameController GC = gcObj.AddComponent<gameController>();
@@ -84,16 +59,16 @@ public class RenderingTests
     [Fact]
     public void AvatarEditCameraKeepsItsTargetInTheMiddleOfTheScreen()
     {
-        Fresh();
+        TestWorld.Fresh("renderingtest");
         GameObject root = new GameObject("rotator");
         root.SetActive(false);
         EditAvatarCameraRotator rotator = root.AddComponent<EditAvatarCameraRotator>();
         rotator.mapCameraTarget = new GameObject("target");
         rotator.mapCameraTarget.transform.position = new Vector3(0, 8, 0);
         rotator.mapCamera = new GameObject("camera").AddComponent<Camera>();
-        Inspector(rotator, "CameraHelper", new GameObject("helper"));
-        Inspector(rotator, "defaultCameraPos", new Vector3(0, 20, -30));
-        Inspector(rotator, "defaultDistance", 40f);
+        Set(rotator, "CameraHelper", new GameObject("helper"));
+        Set(rotator, "defaultCameraPos", new Vector3(0, 20, -30));
+        Set(rotator, "defaultDistance", 40f);
         root.SetActive(true);
         FrameLoop.Step();
 

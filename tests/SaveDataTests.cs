@@ -2,22 +2,16 @@ using System;
 using System.IO;
 using UnityEngine;
 using Xunit;
+using static TestWorld;
 
 // Save data and local files: savedata in PlayerPrefs, dungeon card and map as .bin files under GM.getPath().
 public class SaveDataTests
 {
-    static void FreshFolder()
-    {
-        FrameLoop.Reset();
-        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(Path.GetTempPath(), "savetest-" + Guid.NewGuid()));
-        PlayerPrefs.DeleteAll();
-        GM.MyData = new savedata();
-    }
 
     [Fact]
     public void SaveThenLoadGivesBackGoldCountersAndBoxes()
     {
-        FreshFolder();
+        TestWorld.Fresh("savetest");
         GM.MyData.gold = 4321;
         GM.MyData.counter[3] = 77;
         GM.MyData.myBox[5] = "abcde1700000000";
@@ -33,7 +27,7 @@ public class SaveDataTests
     [Fact]
     public void DamagedSaveIsDeletedAndAFreshOneComesBack()
     {
-        FreshFolder();
+        TestWorld.Fresh("savetest");
         GM.MyData.gold = 5;
         GM.MyData.save(true);
         byte[] stored = Convert.FromBase64String(PlayerPrefs.GetString(savedata.getSaveDataKey()));
@@ -49,7 +43,7 @@ public class SaveDataTests
     [Fact]
     public void DungeonCardAndMapSavedAsFilesLoadAgain()
     {
-        FreshFolder();
+        TestWorld.Fresh("savetest");
         dungeonCard card = new dungeonCard("cave", "dark", 8);
         Assert.True(card.save());
         mapDataLocal map = new mapDataLocal(card);

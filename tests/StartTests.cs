@@ -10,6 +10,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
+using static TestWorld;
 
 // Start-up, the top panel and its login route, presents, settings and the healthy-play time limit.
 public class StartTests
@@ -50,29 +51,12 @@ public class StartTests
     }
 
     // the child at path, made where missing
-    static GameObject Child(GameObject parent, string path)
-    {
-        foreach (string n in path.Split('/'))
-        {
-            Transform t = parent.transform.Find(n);
-            if (t == null)
-            {
-                t = new GameObject(n).transform;
-                t.SetParent(parent.transform);
-            }
-            parent = t.gameObject;
-        }
-        return parent;
-    }
 
     // main with what the scene wires to it: gameController (never started), the input controller and the message box
     static main Scene()
     {
-        FrameLoop.Reset();
         // the engine makes the folder before the game starts
-        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "start-" + Guid.NewGuid())).FullName);
-        PlayerPrefs.DeleteAll();
-        GM.MyData = new savedata();
+        TestWorld.Fresh("start");
         GM.tokenMSDK = null;
         GM.transitLock = GM.winbaseON = false;
         var m = new GameObject("main").AddComponent<main>();
