@@ -2,9 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Threading;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -115,33 +112,12 @@ public class AvatarTests
     }
 
     // A listener on 127.0.0.1 that answers each request with the bytes kept for its path; its address goes to URLPrefix.
-    static HttpListener Serve<T>(Dictionary<string, byte[]> files) where T : RequestBase<T>
+    static Listener Serve<T>(Dictionary<string, byte[]> files) where T : RequestBase<T>
     {
-        TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-        probe.Start();
-        string prefix = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port;
-        probe.Stop();
-        HttpListener listener = new HttpListener();
-        listener.Prefixes.Add(prefix + "/");
-        listener.Start();
-        new Thread(() =>
-        {
-            try
-            {
-                while (true)
-                {
-                    HttpListenerContext ctx = listener.GetContext();
-                    byte[] body = files.TryGetValue(ctx.Request.Url.AbsolutePath, out byte[] b) ? b : new byte[0];
-                    ctx.Response.StatusCode = body.Length > 0 ? 200 : 404;
-                    ctx.Response.OutputStream.Write(body, 0, body.Length);
-                    ctx.Response.Close();
-                }
-            }
-            catch (Exception) { } // closed
-        }) { IsBackground = true }.Start();
-        RequestBase<T>.URLPrefix = prefix;
+        Listener server = new Listener(r => files.TryGetValue(r.path, out byte[] b) ? b : null);
+        RequestBase<T>.URLPrefix = server.Prefix;
         new GameObject(typeof(T).Name).AddComponent<T>();
-        return listener;
+        return server;
     }
 
     // The market fetches a product's model and thumbnail into a folder named after it, where the avatar is then loaded from.
@@ -153,7 +129,7 @@ public class AvatarTests
         body.left_arm_offseet = new Vector3(6, -4, 1);
         body.right_arm_offseet = new Vector3(-6, -2, 0);
         body.normal_arm_data.cell.Add(new VCell { position = new Vector3(0, -2, 0), color = 1 });
-        using HttpListener server = Serve<MarketRequest>(new Dictionary<string, byte[]>
+        using Listener server = Serve<MarketRequest>(new Dictionary<string, byte[]>
         {
             ["/m/knight.bin"] = new Crypt.AES().EncryptAESLocal(new MsgPack.ObjectPacker().Pack(body)),
             ["/m/knight.png"] = new Texture2D(8, 8).EncodeToPNG(),
@@ -185,7 +161,7 @@ public class AvatarTests
         Assert.True(card.save(true) && new avatarDataLocal(card).saveData());
         File.WriteAllBytes(GM.getPath() + card.getName() + "/thumb.png", new Texture2D(4, 4).EncodeToPNG());
         GM.MyData.avatarData.publishedAvatar[0] = card.getName(); // as makeAvatarWinDetail.movePublic leaves it
-        using HttpListener server = Serve<MarketRequest>(new Dictionary<string, byte[]> { ["/Api/UploadProduct"] = System.Text.Encoding.UTF8.GetBytes("{\"State\":200,\"productid\":\"P0000042\"}") });
+        using Listener server = Serve<MarketRequest>(new Dictionary<string, byte[]> { ["/Api/UploadProduct"] = System.Text.Encoding.UTF8.GetBytes("{\"State\":200,\"productid\":\"P0000042\"}") });
         GameObject screen = new GameObject("blackScreen");
         screen.AddComponent<Image>();
         Child(screen, "connect");

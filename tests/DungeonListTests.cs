@@ -1,11 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Net;
 using System.Text;
-using System.Threading;
 using UnityEngine;
 using Xunit;
+using static TestWorld;
 
 // The maker's own dungeons and their publishing, the dungeon lists: local folders, and apiController against a listener on 127.0.0.1:31111.
 public class DungeonListTests
@@ -16,40 +15,6 @@ public class DungeonListTests
         Environment.SetEnvironmentVariable("UNITY_TEMPORARY_CACHE_PATH", Path.Combine(dir, "tmp"));
         GM.MyData.userId = "u7";
         GM.MyData.userName = "maker";
-    }
-
-    // apiController's local server (GM.DEBUG && GM.LOCAL): answers each path with reply(path), 404 for null, and keeps the last request
-    sealed class Server : IDisposable
-    {
-        readonly HttpListener listener = new HttpListener();
-        public string path, body;
-
-        public Server(byte[] reply) : this(p => reply) { }
-
-        public Server(Func<string, byte[]> reply)
-        {
-            listener.Prefixes.Add("http://127.0.0.1:31111/");
-            listener.Start();
-            new Thread(() =>
-            {
-                try
-                {
-                    while (true)
-                    {
-                        var ctx = listener.GetContext();
-                        body = new StreamReader(ctx.Request.InputStream, Encoding.UTF8).ReadToEnd();
-                        path = ctx.Request.Url.AbsolutePath;
-                        byte[] data = reply(path);
-                        ctx.Response.StatusCode = data == null ? 404 : 200;
-                        ctx.Response.OutputStream.Write(data ?? new byte[0], 0, data?.Length ?? 0);
-                        ctx.Response.Close();
-                    }
-                }
-                catch (Exception) { } // stopped
-            }) { IsBackground = true }.Start();
-        }
-
-        public void Dispose() => listener.Close();
     }
 
     static byte[] Packed(object o)
@@ -108,16 +73,16 @@ public class DungeonListTests
         string name = card.getName();
         Assert.True(new BQMcompiler(card).compileAndSave());
         File.WriteAllText(GM.getPath() + name + "/thumb.png", "thumb-bytes");
-        using var server = new Server(Packed(new[] { "77", "1700000000" }));
+        using var server = new Listener(r => Packed(new[] { "77", "1700000000" }), 31111);
         long id = 0, date = 0;
 
         Run(api => api.publishMap(name, (i, d) => { id = i; date = d; }, () => { }, () => { }), () => id != 0);
 
         Assert.Equal(77, id);
         Assert.Equal(1700000000, date);
-        Assert.Equal("/Api/Dungeon/publish", server.path);
-        Assert.Contains("filename=mapData.bin", server.body.Replace("\"", ""));
-        Assert.Contains("thumb-bytes", server.body);
+        Assert.Equal("/Api/Dungeon/publish", server.got[^1].path);
+        Assert.Contains("filename=mapData.bin", server.got[^1].body.Replace("\"", ""));
+        Assert.Contains("thumb-bytes", server.got[^1].body);
     }
 
     // playDungeonList.loadDungeonCardData: a search sends its word and page and gets the page of cards with their extensions.
@@ -128,13 +93,13 @@ public class DungeonListTests
         List<dungeonCard> cards = new List<dungeonCard> { new dungeonCard("found", "", 6) };
         List<extendCard> ext = new List<extendCard> { new extendCard(0) };
         ext[0].stringData.Add("first");
-        using var server = new Server(Packed(new searchList(2, 3, cards, ext)));
+        using var server = new Listener(r => Packed(new searchList(2, 3, cards, ext)), 31111);
         searchList got = null;
 
         Run(api => api.getDungeonList("search", "#dark", 2, l => got = l, () => { }, () => { }), () => got != null);
 
-        Assert.Equal("/Api/Dungeon/getList3", server.path);
-        Assert.Contains("#dark", server.body);
+        Assert.Equal("/Api/Dungeon/getList3", server.got[^1].path);
+        Assert.Contains("#dark", server.got[^1].body);
         Assert.Equal(2, got.currentPage);
         Assert.Equal("found", got.cards[0].name);
         Assert.Equal("first", got.extCards[0].stringData[0]);
@@ -147,14 +112,14 @@ public class DungeonListTests
         Fresh();
         ranking board = new ranking(4, 900);
         board.ranklist.Add(new rankdata(1, "best", "u1", 2000));
-        using var server = new Server(Packed(board));
+        using var server = new Listener(r => Packed(board), 31111);
         ranking got = null;
 
         Run(api => api.getRanking(3, 1, r => got = r, () => { }, () => { }), () => got != null);
 
-        Assert.Equal("/Api/Ranking/getList", server.path);
-        Assert.Contains("first", server.body);
-        Assert.Contains("last_week", server.body);
+        Assert.Equal("/Api/Ranking/getList", server.got[^1].path);
+        Assert.Contains("first", server.got[^1].body);
+        Assert.Contains("last_week", server.got[^1].body);
         Assert.Equal(4, got.myRank);
         Assert.Equal("best", got.ranklist[0].name);
     }
@@ -164,7 +129,7 @@ public class DungeonListTests
     public void PlayingFromTheListDownloadsTheDungeonIntoItsCacheFolder()
     {
         Fresh();
-        using var server = new Server(p => p.StartsWith("/up/bin/map/00000003000/3077/") ? Encoding.UTF8.GetBytes(p.Substring(29)) : null);
+        using var server = new Listener(r => r.path.StartsWith("/up/bin/map/00000003000/3077/") ? Encoding.UTF8.GetBytes(r.path.Substring(29)) : null, 31111);
         bool? done = null;
 
         Run(api => api.getDungeon(3077, false, () => done = true, () => done = false), () => done != null);

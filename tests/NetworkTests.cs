@@ -1,67 +1,14 @@
 using System;
-using System.Collections.Generic;
-using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Text.RegularExpressions;
-using System.Threading;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static TestWorld;
 
 // Server calls: RequestBase services and apiController against a listener on 127.0.0.1 that the test starts.
 public class NetworkTests
 {
-    // answers every request with the next queued (status, body) and keeps what it was sent
-    sealed class Server : IDisposable
-    {
-        readonly HttpListener listener = new HttpListener();
-        public readonly Queue<(int, byte[])> replies = new Queue<(int, byte[])>();
-        public readonly List<(string path, System.Collections.Specialized.NameValueCollection headers, string body)> got = new List<(string, System.Collections.Specialized.NameValueCollection, string)>();
-        public readonly string Prefix;
-
-        public Server(int port = 0)
-        {
-            Prefix = "http://127.0.0.1:" + (port == 0 ? FreePort() : port);
-            listener.Prefixes.Add(Prefix + "/");
-            listener.Start();
-            new Thread(Serve) { IsBackground = true }.Start();
-        }
-
-        public void Reply(int status, string body) => Reply(status, Encoding.UTF8.GetBytes(body));
-        public void Reply(int status, byte[] body) { lock (replies) replies.Enqueue((status, body)); }
-
-        void Serve()
-        {
-            try
-            {
-                while (true)
-                {
-                    var ctx = listener.GetContext();
-                    string body = new System.IO.StreamReader(ctx.Request.InputStream, Encoding.UTF8).ReadToEnd();
-                    (int status, byte[] data) reply;
-                    lock (replies) reply = replies.Count > 0 ? replies.Dequeue() : (404, new byte[0]);
-                    lock (got) got.Add((ctx.Request.Url.PathAndQuery, ctx.Request.Headers, body));
-                    ctx.Response.StatusCode = reply.status;
-                    ctx.Response.OutputStream.Write(reply.data, 0, reply.data.Length);
-                    ctx.Response.Close();
-                }
-            }
-            catch (Exception) { } // stopped
-        }
-
-        public void Dispose() => listener.Close();
-    }
-
-    static int FreePort()
-    {
-        var l = new TcpListener(IPAddress.Loopback, 0);
-        l.Start();
-        int port = ((IPEndPoint)l.LocalEndpoint).Port;
-        l.Stop();
-        return port;
-    }
-
     // a multipart form field's value
     static string Field(string body, string name)
     {
@@ -99,8 +46,7 @@ public class NetworkTests
     {
         Fresh();
         GM.MyData.userId = "u42";
-        using var server = new Server();
-        server.Reply(200, "ok");
+        using var server = new Listener(r => "ok");
         RequestBase<CloudRequest>.URLPrefix = server.Prefix;
         var cloud = new GameObject("cloud").AddComponent<CloudRequest>();
         bool? sent = null;
@@ -122,7 +68,7 @@ public class NetworkTests
     public void SendUserIdToARefusedPortCallsBackFalse()
     {
         Fresh();
-        RequestBase<CloudRequest>.URLPrefix = "http://127.0.0.1:" + FreePort();
+        using (var closed = new Listener(r => "")) RequestBase<CloudRequest>.URLPrefix = closed.Prefix; // nothing listens there any more
         var cloud = new GameObject("cloud").AddComponent<CloudRequest>();
         bool? sent = null;
 
@@ -136,8 +82,7 @@ public class NetworkTests
     public void GetSavePrefersReadsThroughWWW()
     {
         Fresh();
-        using var server = new Server();
-        server.Reply(200, "{\"State\":200}");
+        using var server = new Listener(r => "{\"State\":200}");
         RequestBase<CloudRequest>.URLPrefix = server.Prefix;
         var cloud = new GameObject("cloud").AddComponent<CloudRequest>();
         cloud.GC = ConnectingScreen();
@@ -157,8 +102,7 @@ public class NetworkTests
         Fresh();
         GM.VERSION = 123;
         GM.MyData.userId = "u42";
-        using var server = new Server(31111);
-        server.Reply(200, new Crypt.AES().EncryptAES(new MsgPack.ObjectPacker().Pack(new[] { "cave", "boss" })));
+        using var server = new Listener(r => new Crypt.AES().EncryptAES(new MsgPack.ObjectPacker().Pack(new[] { "cave", "boss" })), 31111);
         var api = new GameObject("api").AddComponent<apiController>();
         string[] tags = null;
 
@@ -180,8 +124,7 @@ public class NetworkTests
     public void CheckTextPassesOnTheServersRefusal()
     {
         Fresh();
-        using var server = new Server();
-        server.Reply(200, "{\"State\":403,\"Msg\":\"含有违规内容\"}");
+        using var server = new Listener(r => "{\"State\":403,\"Msg\":\"含有违规内容\"}");
         RequestBase<HealthyPlayRequest>.URLPrefix = server.Prefix;
         var healthy = new GameObject("healthy").AddComponent<HealthyPlayRequest>();
         bool? ok = null;
@@ -204,9 +147,8 @@ public class NetworkTests
     {
         Fresh();
         GM.tokenMSDK = null;
-        using var server = new Server();
-        server.Reply(200, "{\"State\":500,\"Msg\":\"busy\"}");
-        server.Reply(200, "{\"State\":200,\"token\":\"t-200\",\"Money\":7}");
+        int n = 0;
+        using var server = new Listener(r => n++ == 0 ? "{\"State\":500,\"Msg\":\"busy\"}" : "{\"State\":200,\"token\":\"t-200\",\"Money\":7}");
         RequestBase<MSDKRequest>.URLPrefix = server.Prefix;
         // the login also touches main's connecting overlay and test panel
         var gc = ConnectingScreen();
@@ -238,8 +180,7 @@ public class NetworkTests
     public void ReportSendsTheTickedReasonsAndShowsTheServersRefusal()
     {
         Fresh();
-        using var server = new Server();
-        server.Reply(200, "{\"State\":500,\"Msg\":\"busy\"}");
+        using var server = new Listener(r => "{\"State\":500,\"Msg\":\"busy\"}");
         RequestBase<ReportRequest>.URLPrefix = server.Prefix;
         // messageView finds the gameController by name, so it stays active with the component off
         var gc = ConnectingScreen();
@@ -274,8 +215,7 @@ public class NetworkTests
     public void MailsAreListedAndLightTheBadge()
     {
         Fresh();
-        using var server = new Server();
-        server.Reply(200, "[{\"id\":3,\"kind\":100,\"message\":\"gift\"}]");
+        using var server = new Listener(r => "[{\"id\":3,\"kind\":100,\"message\":\"gift\"}]");
         RequestBase<MailBox>.URLPrefix = server.Prefix;
         var box = new GameObject("mailBox").AddComponent<MailBox>();
         box.tips = new GameObject("tips");
@@ -295,8 +235,7 @@ public class NetworkTests
     {
         Fresh();
         CsvDataCached.CachedCsvFile<QuestCsvData>("CSV/IdleQuest");
-        using var server = new Server();
-        server.Reply(200, "[{\"OldID\":2001,\"FinishCount\":1},{\"OldID\":1002},{\"OldID\":1001,\"FinishCount\":1,\"IsTakeReward\":true},{\"OldID\":77,\"FinishCount\":5}]");
+        using var server = new Listener(r => "[{\"OldID\":2001,\"FinishCount\":1},{\"OldID\":1002},{\"OldID\":1001,\"FinishCount\":1,\"IsTakeReward\":true},{\"OldID\":77,\"FinishCount\":5}]");
         RequestBase<IdleQuestRequest>.URLPrefix = server.Prefix;
         new GameObject("questRequest").AddComponent<IdleQuestRequest>();
         var panelGo = new GameObject("questPanel");
@@ -321,12 +260,11 @@ public class NetworkTests
         string dir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "cloudtest-" + Guid.NewGuid());
         System.IO.Directory.CreateDirectory(dir);
         Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", dir);
-        using var server = new Server();
-        server.Reply(200, "{\"State\":200,\"Msg\":\"\",\"files\":[" +
-            "{\"filepath\":\"" + server.Prefix + "/f/1\",\"filetype\":\"idledata\",\"filekey\":\"prefs\",\"ts\":\"1\"}," +
-            "{\"filepath\":\"" + server.Prefix + "/f/2\",\"filetype\":\"flag\",\"filekey\":\"prefs\",\"ts\":\"1\"}]}");
-        server.Reply(200, new Crypt.AES().EncryptAESLocal(new MsgPack.ObjectPacker().Pack(new Idledata { team_lv = 7 })));
-        server.Reply(200, "flags");
+        // the file list names the files on this server, by the host it was asked at
+        using var server = new Listener(r => r.path == "/f/1" ? new Crypt.AES().EncryptAESLocal(new MsgPack.ObjectPacker().Pack(new Idledata { team_lv = 7 }))
+            : Encoding.UTF8.GetBytes(r.path == "/f/2" ? "flags" : "{\"State\":200,\"Msg\":\"\",\"files\":[" +
+                "{\"filepath\":\"http://" + r.headers["Host"] + "/f/1\",\"filetype\":\"idledata\",\"filekey\":\"prefs\",\"ts\":\"1\"}," +
+                "{\"filepath\":\"http://" + r.headers["Host"] + "/f/2\",\"filetype\":\"flag\",\"filekey\":\"prefs\",\"ts\":\"1\"}]}"));
         RequestBase<CloudRequest>.URLPrefix = server.Prefix;
         new GameObject("cloudRequest").AddComponent<CloudRequest>().GC = ConnectingScreen();
         new GameObject("testRequest").AddComponent<TestRequest>();

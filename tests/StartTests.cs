@@ -2,10 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Text;
-using System.Threading;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -15,41 +11,6 @@ using static TestWorld;
 // Start-up, the top panel and its login route, presents, settings and the healthy-play time limit.
 public class StartTests
 {
-    // answers each request by its path and keeps the paths asked for
-    sealed class Listener : IDisposable
-    {
-        readonly HttpListener http = new HttpListener();
-        public readonly string Prefix;
-        public readonly List<string> got = new List<string>();
-
-        public Listener(Func<string, string> answer)
-        {
-            var free = new TcpListener(IPAddress.Loopback, 0);
-            free.Start();
-            Prefix = "http://127.0.0.1:" + ((IPEndPoint)free.LocalEndpoint).Port;
-            free.Stop();
-            http.Prefixes.Add(Prefix + "/");
-            http.Start();
-            new Thread(() =>
-            {
-                try
-                {
-                    while (true)
-                    {
-                        var c = http.GetContext();
-                        lock (got) got.Add(c.Request.Url.PathAndQuery);
-                        byte[] b = Encoding.UTF8.GetBytes(answer(c.Request.Url.AbsolutePath));
-                        c.Response.OutputStream.Write(b, 0, b.Length);
-                        c.Response.Close();
-                    }
-                }
-                catch (Exception) { } // closed
-            }) { IsBackground = true }.Start();
-        }
-
-        public void Dispose() => http.Close();
-    }
-
     // the child at path, made where missing
 
     // main with what the scene wires to it: gameController (never started), the input controller and the message box
@@ -216,7 +177,7 @@ public class StartTests
         main m = Scene();
         GM.NOSTEAM = true;
         GM.tokenMSDK = "gamer";
-        using var server = new Listener(path => path == "/SysApi/StartPlay" ? "{\"State\":200,\"Msg\":\"\"}" : "{\"State\":403,\"Msg\":\"游戏时间已到\"}");
+        using var server = new Listener(r => r.path.StartsWith("/SysApi/StartPlay?") ? "{\"State\":200,\"Msg\":\"\"}" : "{\"State\":403,\"Msg\":\"游戏时间已到\"}");
         RequestBase<HealthyPlayRequest>.URLPrefix = server.Prefix;
         var healthy = new GameObject("HealthyPlayRequest").AddComponent<HealthyPlayRequest>();
         healthy.keepPlayInterval = 0.1f;
@@ -231,6 +192,6 @@ public class StartTests
         HealthyPlayRequest.State = ERestartProtectType.Normal;
         Assert.True(started);
         Assert.Equal("游戏时间已到", m.mainMessage.comment.text);
-        Assert.Contains("/SysApi/KeepPlay?gamerid=gamer", server.got);
+        Assert.Contains("/SysApi/KeepPlay?gamerid=gamer", server.got.Select(r => r.path));
     }
 }

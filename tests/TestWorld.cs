@@ -1,9 +1,15 @@
 using System;
+using System.Collections.Generic;
+using System.Collections.Specialized;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
+using System.Text;
+using System.Threading;
 using UnityEngine;
 
-// What the tests share: a fresh world for each case, and objects found or made by path as a scene holds them.
+// What the tests share: a fresh world for each case, objects found or made by path as a scene holds them, and a local server.
 static class TestWorld
 {
     // No objects, a new persistent-data folder (save files, PlayerPrefs, databases) and new save data.
@@ -36,5 +42,50 @@ static class TestWorld
     public static void Set(object o, string field, object value)
     {
         o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(o, value);
+    }
+
+    // A server on 127.0.0.1 (port 0: a free one) that answers each request by answer(what was sent), null for 404, and keeps what it was sent.
+    public sealed class Listener : IDisposable
+    {
+        public record Sent(string path, NameValueCollection headers, string body);
+
+        readonly HttpListener http = new HttpListener();
+        public readonly string Prefix;
+        public readonly List<Sent> got = new List<Sent>();
+
+        public Listener(Func<Sent, string> answer, int port = 0) : this(r => answer(r) is string s ? Encoding.UTF8.GetBytes(s) : null, port) { }
+
+        public Listener(Func<Sent, byte[]> answer, int port = 0)
+        {
+            if (port == 0)
+            {
+                TcpListener free = new TcpListener(IPAddress.Loopback, 0);
+                free.Start();
+                port = ((IPEndPoint)free.LocalEndpoint).Port;
+                free.Stop();
+            }
+            Prefix = "http://127.0.0.1:" + port;
+            http.Prefixes.Add(Prefix + "/");
+            http.Start();
+            new Thread(() =>
+            {
+                try
+                {
+                    while (true)
+                    {
+                        HttpListenerContext c = http.GetContext();
+                        Sent sent = new Sent(c.Request.Url.PathAndQuery, c.Request.Headers, new StreamReader(c.Request.InputStream, Encoding.UTF8).ReadToEnd());
+                        lock (got) got.Add(sent);
+                        byte[] data = answer(sent);
+                        c.Response.StatusCode = data == null ? 404 : 200;
+                        c.Response.OutputStream.Write(data ?? new byte[0], 0, data?.Length ?? 0);
+                        c.Response.Close();
+                    }
+                }
+                catch (Exception) { } // closed
+            }) { IsBackground = true }.Start();
+        }
+
+        public void Dispose() => http.Close();
     }
 }
