@@ -1967,9 +1967,9 @@ captureWindow = false;
     /// line from le is drawn with lineColor when ip.y &gt;= ip.x, otherwise lineColor2. Example: a
     /// single energy leaf gives x = 1, y = 1, so colour 0.
     /// </summary>
-    intPoint checkDrawLine(localEvent le, localEvent pre)
+    Point checkDrawLine(localEvent le, localEvent pre)
     {
-        intPoint ip = new intPoint(0, 0);
+        Point ip = new Point(0, 0);
         if (mapParts.getPartsByID(le.id).linkhole)
         {
             foreach (localEvent e in map.eventData)
@@ -1978,7 +1978,7 @@ captureWindow = false;
                 // just came through.
                 if (e.linkTarget != null && e.linkTarget != pre && e.linkTarget == le)
                 {
-                    intPoint tmpp = checkDrawLine(e, le);
+                    Point tmpp = checkDrawLine(e, le);
                     ip += tmpp;
                 }
             }

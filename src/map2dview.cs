@@ -516,4 +516,9 @@ public class Point
         this.x = x;
         this.y = y;
     }
+
+    public static Point operator +(Point a, Point b)
+    {
+        return new Point(a.x + b.x, a.y + b.y);
+    }
 }
