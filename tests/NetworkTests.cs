@@ -279,7 +279,17 @@ public class NetworkTests
             Assert.True(ok);
             Assert.Equal(7, Idledata.Instance.team_lv);
             Assert.Equal("flags", System.IO.File.ReadAllText(System.IO.Path.Combine(dir, "flag.db")));
+            // once loaded, a save uploads; the same save data again is not uploaded again
+            MSDKHelper.MSDKHandler.IsLoggedIn = true;
+            for (int i = 0; i < 2; i++)
+            {
+                bool saved = false;
+                GM.MyData.save(true);
+                cloud.Save(() => saved = true);
+                Assert.True(FrameLoop.RunUntil(() => saved, 10));
+            }
+            Assert.Single(server.got, r => r.path == "/SysApi/SaveProgress" && Field(r.body, "fileType") == "savedata");
         }
-        finally { Idledata.Instance = null; }
+        finally { Idledata.Instance = null; MSDKHelper.MSDKHandler.IsLoggedIn = false; }
     }
 }

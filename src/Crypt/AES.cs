@@ -8,7 +8,8 @@ namespace Crypt
 	/// AES (GCM) encoding of packed data. EncryptAES/DecryptAES serve the server's messages and the
 	/// shipped _Data tables; EncryptAESLocal/DecryptAESLocal serve save data and .bin files, with one
 	/// key for every install so files from another device read back. The output is the 12-byte
-	/// nonce, the cipher text and the 16-byte tag; damaged data throws CryptographicException.
+	/// nonce (a hash of the key and the data, so the same data gives the same bytes), the cipher
+	/// text and the 16-byte tag; damaged data throws CryptographicException.
 	/// </summary>
 	public class AES
 	{
@@ -38,7 +39,7 @@ namespace Crypt
 		static byte[] encrypt(byte[] k, byte[] data)
 		{
 			byte[] outs = new byte[12 + data.Length + 16];
-			RandomNumberGenerator.Fill(outs.AsSpan(0, 12));
+			HMACSHA256.HashData(k, data).AsSpan(0, 12).CopyTo(outs);
 			using (AesGcm gcm = new AesGcm(k, 16))
 			{
 				gcm.Encrypt(outs.AsSpan(0, 12), data, outs.AsSpan(12, data.Length), outs.AsSpan(12 + data.Length));
