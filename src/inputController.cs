@@ -43,9 +43,8 @@ public class inputController : MonoBehaviour
 
     public void init()
     {
-        // Holds 24 placeholders, so indices 0 to 23 exist. initBtn reads up to 30 and setLastBtn
-        // writes savedPoint[scene]; either throws for scene 24 or above.
-        for(int i=0;i<24;i++){
+        // One placeholder for each scene, 0 to 30, as initBtn reads and setLastBtn writes savedPoint[scene].
+        for(int i=0;i<31;i++){
             savedPoint.Add( new GameObject().AddComponent<controllerButton>());
         }
 

@@ -360,10 +360,10 @@ public class DungeonTests
         m.IC.enabled = false;
         m.IC.GC = GC;
         m.IC.CursorObj = new GameObject("cursor");
-        for (int i = 0; i < 24; i++)
-        {
-            m.IC.savedPoint.Add(new GameObject("point").AddComponent<controllerButton>());
-        }
+        m.IC.mainController = m;
+        Child(m.frontCanvas, "play/playListPanel/btngroup/scroll/Panel/btn5");
+        Child(m.frontCanvas, "topPanel/shopPanel");
+        m.IC.init();
         GC.Player0 = Rewired.ReInput.players.GetPlayer(0);
         GC.mainController = m;
         return m;

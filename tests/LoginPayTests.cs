@@ -65,7 +65,11 @@ public class LoginPayTests
         m.GC.Player0 = Rewired.ReInput.players.GetPlayer(0);
         m.IC = new GameObject("inputController").AddComponent<inputController>();
         m.IC.GC = m.GC;
-        m.IC.savedPoint = Enumerable.Repeat<controllerButton>(null, 31).ToList(); // one a scene, as the scene holds them
+        m.IC.mainController = m;
+        m.frontCanvas = new GameObject("frontCanvas");
+        TestWorld.Child(m.frontCanvas, "play/playListPanel/btngroup/scroll/Panel/btn5");
+        TestWorld.Child(m.frontCanvas, "topPanel/shopPanel");
+        m.IC.init();
         m.mainMessage = new GameObject("message").AddComponent<messageView>();
         m.mainMessage.comment = new GameObject("comment").AddComponent<Text>();
         CsvDataCached.CachedCsvFile<ConfigCsvData>("CSV/Config");

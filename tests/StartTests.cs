@@ -35,7 +35,9 @@ public class StartTests
         m.IC.GC = gc;
         m.IC.mainController = m;
         m.IC.CursorObj = new GameObject("cursor");
-        m.IC.savedPoint = Enumerable.Repeat(new GameObject("button").AddComponent<controllerButton>(), 31).ToList(); // one a scene, as the scene holds them
+        Child(m.frontCanvas, "play/playListPanel/btngroup/scroll/Panel/btn5").AddComponent<controllerButton>();
+        Child(m.frontCanvas, "topPanel/shopPanel");
+        m.IC.init();
         m.mainMessage = new GameObject("message").AddComponent<messageView>();
         m.mainMessage.comment = Child(m.mainMessage.gameObject, "comment").AddComponent<Text>();
         return m;
