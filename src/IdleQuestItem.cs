@@ -31,7 +31,7 @@ public class IdleQuestItem : MonoBehaviour
         btnReceive.gameObject.SetActive(IsComplelte());
         // The button stays visible but is disabled after the reward is claimed.
         btnReceive.interactable = !data.IsTakeReward;
-        btnReceive.GetComponentInChildren<Text>().text = data.IsTakeReward ? "已领取" : "领取";
+        btnReceive.GetComponentInChildren<Text>(true).text = data.IsTakeReward ? "已领取" : "领取";
         if (data.image!=null)
         {
             icon.sprite = data.image;

@@ -231,25 +231,42 @@ public class NetworkTests
     }
 
     [Fact]
-    public void QuestProgressIsMatchedToTheQuestTable()
+    public void QuestProgressIsMatchedToTheQuestTableListedAndLightsTheBadge()
     {
         Fresh();
         CsvDataCached.CachedCsvFile<QuestCsvData>("CSV/IdleQuest");
-        using var server = new Listener(r => "[{\"OldID\":2001,\"FinishCount\":1},{\"OldID\":1002},{\"OldID\":1001,\"FinishCount\":1,\"IsTakeReward\":true},{\"OldID\":77,\"FinishCount\":5}]");
+        using var server = new Listener(r => "[{\"OldID\":2001,\"FinishCount\":1},{\"OldID\":1002,\"FinishCount\":1},{\"OldID\":1001,\"FinishCount\":1,\"IsTakeReward\":true},{\"OldID\":77,\"FinishCount\":5}]");
         RequestBase<IdleQuestRequest>.URLPrefix = server.Prefix;
         new GameObject("questRequest").AddComponent<IdleQuestRequest>();
+        var top = new GameObject("topPanel").AddComponent<topPanel>();
+        top.questCanComplete = new GameObject("questTips");
+        top.questCanComplete.SetActive(false);
+        top.guildPnl = new GameObject("guildPanel").AddComponent<guildPanel>();
         var panelGo = new GameObject("questPanel");
         panelGo.SetActive(false);
-        var panel = panelGo.AddComponent<IdleQuestPanel>();
-        bool done = false;
+        var panel = top.guildPnl.questPanel = panelGo.AddComponent<IdleQuestPanel>();
+        panel.nodeList = Child(panelGo, "list").GetComponent<RectTransform>();
+        panel.imgMainQuestBtn = Child(panelGo, "main").AddComponent<Image>();
+        panel.imgDailyQuestBtn = Child(panelGo, "daily").AddComponent<Image>();
+        panel.btnReceiveAll = Child(panelGo, "all").AddComponent<Button>();
+        var item = panel.prefabQuestItem = new GameObject("questItem").AddComponent<IdleQuestItem>();
+        item.title = Child(item.gameObject, "title").AddComponent<Text>();
+        item.content = Child(item.gameObject, "content").AddComponent<Text>();
+        item.icon = Child(item.gameObject, "icon").AddComponent<Image>();
+        item.txtSchedule = Child(item.gameObject, "schedule").AddComponent<Text>();
+        item.btnReceive = Child(item.gameObject, "receive").AddComponent<Button>();
+        Child(item.gameObject, "receive/Text").AddComponent<Text>();
 
-        panel.UpdateData(() => done = true);
+        top.UpdateQuestInfo();
 
-        Assert.True(FrameLoop.RunUntil(() => done, 10));
+        Assert.True(FrameLoop.RunUntil(() => top.questCanComplete.activeSelf, 10));
         // in table order; a server entry with no row is dropped; 1002 rewards a body, whose picture is blank art here
         Assert.Equal(new[] { 1001, 1002, 2001 }, panel.listItem.ConvertAll(q => q.csvdata.ID));
         Assert.True(panel.listItem[0].IsComplelte() && panel.listItem[0].IsTakeReward);
-        Assert.False(panel.listItem[2].IsComplelte());
+        // the daily tab lists 2001, unfinished: its progress shows, its receive button doesn't
+        IdleQuestItem shown = panel.nodeList.GetChild(0).GetComponent<IdleQuestItem>();
+        Assert.Equal("1/3", shown.txtSchedule.text);
+        Assert.False(shown.btnReceive.gameObject.activeSelf);
         Assert.Equal("/SysApi/GetGamerMissions?gamerid=gamer-token", server.got[0].path);
     }
 
