@@ -3,7 +3,7 @@ public class UniClipboard
 {
     private static IBoard _board;
     /// <summary>
-    /// Created on first use. This getter always returns an AndroidBoard, whatever the platform.
+    /// Created on first use: an AndroidBoard on Android, else an EditorBoard.
     /// </summary>
     private static IBoard board
     {
@@ -11,7 +11,7 @@ public class UniClipboard
         {
             if (_board == null)
             {
-                _board = new AndroidBoard();
+                _board = Application.platform == RuntimePlatform.Android ? (IBoard)new AndroidBoard() : new EditorBoard();
             }
             return _board;
         }
