@@ -1056,7 +1056,10 @@ public class apiController : MonoBehaviour
         {
             formData.Add(new MultipartFormFileSection("playdata.db", File.ReadAllBytes(System.IO.Path.Combine(Application.persistentDataPath, "playdata.db"))));
         }
-        formData.Add(new MultipartFormFileSection("flag.db", File.ReadAllBytes(System.IO.Path.Combine(Application.persistentDataPath, "flag.db"))));
+        if (File.Exists(System.IO.Path.Combine(Application.persistentDataPath, "flag.db")))
+        {
+            formData.Add(new MultipartFormFileSection("flag.db", File.ReadAllBytes(System.IO.Path.Combine(Application.persistentDataPath, "flag.db"))));
+        }
 
         UnityWebRequest request = this.getPostRequest("/Api/Migration/uploadFiles", formData);
         yield return request.SendWebRequest();
@@ -1305,7 +1308,10 @@ public class apiController : MonoBehaviour
                 {
                     File.Move(GM.getRestorePath() + "user/playdata.db", Path.Combine(Application.persistentDataPath, "playdata.db"));
                 }
-                File.Move(GM.getRestorePath() + "user/flag.db", Path.Combine(Application.persistentDataPath, "flag.db"));
+                if (File.Exists(GM.getRestorePath() + "user/flag.db"))
+                {
+                    File.Move(GM.getRestorePath() + "user/flag.db", Path.Combine(Application.persistentDataPath, "flag.db"));
+                }
 
                 string apiToken = GM.MyData.apiToken;
                 GM.MyData = savedata.loadFromString(File.ReadAllText(GM.getRestorePath() + "user/prefs"));
