@@ -74,8 +74,9 @@ public class IdleBattleRequest : RequestBase<IdleBattleRequest>
 	/// Unity calls this once per frame; the countdown always falls by the frame time, with no lower
 	/// limit.
 	/// </summary>
-	private void Update()
+	protected override void Update()
 	{
+		base.Update();
 		settlementProtecter -= Time.deltaTime;
 	}
 

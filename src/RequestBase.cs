@@ -198,7 +198,7 @@ public class RequestBase<T> : SingletonBehaviour<T> where T : MonoBehaviour
 
 
     
-    private void Update()
+    protected virtual void Update()
     {
         if (countdown > 0)
         {
