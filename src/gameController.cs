@@ -1128,6 +1128,7 @@ public class gameController : MonoBehaviour
 
     public void addScore(int scr)
     {
+        score += (int)((float)scr * ((float)playerStatus.correctionScore / 100));
     }
 
     public void addScoreMonster(int scr, Transform t)

@@ -216,6 +216,7 @@ public class DungeonTests
         Set(pl, "GC", GC);
         GC.playerScript = pl;
         GC.player = plObj;
+        GC.playerStatus = new jobLibrary();
 
         dungeonController dungeon = gcObj.AddComponent<dungeonController>();
         dungeon.map = md;
@@ -267,7 +268,6 @@ public class DungeonTests
         button.linkTarget = Put(map, catalogue, 1004, 3, 0);
         mapData md = Compiled(card, map);
         gameController GC = Play(md);
-        GC.playerStatus = new jobLibrary();
         playerController pl = GC.playerScript;
         pl.player = Child(pl.gameObject, "player");
         Set(pl, "rightArm", Child(pl.player, "body/right"));
@@ -379,7 +379,6 @@ public class DungeonTests
         gameController GC = Play(Compiled(card, Floor(card)));
         Main(GC);
         GC.card = card;
-        GC.playerStatus = new jobLibrary();
         GC.nowPlaying = true;
         GC.gameOverPanel = new GameObject("gameOverPanel");
         GC.gameOverPanel.SetActive(false);
@@ -513,7 +512,6 @@ public class DungeonTests
         Child(GC.HUD, "r");
         GC.expCircle = new GameObject("exp").AddComponent<Image>();
         Child(GC.playerScript.gameObject, "player").AddComponent<bodyData>();
-        GC.playerStatus = new jobLibrary();
         GC.level = 1;
         monsterController monster = GC.newdungeon.monster[0];
         Assert.Equal(0, GC.newdungeon.map.monsterXY[1]);
@@ -525,6 +523,7 @@ public class DungeonTests
         Assert.Equal(-1, GC.newdungeon.map.monsterXY[1]);
         Assert.Equal(1, GC.newdungeon.defeated);
         Assert.Equal(kills + 1, GM.MyData.counter[3]);
+        Assert.Equal(GM.monsterLibraryData[0].score, GC.score);
         Assert.True(GC.newdungeon.map.walkable[3]);
         Assert.Equal(2, GC.level);
         Assert.Equal("2", GC.HUD.transform.Find("bloodBar/level").GetComponent<Text>().text);
