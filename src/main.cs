@@ -691,22 +691,21 @@ public class main : MonoBehaviour{
     }
 
     /// <summary>
-    /// Compares versions by removing the dots and comparing the integers, so "1.2.10" becomes 1210
-    /// and "1.3.0" becomes 130. Both strings must parse as int, or no dialog appears. Either button
+    /// Compares versions part by part, so "1.3.0" is newer than "1.2.10". Both strings must parse
+    /// as versions, or no dialog appears. Either button
     /// quits the app after the optional store page opens.
     /// </summary>
     void CheckAppVersion()
     {
         StartCoroutine(LoadData("http://www.version-host.example/resource/ClientVersion.json", (handler) => {
-            string appVersion = UnityEngine.Application.version.Replace(".", "");
+            string appVersion = UnityEngine.Application.version;
             var jsonString = handler.text;
             var newestVersion = "";
             if (!string.IsNullOrEmpty(jsonString))
             {
                 newestVersion = JsonMapper.ToObject(jsonString)["androidVersion"].ToString();
-                newestVersion = newestVersion.Replace(".", "");
             }
-            if(int.TryParse(appVersion, out var appNum) && int.TryParse(newestVersion, out var newestNum) && newestNum > appNum)
+            if(Version.TryParse(appVersion, out var appNum) && Version.TryParse(newestVersion, out var newestNum) && newestNum > appNum)
             {
                 mainDialog.view((result) => {
                     if (result) {
