@@ -1,11 +1,11 @@
-// Stand-in for the launch-link plugin (LTUnity.Scripts.Scheme): the game is not started from a link here, so there is none.
+// Stand-in for the launch-link plugin (LTUnity.Scripts.Scheme): the link the game was started from is $SCHEME_LAUNCHER_URI, none when unset.
 namespace LTUnity.Scripts
 {
     public static class Scheme
     {
         public static string getLauncherURI()
         {
-            return "";
+            return System.Environment.GetEnvironmentVariable("SCHEME_LAUNCHER_URI") ?? "";
         }
 
         /// <summary>The part of a link after "scheme://", without slashes at its ends.</summary>
