@@ -91,6 +91,7 @@ namespace UnityEngine
             {
                 if (c is Transform || c.destroyed) continue;
                 var nc = (Component)Activator.CreateInstance(c.GetType(), true);
+                FillEmpty(nc);
                 nc.m_gameObject = go;
                 if (c is Behaviour b) ((Behaviour)nc).m_enabled = b.m_enabled;
                 go.components.Add(nc);
@@ -130,6 +131,20 @@ namespace UnityEngine
                     f.SetValue(dst, Remap(f.GetValue(src), map, 0));
                 }
             }
+        }
+
+        // A new script's public and [SerializeField] strings, arrays and lists are empty, never null, as the engine gives them.
+        internal static void FillEmpty(Component c)
+        {
+            for (Type t = c.GetType(); t.Assembly != typeof(Object).Assembly; t = t.BaseType)
+                foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (!(f.IsPublic || f.IsDefined(typeof(SerializeField), true)) || f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false) || f.GetValue(c) != null) continue;
+                    Type ft = f.FieldType;
+                    if (ft == typeof(string)) f.SetValue(c, "");
+                    else if (ft.IsArray && ft.GetArrayRank() == 1) f.SetValue(c, Array.CreateInstance(ft.GetElementType(), 0));
+                    else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(c, Activator.CreateInstance(ft));
+                }
         }
 
         static bool IsSerialized(FieldInfo f) =>
@@ -316,6 +331,7 @@ namespace UnityEngine
             foreach (RequireComponent rc in componentType.GetCustomAttributes(typeof(RequireComponent), true))
                 foreach (var rt in rc.types) if (rt != null && GetComponent(rt) == null) AddComponent(rt);
             var c = (Component)Activator.CreateInstance(componentType, true);
+            FillEmpty(c);
             c.m_gameObject = this;
             components.Add(c);
             if (registered && activeInHierarchy) c.OnActivated();
