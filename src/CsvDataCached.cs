@@ -6,8 +6,7 @@ using UnityEngine;
 
 /// <summary>
 /// Keeps the CSV tables read from Resources, one table a row type, each row keyed by its ID.
-/// The first line names the row class's properties (or fields); every later line is one row.
-/// A cell in double quotes may hold commas, and "" inside it stands for one quote.
+/// The first line names the row class's properties; every later line is one row, its cells split on commas.
 /// </summary>
 public class CsvDataCached
 {
@@ -21,7 +20,7 @@ public class CsvDataCached
     {
         TextAsset asset = Resources.Load<TextAsset>(path);
         string[] lines = asset.text.Replace("\r\n", "\n").Split('\n');
-        string[] header = SplitLine(lines[0]);
+        string[] header = lines[0].Split(',');
         Dictionary<int, T> table = new Dictionary<int, T>();
         for (int i = 1; i < lines.Length; i++)
         {
@@ -29,7 +28,7 @@ public class CsvDataCached
             {
                 continue;
             }
-            string[] cells = SplitLine(lines[i]);
+            string[] cells = lines[i].Split(',');
             T row = new T();
             for (int c = 0; c < header.Length && c < cells.Length; c++)
             {
@@ -38,12 +37,6 @@ public class CsvDataCached
                 if (property != null)
                 {
                     property.SetValue(row, ToValue(property.PropertyType, cells[c]));
-                    continue;
-                }
-                FieldInfo field = typeof(T).GetField(name);
-                if (field != null)
-                {
-                    field.SetValue(row, ToValue(field.FieldType, cells[c]));
                 }
             }
             table[row.ID] = row;
@@ -70,47 +63,5 @@ public class CsvDataCached
             return Enum.Parse(type, cell.Trim());
         }
         return Convert.ChangeType(cell, type, CultureInfo.InvariantCulture);
-    }
-
-    private static string[] SplitLine(string line)
-    {
-        List<string> cells = new List<string>();
-        System.Text.StringBuilder cell = new System.Text.StringBuilder();
-        bool quoted = false;
-        for (int i = 0; i < line.Length; i++)
-        {
-            char ch = line[i];
-            if (quoted)
-            {
-                if (ch == '"' && i + 1 < line.Length && line[i + 1] == '"')
-                {
-                    cell.Append('"');
-                    i++;
-                }
-                else if (ch == '"')
-                {
-                    quoted = false;
-                }
-                else
-                {
-                    cell.Append(ch);
-                }
-            }
-            else if (ch == '"')
-            {
-                quoted = true;
-            }
-            else if (ch == ',')
-            {
-                cells.Add(cell.ToString());
-                cell.Length = 0;
-            }
-            else
-            {
-                cell.Append(ch);
-            }
-        }
-        cells.Add(cell.ToString());
-        return cells.ToArray();
     }
 }

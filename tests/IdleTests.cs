@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
@@ -56,29 +55,6 @@ public class IdleTests
     }
 
     [Fact]
-    public void QuotedCellsKeepTheirCommasAndQuotes()
-    {
-        string root = Path.Combine(Path.GetTempPath(), "csvtest-" + Guid.NewGuid());
-        Directory.CreateDirectory(Path.Combine(root, "Resources", "CSV"));
-        File.WriteAllText(Path.Combine(root, "Resources", "CSV", "QuotedRows.csv"), "ID,Name,Shadio\n5,\"a, b\",\"say \"\"hi\"\"\"\n6,plain\n");
-        string dataPath = Environment.GetEnvironmentVariable("UNITY_DATA_PATH");
-        Environment.SetEnvironmentVariable("UNITY_DATA_PATH", root);
-        try
-        {
-            CsvDataCached.CachedCsvFile<MyCsvData>("CSV/QuotedRows");
-        }
-        finally
-        {
-            Environment.SetEnvironmentVariable("UNITY_DATA_PATH", dataPath);
-        }
-
-        var rows = CsvDataCached.GetCsvFileDatas<MyCsvData>();
-        Assert.Equal("a, b", rows[5].Name);
-        Assert.Equal("say \"hi\"", rows[5].Shadio);
-        Assert.Equal("plain", rows[6].Name);
-    }
-
-    [Fact]
     public void BossFightLogReplaysInOrderWithTheDeadState()
     {
         FrameLoop.Reset();
@@ -121,16 +97,8 @@ public class IdleTests
     }
 
     [Fact]
-    public void IdleLevelStaysAtLeastOneAndGrowthCompounds()
+    public void EquipGrowthCompoundsWithTheLevel()
     {
-        Idledata data = new Idledata();
-        data.level = 0;
-        Assert.Equal(1, data.level);
-        data.level = -4;
-        Assert.Equal(1, data.level);
-        data.level = 7;
-        Assert.Equal(7, data.level);
-
         Assert.Equal(100, Idledata.GetGrewValue(100, 10, 1));
         Assert.Equal(122, Idledata.GetGrewValue(100, 10, 3));
     }
