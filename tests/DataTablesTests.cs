@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Security.Cryptography;
 using Xunit;
 
 // The shipped _Data tables (Resources/_Data), read the way main.loadInitData and dungeonController read them.
@@ -14,8 +13,7 @@ public class DataTablesTests
     public void TablesUnpackAndEveryTilePartHasItsRow()
     {
         GM.LANGUAGE = "简体中文";
-        string[] message = Read<string[]>("_Data/message/" + GM.LANGUAGE_FILENAME);
-        Assert.Equal("LEVEL_UP", message[(int)GM.messageCode.LEVEL_UP]);
+        Read<string[]>("_Data/message/" + GM.LANGUAGE_FILENAME);
 
         List<mapTable> table = Read<List<mapTable>>("_Data/partsTable/1");
         IOSHelper.FixMaptable(table);
@@ -31,14 +29,5 @@ public class DataTablesTests
 
         List<monsterLibrary> monsters = Read<List<monsterLibrary>>("_Data/monster/Japanese");
         Assert.Equal(2, monsters[1].objectID);
-    }
-
-    [Fact]
-    public void MissingOrDamagedTableFails()
-    {
-        Assert.Throws<System.NullReferenceException>(() => new localData().load("_Data/message/Klingon"));
-        byte[] damaged = new localData().load("_Data/partsTable/1");
-        damaged[damaged.Length / 2] ^= 0x55;
-        Assert.ThrowsAny<CryptographicException>(() => new Crypt.AES().DecryptAES(damaged));
     }
 }

@@ -121,12 +121,7 @@ public class DungeonTests
     public void UndoOfAPaintStrokeRestoresTheChips()
     {
         TestWorld.Fresh("dungeontest");
-        GameObject gcObj = new GameObject("gameController");
-        gcObj.SetActive(false);
-        gameController GC = gcObj.AddComponent<gameController>();
-        GC.audioSource = gcObj.AddComponent<AudioSource>();
-        GC.SE = new AudioClip[100];
-        GC.SE[70] = new AudioClip();
+        gameController GC = TestWorld.GameControllerWithSounds();
         GameObject canvas = new GameObject("canvas");
         Child(canvas, "winParts");
         GameObject panel = Child(canvas, "editMap");
@@ -179,15 +174,9 @@ public class DungeonTests
 
     static gameController Play(mapData md)
     {
-        GameObject gcObj = new GameObject("gameController");
-        gameController GC = gcObj.AddComponent<gameController>();
+        gameController GC = TestWorld.GameControllerWithSounds();
         GC.enabled = false;
-        GC.audioSource = gcObj.AddComponent<AudioSource>();
-        GC.SE = new AudioClip[100];
-        for (int i = 0; i < GC.SE.Length; i++)
-        {
-            GC.SE[i] = new AudioClip();
-        }
+        GC.gameObject.SetActive(true);
         GC.mainCameraRef = new GameObject("camera").AddComponent<camera>();
         GC.mainCameraRef.enabled = false;
         GC.damagePanel = new GameObject("damagePanel");
@@ -218,7 +207,7 @@ public class DungeonTests
         GC.player = plObj;
         GC.playerStatus = new jobLibrary();
 
-        dungeonController dungeon = gcObj.AddComponent<dungeonController>();
+        dungeonController dungeon = GC.gameObject.AddComponent<dungeonController>();
         dungeon.map = md;
         dungeon.playerScript = pl;
         dungeon.mapTableData = new List<mapTable> { Chip(1, true), Chip(2, true), Chip(3, false) };
@@ -349,7 +338,7 @@ public class DungeonTests
     }
 
     // The main screen's parts that the end of a run reaches: the input cursor, the front canvas, the shipped messages.
-    static main Main(gameController GC)
+    static main MainScreenParts(gameController GC)
     {
         GM.message = new MsgPack.ObjectPacker().Unpack<string[]>(new Crypt.AES().DecryptAES(new localData().load("_Data/message/English")));
         main m = new GameObject("main").AddComponent<main>();
@@ -377,7 +366,7 @@ public class DungeonTests
         dungeonCard card = new dungeonCard("death", "", 4, 1);
         card.price = 7;
         gameController GC = Play(Compiled(card, Floor(card)));
-        Main(GC);
+        MainScreenParts(GC);
         GC.card = card;
         GC.nowPlaying = true;
         GC.gameOverPanel = new GameObject("gameOverPanel");
@@ -423,7 +412,7 @@ public class DungeonTests
         mapDataLocal map = Floor(card);
         Put(map, new mapparts(), 1101, 2, 0);
         gameController GC = Play(Compiled(card, map));
-        main m = Main(GC);
+        main m = MainScreenParts(GC);
         m.SteamController = m.gameObject.AddComponent<SteamController>();
         m.gameObject.AddComponent<CloudSave>();
         m.mainDialog = new GameObject("dialog").AddComponent<dialog>();
@@ -490,7 +479,7 @@ public class DungeonTests
         localEvent slime = Put(map, catalogue, 1001, 1, 0);
         slime.linkTarget = Put(map, catalogue, 1004, 3, 0);
         gameController GC = Play(Compiled(card, map));
-        main m = Main(GC);
+        main m = MainScreenParts(GC);
         m.SteamController = m.gameObject.AddComponent<SteamController>();
         Child(GC.newdungeon.activeEvents[0].eventObj, "door").AddComponent<Animator>();
         GameObject eye = new GameObject("mainCamera");

@@ -16,12 +16,7 @@ public class RenderingTests
     public void AvatarThumbnailIsSavedAsA256PngWithAClearBackdropAndTheCardKeyedToIt()
     {
         TestWorld.Fresh("renderingtest");
-        GameObject gcObj = new GameObject("gameController");
-        gcObj.SetActive(false);
-        gameController GC = gcObj.AddComponent<gameController>();
-        GC.audioSource = gcObj.AddComponent<AudioSource>();
-        GC.SE = new AudioClip[100];
-        GC.SE[39] = new AudioClip();
+        gameController GC = TestWorld.GameControllerWithSounds();
         main mainController = new GameObject("main").AddComponent<main>();
         mainController.GC = GC;
 

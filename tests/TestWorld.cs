@@ -38,6 +38,21 @@ static class TestWorld
         return parent;
     }
 
+    // The gameController as the scenes hold it, not started: its audio source and every sound effect.
+    public static gameController GameControllerWithSounds()
+    {
+        GameObject gcObj = new GameObject("gameController");
+        gcObj.SetActive(false);
+        gameController GC = gcObj.AddComponent<gameController>();
+        GC.audioSource = gcObj.AddComponent<AudioSource>();
+        GC.SE = new AudioClip[100];
+        for (int i = 0; i < GC.SE.Length; i++)
+        {
+            GC.SE[i] = new AudioClip();
+        }
+        return GC;
+    }
+
     // A field as the inspector sets it.
     public static void Set(object o, string field, object value)
     {

@@ -1,17 +1,11 @@
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static TestWorld;
 
 // LeanTween's tweens moved by the frame loop: the loading panel's cover and uncover, chained through setOnComplete.
 public class TweenTests
 {
-    static GameObject Child(GameObject parent, string name)
-    {
-        var go = new GameObject(name);
-        go.transform.SetParent(parent.transform);
-        return go;
-    }
-
     [Fact]
     public void LoadingPanelCoversEasesOpenAndCallsBackAtEachEnd()
     {
