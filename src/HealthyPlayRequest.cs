@@ -26,7 +26,7 @@ public class HealthyPlayRequest : RequestBase<HealthyPlayRequest>
     /// <summary>
     /// Seconds between play-time reports while playing.
     /// </summary>
-    public float keepPlayInterval = 60;
+    private float keepPlayInterval = 60;
 
     private Coroutine keepPlay;
     private string quitMsg = "";

@@ -182,7 +182,6 @@ public class StartTests
         using var server = new Listener(r => r.path.StartsWith("/SysApi/StartPlay?") ? "{\"State\":200,\"Msg\":\"\"}" : "{\"State\":403,\"Msg\":\"游戏时间已到\"}");
         RequestBase<HealthyPlayRequest>.URLPrefix = server.Prefix;
         var healthy = new GameObject("HealthyPlayRequest").AddComponent<HealthyPlayRequest>();
-        healthy.keepPlayInterval = 0.1f;
         // as gameController.startDungeon sets them
         HealthyPlayRequest.State = ERestartProtectType.Dungeon;
         HealthyPlayRequest.OnQuitMessage = res => { };
@@ -190,6 +189,8 @@ public class StartTests
 
         healthy.StartPlay((res, msg) => started = res);
 
+        Assert.True(FrameLoop.RunUntil(() => started != null, 10));
+        FrameLoop.Run(60f); // the first play-time report, refused
         Assert.True(FrameLoop.RunUntil(() => HealthyPlayRequest.State == ERestartProtectType.WaitingQuit, 10));
         HealthyPlayRequest.State = ERestartProtectType.Normal;
         Assert.True(started);
