@@ -80,7 +80,8 @@ public enum EIdleQuestRewardType
     StaminaPotion,
 }
 
-namespace IdleFightLog {
+namespace IdleFightLog
+{
 public enum EOwner
 {
     /// <summary>
