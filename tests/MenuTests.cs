@@ -1,0 +1,97 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Text;
+using System.Threading;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using static TestWorld;
+
+// Menu jobs: copy and share, the data transfer and its restore, the input scenes, the app update check.
+public class MenuTests
+{
+    // main with the gameController (never started), the input controller, the message box and the message table
+    static main Scene()
+    {
+        TestWorld.Fresh("menu");
+        GM.transitLock = GM.winbaseON = GM.blackScreenON = false;
+        var m = new GameObject("main").AddComponent<main>();
+        m.enabled = false;
+        var gc = new GameObject("gameController").AddComponent<gameController>();
+        gc.enabled = false;
+        gc.mainController = m;
+        m.GC = gc;
+        gc.Player0 = Rewired.ReInput.players.GetPlayer(0);
+        gc.audioSource = gc.gameObject.AddComponent<AudioSource>();
+        gc.SE = Enumerable.Range(0, 100).Select(i => new AudioClip()).ToArray();
+        m.frontCanvas = new GameObject("frontCanvas");
+        m.IC = Child(m.frontCanvas, "inputController").AddComponent<inputController>();
+        m.IC.GC = gc;
+        m.IC.mainController = m;
+        m.IC.CursorObj = new GameObject("cursor");
+        m.IC.CursorObj.SetActive(false);
+        Child(m.frontCanvas, "play/playListPanel/btngroup/scroll/Panel/btn5").AddComponent<controllerButton>();
+        Child(m.frontCanvas, "topPanel/shopPanel");
+        m.IC.init();
+        m.mainMessage = new GameObject("message").AddComponent<messageView>();
+        m.mainMessage.comment = Child(m.mainMessage.gameObject, "comment").AddComponent<Text>();
+        m.loadMessage();
+        return m;
+    }
+
+    // the question box, hidden until asked
+    static dialog Dialog(main m)
+    {
+        m.mainDialog = new GameObject("dialog").AddComponent<dialog>();
+        m.mainDialog.comment = Child(m.mainDialog.gameObject, "comment").AddComponent<Text>();
+        m.mainDialog.nodeItemList = Child(m.mainDialog.gameObject, "items");
+        m.mainDialog.gameObject.AddComponent<CanvasGroup>();
+        foreach (string part in new[] { "waku/input", "waku/page", "waku/OK/Text", "waku/CANCEL/Text" })
+        {
+            Child(m.mainDialog.gameObject, part).AddComponent<Text>();
+        }
+        m.mainDialog.transform.Find("waku/OK").gameObject.AddComponent<controllerButton>();
+        m.mainDialog.transform.Find("waku/CANCEL").gameObject.AddComponent<controllerButton>();
+        m.mainDialog.gameObject.SetActive(false);
+        return m.mainDialog;
+    }
+
+    // playWinCardDetail.clickID copies the card's id with its notice; a share to an app this machine lacks says so
+    // (a guest is asked to sign in first).
+    [Fact]
+    public void ACopiedCardIdIsOnTheClipboardAndAShareWithoutTheAppSaysSo()
+    {
+        main m = Scene();
+        m.helpView = new GameObject("helpView").AddComponent<helpView>();
+        Child(m.helpView.gameObject, "Text").AddComponent<Text>();
+        var detail = new GameObject("cardWinDetail").AddComponent<playWinCardDetail>();
+        detail.mainController = m;
+        Set(detail, "card", new dungeonCard("cave", "", 5, 5) { id = 3077 });
+        var share = new GameObject("sharing").AddComponent<SharingHelper>();
+        share.ui = Child(share.gameObject, "ui");
+        share.bg = share.gameObject.AddComponent<Image>();
+        share.canvasGroup = share.gameObject.AddComponent<CanvasGroup>();
+        FrameLoop.RunFrames(1);
+
+        detail.clickID();
+        MSDKHelper.MSDKHandler.platform = MSDKHelper.eLoginPlatform.ePlatform_Guest;
+        share.Show();
+        Assert.Equal("请登录微信/QQ再分享！", m.mainMessage.comment.text);
+        m.mainMessage.clickOK();
+        MSDKHelper.MSDKHandler.platform = MSDKHelper.eLoginPlatform.ePlatform_Weixin;
+        share.Show();
+        FrameLoop.Run(0.5f);
+        share.ClickWX();
+
+        Assert.True(FrameLoop.RunUntil(() => m.mainMessage.comment.text == "未安装微信", 5));
+        Assert.Equal("*3077", GUIUtility.systemCopyBuffer);
+        Assert.Equal(GM.message[365], m.helpView.transform.Find("Text").GetComponent<Text>().text);
+        Assert.Equal(SharingHelper.sceneID, m.IC.scene);
+    }
+}
