@@ -94,4 +94,27 @@ public class MenuTests
         Assert.Equal(GM.message[365], m.helpView.transform.Find("Text").GetComponent<Text>().text);
         Assert.Equal(SharingHelper.sceneID, m.IC.scene);
     }
+
+    // inputController.moveScene as the screens call it: a menu selects its saved button, its cursor shown only once a
+    // controller was used; play (99) takes the game's map and no cursor; the sign-in window (29) has its slot too.
+    [Fact]
+    public void AMenuSceneSelectsItsSavedButtonAndShowsTheCursorOnlyAfterControllerInput()
+    {
+        inputController ic = Scene().IC;
+
+        ic.moveScene(13);
+        Assert.Same(ic.savedPoint[13], ic.nowSelectedBtn);
+        Assert.False(ic.CursorObj.activeSelf);
+        Assert.False(ic.showCursor()); // the first controller input only brings the cursor
+        Assert.True(ic.CursorObj.activeSelf);
+        ic.moveScene(99);
+        Assert.True(ic.gameMode);
+        Assert.False(ic.CursorActive);
+        ic.moveScene(MSDKLogin.sceneID);
+
+        Assert.False(ic.gameMode);
+        Assert.True(ic.CursorActive);
+        Assert.Same(ic.savedPoint[MSDKLogin.sceneID], ic.nowSelectedBtn);
+        Assert.Equal(99, ic.lastScene);
+    }
 }
