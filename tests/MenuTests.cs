@@ -7,6 +7,7 @@ using System.Net.Http;
 using System.Net.Sockets;
 using System.Reflection;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading;
 using UnityEngine;
 using UnityEngine.UI;
@@ -116,5 +117,86 @@ public class MenuTests
         Assert.True(ic.CursorActive);
         Assert.Same(ic.savedPoint[MSDKLogin.sceneID], ic.nowSelectedBtn);
         Assert.Equal(99, ic.lastScene);
+    }
+
+    // config.clickTransfer, the question answered OK: the user data and each dungeon go up, the key comes back and the
+    // local data is cleared. config.clickRetrive: a short ID or a PW not 5 long is refused unsent; the ID and key bring the
+    // files back. apiController's local server is 127.0.0.1:31111 (GM.DEBUG && GM.LOCAL): the test listens there.
+    [Fact]
+    public void TransferUploadsAndClearsTheDataAndTheKeyRestoresIt()
+    {
+        main m = Scene();
+        Dialog(m);
+        var screen = new GameObject("blackScreen");
+        screen.AddComponent<Image>();
+        Child(screen, "connect");
+        m.GC.blackScreen = screen.AddComponent<blackScreen>();
+        m.GC.blackScreen.enabled = false;
+        m.GC.blackScreen.screen = screen.AddComponent<CanvasGroup>();
+        m.api = new GameObject("api").AddComponent<apiController>();
+        m.api.mainController = m;
+        new GameObject("CloudSave").AddComponent<CloudSave>();
+        MSDKHelper.MSDKHandler.IsLoggedIn = false;
+        var panel = new GameObject("configPanel");
+        foreach (string n in new[] { "transferView/comment", "transferView/id", "transferView/pw" }) Child(panel, n).AddComponent<Text>();
+        Child(panel, "transferView").SetActive(false);
+        InputField id = Child(panel, "configGroup/pnl/base4/InputFieldID").AddComponent<InputField>();
+        InputField pw = Child(panel, "configGroup/pnl/base4/InputField").AddComponent<InputField>();
+        var c = panel.AddComponent<config>();
+        c.enabled = false;
+        c.mainController = m;
+        GM.MyData.userId = "u0123456789";
+        GM.MyData.gold = 4321;
+        var card = new dungeonCard("cave", "", 5, 5);
+        Assert.True(card.save() && new mapDataLocal(card).saveMapData());
+        string dir = card.getName(), db = Path.Combine(Application.persistentDataPath, "playdata.db");
+        File.WriteAllText(db, "plays");
+        // the server gives back what went up: the files as they were, and the prefs sent
+        var files = new Dictionary<string, byte[]> { ["user/playdata.db"] = File.ReadAllBytes(db) };
+        foreach (string f in new[] { "card.bin", "map.bin" }) files[dir + "/" + f] = File.ReadAllBytes(GM.getPath() + dir + "/" + f);
+        using var server = new Listener(r => files.TryGetValue(r.path.Replace("/up/bin/migration/KEY12/", ""), out byte[] b) ? b : Encoding.UTF8.GetBytes(r.path switch
+        {
+            "/Api/Migration/getKey" => "KEY12",
+            "/Api/Migration/getDownloadList" => "KEY12|||user," + dir + "|||user/prefs,user/playdata.db," + dir + "/card.bin," + dir + "/map.bin",
+            _ => "1",
+        }), 31111);
+        Text shownPw = panel.transform.Find("transferView/pw").GetComponent<Text>();
+
+        GM.DEBUG = GM.LOCAL = true;
+        try
+        {
+            c.clickTransfer();
+            FrameLoop.Run(0.5f);
+            m.mainDialog.clickOK();
+            Assert.True(FrameLoop.RunUntil(() => shownPw.gameObject.activeInHierarchy, 10));
+            Assert.Equal("PW:KEY12", shownPw.text);
+            Assert.False(Directory.Exists(GM.getPath() + dir) || File.Exists(db));
+            Assert.Equal(1000, GM.MyData.gold);
+            var uploads = server.got.FindAll(r => r.path == "/Api/Migration/uploadFiles");
+            Assert.Equal(2, uploads.Count);
+            Assert.Contains(uploads, r => r.body.Contains("plays") && r.body.Contains("," + dir));
+            Assert.Contains(uploads, r => r.body.Contains(dir) && r.body.Contains("card.bin") && r.body.Contains("map.bin"));
+            string prefs = Regex.Match(uploads.Find(r => r.body.Contains("plays")).body, "name=\"?prefs\"?\r\n(?:.*\r\n)*?\r\n(.*?)\r\n--").Groups[1].Value;
+            files["user/prefs"] = Encoding.UTF8.GetBytes(prefs);
+            int sent = server.got.Count;
+            foreach (var (i, p) in new[] { ("u01234567", "KEY12"), ("u0123456789", "KEY1") })
+            {
+                m.mainMessage.comment.text = "";
+                id.text = i;
+                pw.text = p;
+                c.clickRetrive();
+                Assert.Equal(GM.message[42], m.mainMessage.comment.text);
+            }
+            Assert.Equal(sent, server.got.Count);
+            pw.text = "KEY12";
+            c.clickRetrive();
+            Assert.True(FrameLoop.RunUntil(() => m.mainDialog.comment.text == GM.message[43], 10));
+        }
+        finally { GM.DEBUG = GM.LOCAL = false; }
+        Assert.Equal(4321, GM.MyData.gold);
+        Assert.Equal("plays", File.ReadAllText(db));
+        Assert.Equal(files[dir + "/card.bin"], File.ReadAllBytes(GM.getPath() + dir + "/card.bin"));
+        Assert.Equal(files[dir + "/map.bin"], File.ReadAllBytes(GM.getPath() + dir + "/map.bin"));
+        Assert.Contains(server.got, r => r.path == "/Api/Migration/finish" && r.body.Contains("u0123456789") && r.body.Contains("KEY12"));
     }
 }
