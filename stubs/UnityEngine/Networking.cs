@@ -13,7 +13,15 @@ namespace UnityEngine.Networking
 {
     public class UnityWebRequest : IDisposable
     {
-        internal static readonly HttpClient client = new HttpClient(new HttpClientHandler { UseCookies = false }) { Timeout = Timeout.InfiniteTimeSpan };
+        internal static readonly HttpClient client = new HttpClient(new HttpClientHandler { UseCookies = false, Proxy = new DefaultProxyNow() }) { Timeout = Timeout.InfiniteTimeSpan };
+
+        /// <summary>HttpClient.DefaultProxy as it is at each request (a handler's own default is fixed at its first request).</summary>
+        sealed class DefaultProxyNow : System.Net.IWebProxy
+        {
+            public System.Net.ICredentials Credentials { get => HttpClient.DefaultProxy.Credentials; set => HttpClient.DefaultProxy.Credentials = value; }
+            public Uri GetProxy(Uri destination) => HttpClient.DefaultProxy.GetProxy(destination);
+            public bool IsBypassed(Uri host) => HttpClient.DefaultProxy.IsBypassed(host);
+        }
 
         readonly HttpMethod method;
         readonly HttpContent content;
