@@ -199,4 +199,54 @@ public class MenuTests
         Assert.Equal(files[dir + "/map.bin"], File.ReadAllBytes(GM.getPath() + dir + "/map.bin"));
         Assert.Contains(server.got, r => r.path == "/Api/Migration/finish" && r.body.Contains("u0123456789") && r.body.Contains("KEY12"));
     }
+
+    // main.CheckAppVersion, as main.Start calls it, against the installed version (the engine's Application.version):
+    // the same newest version asks nothing, a newer one asks for the update. Its fixed host is reached only through the
+    // test's web proxy on 127.0.0.1, which answers any address.
+    [Fact]
+    public void ANewerVersionAsksForTheUpdateAndTheSameVersionDoesNot()
+    {
+        dialog question = Dialog(Scene());
+        var answers = new Queue<string>(new[] { "1.2.10", "1.3.0" });
+        var asked = new List<string>();
+        var proxy = new TcpListener(IPAddress.Loopback, 0);
+        proxy.Start();
+        new Thread(() =>
+        {
+            try
+            {
+                while (true)
+                {
+                    using TcpClient c = proxy.AcceptTcpClient();
+                    var read = new StreamReader(c.GetStream());
+                    asked.Add(read.ReadLine());
+                    while (read.ReadLine() != "") { }
+                    string body = "{\"androidVersion\":\"" + answers.Dequeue() + "\"}";
+                    c.GetStream().Write(Encoding.UTF8.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: " + body.Length + "\r\nConnection: close\r\n\r\n" + body));
+                }
+            }
+            catch (Exception) { } // stopped
+        }) { IsBackground = true }.Start();
+        IWebProxy system = HttpClient.DefaultProxy;
+        HttpClient.DefaultProxy = new WebProxy("http://" + proxy.LocalEndpoint);
+        Environment.SetEnvironmentVariable("UNITY_APP_VERSION", "1.2.10");
+        MethodInfo check = typeof(main).GetMethod("CheckAppVersion", BindingFlags.NonPublic | BindingFlags.Instance);
+
+        try
+        {
+            check.Invoke(main.Instance, null);
+            Assert.False(FrameLoop.RunUntil(() => question.gameObject.activeSelf, 1));
+            check.Invoke(main.Instance, null);
+            Assert.True(FrameLoop.RunUntil(() => question.gameObject.activeSelf, 10));
+        }
+        finally
+        {
+            HttpClient.DefaultProxy = system;
+            proxy.Stop();
+            Environment.SetEnvironmentVariable("UNITY_APP_VERSION", null);
+        }
+        Assert.Contains("请您更新应用到最新版本", question.comment.text);
+        Assert.Equal("更新版本", question.transform.Find("waku/OK/Text").GetComponent<Text>().text);
+        Assert.Equal(2, asked.Count(a => a == "GET http://www.version-host.example/resource/ClientVersion.json HTTP/1.1"));
+    }
 }
