@@ -14,7 +14,7 @@ public class StartTests
     // the child at path, made where missing
 
     // main with what the scene wires to it: gameController (never started), the input controller and the message box
-    static main Scene()
+    internal static main Scene()
     {
         // the engine makes the folder before the game starts
         TestWorld.Fresh("start");
@@ -41,7 +41,7 @@ public class StartTests
         return m;
     }
 
-    static topPanel TopPanel(main m)
+    internal static topPanel TopPanel(main m)
     {
         GameObject go = Child(m.frontCanvas, "topPanel");
         go.SetActive(false);
@@ -56,6 +56,25 @@ public class StartTests
         top.diamondViewer.topUpList = new GameObject("topUpList").AddComponent<TopUpList>();
         new GameObject("MSDKRequest").AddComponent<MSDKRequest>();
         return top;
+    }
+
+    // the question box (OK and Cancel) and the connecting overlay, as main and gameController hold them
+    internal static void Boxes(main m)
+    {
+        m.mainDialog = new GameObject("dialog").AddComponent<dialog>();
+        m.mainDialog.comment = Child(m.mainDialog.gameObject, "comment").AddComponent<Text>();
+        m.mainDialog.nodeItemList = Child(m.mainDialog.gameObject, "items");
+        m.mainDialog.gameObject.AddComponent<CanvasGroup>();
+        foreach (string part in new[] { "waku/input", "waku/page", "waku/OK/Text", "waku/CANCEL/Text" }) Child(m.mainDialog.gameObject, part).AddComponent<Text>();
+        Child(m.mainDialog.gameObject, "waku/OK").AddComponent<controllerButton>();
+        Child(m.mainDialog.gameObject, "waku/CANCEL").AddComponent<controllerButton>();
+        var black = new GameObject("blackScreen");
+        black.AddComponent<Image>();
+        black.AddComponent<CanvasGroup>();
+        Child(black, "connect");
+        Child(black, "Text").AddComponent<Text>();
+        m.blackscreen = m.GC.blackScreen = black.AddComponent<blackScreen>();
+        m.SteamController = m.gameObject.AddComponent<SteamController>();
     }
 
     [Fact]
