@@ -5,7 +5,8 @@ using UnityEngine.UI;
 using Xunit;
 using static TestWorld;
 
-// The gold screens under the top panel: the bank (guildPanel) against apiController's local server at 127.0.0.1:31111.
+// The gold screens under the top panel: the gold shop (shopPanel), and the bank (guildPanel) against apiController's local
+// server at 127.0.0.1:31111.
 public class ShopTests
 {
     static byte[] Packed(object o)
@@ -74,27 +75,113 @@ public class ShopTests
         Assert.Contains("k123456789", withdraw[1].body);
     }
 
-    // the player opens the bank, its sales tab, presses collect (nothing deposited), then again once there is a deposit
+    // the player opens the bank (on its quest tab), its sales tab, presses collect (nothing deposited), then again once
+    // there is a deposit; each tab's request ends (the connecting overlay gone) before the next press
     static void Collect(guildPanel bank, Listener server, Action deposit)
     {
+        Func<string, int> sent = path => server.got.Count(r => r.path.StartsWith(path));
         bank.showStart();
-        FrameLoop.Run(0.5f);
+        Assert.True(FrameLoop.RunUntil(() => sent("/SysApi/GetGamerMissions") == 1 && !GM.blackScreenON, 10));
         bank.setTab(0);
-        Assert.True(FrameLoop.RunUntil(() => server.got.Any(r => r.path == "/Api/User/getDepositList"), 10));
-        FrameLoop.Run(0.5f);
-        int sent = server.got.Count;
+        Assert.True(FrameLoop.RunUntil(() => sent("/Api/User/getDepositList") == 1 && !GM.blackScreenON, 10));
         bank.clickOK();
+        Assert.False(GM.blackScreenON); // no connecting overlay: no request
         FrameLoop.Run(1f);
-        Assert.Equal(sent, server.got.Count);
+        Assert.Equal(2, server.got.Count);
 
         deposit();
         bank.setTab(1);
-        FrameLoop.Run(1f);
+        Assert.True(FrameLoop.RunUntil(() => sent("/SysApi/GetGamerMissions") == 2 && !GM.blackScreenON, 10));
         bank.setTab(0);
-        Assert.True(FrameLoop.RunUntil(() => GM.MyData.depositGold == 300, 10));
-        FrameLoop.Run(0.5f);
+        Assert.True(FrameLoop.RunUntil(() => GM.MyData.depositGold == 300 && !GM.blackScreenON, 10));
         bank.clickOK();
         Assert.True(FrameLoop.RunUntil(() => GM.MyData.depositGold == 0, 10));
+    }
+
+    // The shop: a part (the event tab: only event parts have a price) bought with too little gold shows message 5; bought
+    // with enough, and a body from the body tab, each takes its price from the gold and is owned.
+    [Fact]
+    public void TheShopSellsAPartAndABodyForGoldAndRefusesWithTooLittle()
+    {
+        main m = StartTests.Scene();
+        m.loadMessage();
+        CsvDataCached.CachedCsvFile<IdleBodyCsvData>("CSV/IdleBody");
+        CsvDataCached.CachedCsvFile<MappartsCsvData>("CSV/Mapparts");
+        topPanel top = StartTests.TopPanel(m);
+        StartTests.Boxes(m);
+        top.gameObject.SetActive(true);
+        new GameObject("CloudSave").AddComponent<CloudSave>();
+        m.helpView = new GameObject("help").AddComponent<helpView>();
+        Child(m.helpView.gameObject, "Text").AddComponent<Text>();
+        // the list cells the shop copies, and the body models (one on sale with a picture, the others hidden)
+        foreach (string cell in new[] { "UIparts/shopParts", "UIparts/shopPartsBody" })
+        {
+            var prefab = (GameObject)Resources.Load(cell);
+            prefab.AddComponent<Image>();
+            prefab.AddComponent<Button>();
+            prefab.AddComponent<controllerButton>();
+            prefab.AddComponent<shopBtn>();
+            Child(prefab, "image").AddComponent<Image>();
+            foreach (string text in new[] { "name", "Desc", "price/Text" }) Child(prefab, text).AddComponent<Text>();
+            Child(prefab, "price/c");
+        }
+        for (int i = 1; i < 100; i++)
+        {
+            var model = (GameObject)Resources.Load("players/p" + i + "/player");
+            Child(model, "body");
+            var data = model.AddComponent<bodyData>();
+            data.ID = i;
+            data.visible = i == 3;
+        }
+        var heroView = (GameObject)Resources.Load("heroview");
+        Child(heroView, "hero");
+        Child(heroView, "Camera").AddComponent<Camera>().targetTexture = new RenderTexture(170, 170, 24);
+        var player = new GameObject("playerController").AddComponent<playerController>();
+        player.enabled = false;
+        Set(player, "GC", m.GC);
+        m.GC.playerScript = player;
+        GameObject go = Child(top.gameObject, "shopPanel");
+        foreach (string text in new[] { "gold/info", "title", "tablist/GridGroup/btn0/tx", "tablist/GridGroup/btn1/tx", "tablist/GridGroup/btn2/tx" }) Child(go, text).AddComponent<Text>();
+        for (int i = 0; i < 3; i++) Child(go, "tablist/GridGroup/btn" + i).AddComponent<Image>();
+        Child(go, "gold").AddComponent<goldviewer>();
+        Child(go, "filebox").AddComponent<ScrollRect>();
+        Child(go, "filebox/GridGroup").AddComponent<GridLayoutGroup>();
+        var shop = go.AddComponent<shopPanel>();
+        shop.mainController = m;
+        GM.MyData.gold = 0;
+        GM.ScreenWidth = 1955; // as main.setOrienLandPort sets it for the 1920x1080 landscape screen
+
+        shop.showStart();
+        FrameLoop.Run(1f);
+        shop.setTab(1);
+        Transform part = Buy(go, 0);
+        Assert.Equal(GM.message[5], m.mainMessage.comment.text);
+        m.mainMessage.clickOK();
+        GM.MyData.gold = 5000;
+        int id = part.GetComponent<shopBtn>().myid, price = part.GetComponent<shopBtn>().myPrice;
+        Assert.False(GM.MyData.checkParts(id));
+        Buy(go, 0);
+        Assert.True(GM.MyData.checkParts(id));
+        Assert.Equal(5000 - price, GM.MyData.gold);
+        Assert.Equal(GM.message[619], part.Find("price/Text").GetComponent<Text>().text);
+
+        shop.setTab(2);
+        Transform body = Buy(go, 0);
+        Assert.True(GM.MyData.checkBody(3));
+        Assert.Equal(5000 - price - 900, GM.MyData.gold);
+        Assert.Equal(GM.zeroText(GM.MyData.gold, 9), go.transform.Find("gold/info").GetComponent<Text>().text);
+    }
+
+    // the cell's button pressed once the list is up, and the question answered OK
+    static Transform Buy(GameObject shop, int cell)
+    {
+        Transform t = null;
+        Assert.True(FrameLoop.RunUntil(() => shop.transform.Find("filebox").gameObject.activeSelf && (t = shop.transform.Find("filebox/GridGroup/p" + cell)) != null, 10));
+        t.GetComponent<Button>().onClick.Invoke();
+        FrameLoop.Run(0.5f);
+        main.Instance.mainDialog.clickOK();
+        FrameLoop.Run(0.5f);
+        return t;
     }
 
     static byte[] Encoding(string s) => System.Text.Encoding.UTF8.GetBytes(s);
