@@ -111,8 +111,6 @@ public class ShopTests
         StartTests.Boxes(m);
         top.gameObject.SetActive(true);
         new GameObject("CloudSave").AddComponent<CloudSave>();
-        m.helpView = new GameObject("help").AddComponent<helpView>();
-        Child(m.helpView.gameObject, "Text").AddComponent<Text>();
         // the list cells the shop copies, and the body models (one on sale with a picture, the others hidden)
         foreach (string cell in new[] { "UIparts/shopParts", "UIparts/shopPartsBody" })
         {

@@ -58,7 +58,7 @@ public class StartTests
         return top;
     }
 
-    // the question box (OK and Cancel) and the connecting overlay, as main and gameController hold them
+    // the question box (OK and Cancel), the help line and the connecting overlay, as main and gameController hold them
     internal static void Boxes(main m)
     {
         m.mainDialog = new GameObject("dialog").AddComponent<dialog>();
@@ -75,6 +75,43 @@ public class StartTests
         Child(black, "Text").AddComponent<Text>();
         m.blackscreen = m.GC.blackScreen = black.AddComponent<blackScreen>();
         m.SteamController = m.gameObject.AddComponent<SteamController>();
+        m.helpView = new GameObject("help").AddComponent<helpView>();
+        Child(m.helpView.gameObject, "Text").AddComponent<Text>();
+    }
+
+    // the sign-in window, hidden
+    static GameObject Login(topPanel top)
+    {
+        var login = new GameObject("msdk_login");
+        login.SetActive(false);
+        top.msdk_login = login.AddComponent<MSDKLogin>();
+        top.msdk_login.LoginButton = Child(login, "buttons");
+        top.msdk_login.LoginButton.SetActive(false);
+        top.msdk_login.perMissionObject = top.msdk_login.objFirstProtocol = top.msdk_login.objGameCenterButton = top.msdk_login.objGuestButton = Child(login, "other");
+        top.msdk_login.toggleRead = Child(login, "read").AddComponent<Toggle>();
+        return login;
+    }
+
+    // the settings panel as the scene holds it, with the map editor's cameras that its start reads
+    static config ConfigPanel(main m)
+    {
+        if (m.editMap == null)
+        {
+            var editMap = new GameObject("editMap");
+            editMap.SetActive(false);
+            m.editMap = editMap.AddComponent<editMapController>();
+            var cam = new GameObject("camera");
+            cam.AddComponent<MK.Glow.MKGlowFree>();
+            m.editMap.mapCamera = m.editMap.capCamera = cam.AddComponent<Camera>();
+            m.GC.mainCameraRef = cam.AddComponent<camera>();
+        }
+        var go = new GameObject("configPanel");
+        go.SetActive(false);
+        Child(go, "configGroup/pnl/history/input").AddComponent<InputField>();
+        Child(go, "configGroup/pnl/language/drop").AddComponent<Dropdown>();
+        var c = go.AddComponent<config>();
+        c.mainController = m;
+        return c;
     }
 
     [Fact]
@@ -96,13 +133,7 @@ public class StartTests
         main m = Scene();
         topPanel top = TopPanel(m);
         new GameObject("CloudSave").AddComponent<CloudSave>();
-        var login = new GameObject("msdk_login");
-        login.SetActive(false);
-        top.msdk_login = login.AddComponent<MSDKLogin>();
-        top.msdk_login.LoginButton = Child(login, "buttons");
-        top.msdk_login.LoginButton.SetActive(false);
-        top.msdk_login.perMissionObject = top.msdk_login.objFirstProtocol = top.msdk_login.objGameCenterButton = top.msdk_login.objGuestButton = Child(login, "other");
-        top.msdk_login.toggleRead = Child(login, "read").AddComponent<Toggle>();
+        GameObject login = Login(top);
         MSDKHelper.MSDKHandler.IsLoggedIn = false;
 
         top.show();
@@ -153,24 +184,7 @@ public class StartTests
     public void SettingsSavedByTheConfigPanelAreReadBackAtTheNextStart()
     {
         main m = Scene();
-        var editMap = new GameObject("editMap");
-        editMap.SetActive(false);
-        m.editMap = editMap.AddComponent<editMapController>();
-        var cam = new GameObject("camera");
-        cam.AddComponent<MK.Glow.MKGlowFree>();
-        m.editMap.mapCamera = m.editMap.capCamera = cam.AddComponent<Camera>();
-        m.GC.mainCameraRef = cam.AddComponent<camera>();
-        config Panel()
-        {
-            var go = new GameObject("configPanel");
-            go.SetActive(false);
-            Child(go, "configGroup/pnl/history/input").AddComponent<InputField>();
-            Child(go, "configGroup/pnl/language/drop").AddComponent<Dropdown>();
-            var c = go.AddComponent<config>();
-            c.mainController = m;
-            return c;
-        }
-        config before = Panel();
+        config before = ConfigPanel(m);
         before.transform.Find("configGroup/pnl/history/input").GetComponent<InputField>().text = "50";
         GM.sound = false;
         GM.bgmVolume = 0.7f;
@@ -180,7 +194,7 @@ public class StartTests
         GM.sound = true;
         GM.bgmVolume = 0.2f;
         GM.CACHEMAX = 24;
-        Panel().initialize();
+        ConfigPanel(m).initialize();
 
         Assert.False(GM.sound);
         Assert.Equal(0f, AudioListener.volume);
@@ -212,5 +226,68 @@ public class StartTests
         Assert.True(started);
         Assert.Equal("游戏时间已到", m.mainMessage.comment.text);
         Assert.Contains("/SysApi/KeepPlay?gamerid=gamer", server.got.Select(r => r.path));
+    }
+
+    // Settings, change of user: answered Cancel nothing changes; answered OK the save (signed out) goes up to the cloud
+    // and the player is back at the sign-in window.
+    [Fact]
+    public void ChangingUserSignsOutAfterTheCloudSaveAndCancelKeepsThePlayerIn()
+    {
+        main m = Scene();
+        m.loadMessage();
+        GM.LANGUAGE = "简体中文"; // the sign-in window switches to it
+        topPanel top = TopPanel(m);
+        Boxes(m);
+        GameObject login = Login(top);
+        var player = new GameObject("playerController").AddComponent<playerController>();
+        player.enabled = false;
+        player.VirtualPad = new GameObject("pad");
+        m.GC.playerScript = player;
+        using var server = new Listener(r => "{\"State\":200,\"Msg\":\"\",\"files\":[]}");
+        RequestBase<CloudRequest>.URLPrefix = RequestBase<HealthyPlayRequest>.URLPrefix = server.Prefix;
+        new GameObject("CloudRequest").AddComponent<CloudRequest>().GC = m.GC;
+        new GameObject("TestRequest").AddComponent<TestRequest>();
+        new GameObject("RestartHelper").AddComponent<RestartHelper>();
+        new GameObject("HealthyPlayRequest").AddComponent<HealthyPlayRequest>();
+        var cloud = new GameObject("CloudSave").AddComponent<CloudSave>();
+        config c = m.configPanel = ConfigPanel(m);
+        c.initialize(); // as main.Start does
+        c.staffroll = new GameObject("staffroll").AddComponent<staffroll>();
+        c.staffroll.enabled = false;
+        var texts = "title myid shadow sound BGM/Text SE/Text message landscape history vpbig vp vp/desc flick flick/desc flick/reset/Text flick/low flick/high base4/desc base4/desc2 base4/transfer/text base4/retrive/text base4/InputFieldID/Placeholder base4/InputField/Placeholder tapmode tapmode/on/desc tapmode/off/desc buttonGroup/quit/Text buttonGroup/changeLogin/Text";
+        foreach (string t in texts.Split(' ')) Child(c.gameObject, t.StartsWith("title") || t.StartsWith("myid") ? t : "configGroup/pnl/" + t).AddComponent<Text>();
+        foreach (string b in new[] { "quit", "changeLogin" }) Child(c.gameObject, "configGroup/pnl/buttonGroup/" + b).AddComponent<Button>();
+        for (int i = 0; i < 4; i++) Child(c.gameObject, "configGroup/pnl/landscape/Image" + i).AddComponent<Image>();
+        foreach (string t in "shadow sound message 隐私权限/手机状态 隐私权限/数据存储 vp tapmode vpbig".Split(' ')) { Child(c.gameObject, "configGroup/pnl/" + t + "/on"); Child(c.gameObject, "configGroup/pnl/" + t + "/off"); }
+        // signed in: the sign-in service answered and the cloud save was loaded
+        MSDKHelper.MSDKHandler.IsLoggedIn = true;
+        GM.MyData.IsAccountLogined = true;
+        bool? loaded = null;
+        cloud.Load((ok, msg) => loaded = ok);
+        Assert.True(FrameLoop.RunUntil(() => loaded == true, 10));
+        c.showStart();
+        FrameLoop.Run(0.5f);
+        int sent = server.got.Count;
+
+        c.OnChangeUserNameHandler();
+        FrameLoop.Run(0.5f);
+        m.mainDialog.clickCancel();
+        FrameLoop.Run(1.5f);
+        Assert.True(GM.MyData.IsAccountLogined && MSDKHelper.MSDKHandler.IsLoggedIn);
+        Assert.Equal(sent, server.got.Count);
+        Assert.False(login.activeSelf);
+
+        c.OnChangeUserNameHandler();
+        FrameLoop.Run(0.5f);
+        m.mainDialog.clickOK();
+        Assert.True(FrameLoop.RunUntil(() => login.activeSelf, 10));
+
+        Assert.Equal(0, PlayerPrefs.GetInt("AccountLogined", 1));
+        Assert.False(MSDKHelper.MSDKHandler.IsLoggedIn);
+        Assert.Contains(server.got, r => r.path == "/SysApi/SaveProgress" && r.body.Contains("savedata"));
+        Assert.True(top.msdk_login.LoginButton.activeSelf);
+        Assert.Equal("登出成功！", m.mainMessage.comment.text);
+        FrameLoop.Run(0.5f);
+        Assert.False(c.gameObject.activeSelf);
     }
 }
