@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Text;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 using static TestWorld;
 
@@ -140,5 +141,56 @@ public class DungeonListTests
         Assert.Equal("mapData.bin", File.ReadAllText(folder + "mapData.bin"));
         Assert.Equal("thumb.png", File.ReadAllText(folder + "thumb.png"));
         Assert.False(File.Exists(folder + "map.bin"));
+    }
+
+    // playWinSetStar, from a listed dungeon's detail: OK with no star tapped sends nothing; 3 stars are kept in
+    // playdata.db and sent to the server.
+    [Fact]
+    public void RatingADungeonKeepsAndSendsItsStarsAndNothingForNone()
+    {
+        main m = StartTests.Scene();
+        m.loadMessage();
+        GM.MyData.userId = "u7";
+        m.api = new GameObject("api").AddComponent<apiController>();
+        new GameObject("CloudSave").AddComponent<CloudSave>();
+        using var server = new Listener(r => "1", 31111);
+        GameObject listGo = Child(m.frontCanvas, "playListPanel");
+        var list = listGo.AddComponent<playDungeonList>();
+        list.GC = m.GC; // as the list's show() sets them
+        list.mainController = m;
+        Set(list, "card", new dungeonCard("rated", "", 6) { id = 3077 }); // as clickCard sets it from the search's page
+        GameObject starGo = Child(listGo, "detail/starWin");
+        starGo.SetActive(false);
+        for (int i = 0; i < 5; i++) Child(starGo, "infobox/s" + i + "/on").AddComponent<Image>();
+        Child(starGo, "infobox/OK/tx").AddComponent<Text>();
+        Child(starGo, "infobox/OK").AddComponent<controllerButton>();
+        Child(starGo, "infobox/close/Text").AddComponent<Text>();
+        var star = starGo.AddComponent<playWinSetStar>();
+        star.mainController = m; // its showStart reads it before its show() sets it
+        star.playDungeonListRef = list;
+        GM.DEBUG = GM.LOCAL = true;
+        try
+        {
+            star.showStart(3077);
+            FrameLoop.Run(0.5f);
+            star.clickOKBtn();
+            FrameLoop.Run(0.5f);
+            Assert.Empty(server.got);
+
+            star.showStart(3077);
+            FrameLoop.Run(0.5f);
+            star.clickStar(3);
+            star.clickOKBtn();
+            Assert.True(FrameLoop.RunUntil(() => server.got.Count > 0, 10));
+            Assert.False(FrameLoop.RunUntil(() => server.got.Count > 1, 1)); // one rating sent, not two
+        }
+        finally { GM.DEBUG = GM.LOCAL = false; }
+
+        Assert.Equal("/Api/Play/star", server.got[0].path);
+        Assert.Matches("name=\"?star\"?\r\n(?:.*\r\n)*?\r\n3\r\n", server.got[0].body);
+        Assert.Contains("3077", server.got[0].body);
+        var db = new connectDB();
+        Assert.Equal(3, db.getStar(3077));
+        db.close();
     }
 }
