@@ -35,12 +35,11 @@ namespace UnityEngine
         public static int targetFrameRate { get; set; } = -1;
         public static RuntimePlatform platform => OperatingSystem.IsWindows() ? RuntimePlatform.WindowsPlayer : OperatingSystem.IsMacOS() ? RuntimePlatform.OSXPlayer : RuntimePlatform.LinuxPlayer;
 
-        // env UNITY_SYSTEM_LANGUAGE (a SystemLanguage name), else the user's culture
+        // the user's culture
         public static SystemLanguage systemLanguage
         {
             get
             {
-                if (Enum.TryParse(Env("UNITY_SYSTEM_LANGUAGE") ?? "", out SystemLanguage l)) return l;
                 var c = CultureInfo.CurrentUICulture;
                 switch (c.TwoLetterISOLanguageName)
                 {
@@ -69,7 +68,7 @@ namespace UnityEngine
         }
     }
 
-    public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16 }
+    public enum RuntimePlatform { OSXPlayer = 1, WindowsPlayer = 2, Android = 11, LinuxPlayer = 13 }
 
     public enum SystemLanguage
     {

@@ -20,7 +20,7 @@ namespace UnityEngine
             get
             {
                 foreach (var c in FindObjectsOfType<Camera>())
-                    if (c.isActiveAndEnabled && c.CompareTag("MainCamera")) return c;
+                    if (c.enabled && c.gameObject.activeInHierarchy && c.CompareTag("MainCamera")) return c;
                 return null;
             }
         }

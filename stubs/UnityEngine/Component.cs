@@ -109,14 +109,12 @@ namespace UnityEngine
                 else if (onEnableCalled) { onEnableCalled = false; Call("OnDisable"); }
             }
         }
-        public bool isActiveAndEnabled => m_enabled && m_gameObject != null && m_gameObject.activeInHierarchy;
         internal override bool isEnabledForLoop => m_enabled;
     }
 
     public class MonoBehaviour : Behaviour
     {
         public bool useGUILayout { get; set; } = true;
-        public static void print(object message) => Debug.Log(message);
 
         // ---- coroutines ----
         internal readonly List<Coroutine> coroutines = new List<Coroutine>();
@@ -298,8 +296,6 @@ namespace UnityEngine
 
     public class RectTransform : Transform
     {
-        public Vector2 anchorMin { get; set; } = new Vector2(0.5f, 0.5f);
-        public Vector2 anchorMax { get; set; } = new Vector2(0.5f, 0.5f);
         public Vector2 pivot { get; set; } = new Vector2(0.5f, 0.5f);
         public Vector2 sizeDelta { get; set; } = new Vector2(100f, 100f);
         // the anchors' reference point is taken as the parent's origin: anchoredPosition is the local x/y
@@ -312,7 +308,7 @@ namespace UnityEngine
         public Rect rect => new Rect(-pivot.x * sizeDelta.x, -pivot.y * sizeDelta.y, sizeDelta.x, sizeDelta.y);
         internal override void CopyLayout(Transform o)
         {
-            if (o is RectTransform r) { anchorMin = r.anchorMin; anchorMax = r.anchorMax; pivot = r.pivot; sizeDelta = r.sizeDelta; }
+            if (o is RectTransform r) { pivot = r.pivot; sizeDelta = r.sizeDelta; }
         }
     }
 }

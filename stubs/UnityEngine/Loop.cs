@@ -94,9 +94,7 @@ namespace UnityEngine
     {
         internal bool m_isDone;
         public virtual bool isDone => m_isDone;
-        public virtual float progress => isDone ? 1f : 0f;
-        public event Action<AsyncOperation> completed;
-        internal void Complete() { m_isDone = true; completed?.Invoke(this); }
+        internal void Complete() { m_isDone = true; }
     }
 
     public static class Time

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's web requests (UnityEngine.Networking, WWW, WWWForm), doing real HTTP through HttpClient.
+// Stand-in for the Unity engine's web requests (UnityEngine.Networking, WWW), doing real HTTP through HttpClient.
 // A request runs on a worker thread; its AsyncOperation is done when the answer (or the failure) is in, so a coroutine
 // that yields on it goes on in the first frame after that. WWW also reads file:// addresses and local paths.
 using System;
@@ -31,7 +31,7 @@ namespace UnityEngine.Networking
         public string url { get; set; }
         /// <summary>Seconds; 0 waits for ever.</summary>
         public int timeout { get; set; }
-        public DownloadHandler downloadHandler { get; set; } = new DownloadHandlerBuffer();
+        public DownloadHandler downloadHandler { get; set; } = new DownloadHandler();
         public long responseCode { get; private set; }
         public string error { get; private set; }
         public bool isDone => done;
@@ -113,7 +113,6 @@ namespace UnityEngine.Networking
         public string text => received == null ? "" : Encoding.UTF8.GetString(received);
     }
 
-    public sealed class DownloadHandlerBuffer : DownloadHandler { }
 
     public interface IMultipartFormSection
     {
@@ -154,7 +153,6 @@ namespace UnityEngine.Networking
 
 namespace UnityEngine
 {
-    public class WWWForm { }
 
     /// <summary>Fetches an address at once on a worker thread: http(s) through HttpClient, file:// and plain paths from disk.</summary>
     public class WWW : CustomYieldInstruction

@@ -108,9 +108,7 @@ namespace UnityEngine.UI
     public class InputField : Selectable
     {
         public class OnChangeEvent : Events.UnityEvent<string> { }
-        public class SubmitEvent : Events.UnityEvent<string> { }
         public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
-        public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
         string m_Text = "";
         public string text
         {
@@ -120,12 +118,7 @@ namespace UnityEngine.UI
         public int characterLimit { get; set; }
         public bool isFocused { get; private set; }
         public void ActivateInputField() { isFocused = true; }
-        public void DeactivateInputField()
-        {
-            if (!isFocused) return;
-            isFocused = false;
-            onEndEdit.Invoke(m_Text);
-        }
+        public void DeactivateInputField() { isFocused = false; }
     }
     public class ScrollRect : MonoBehaviour, EventSystems.IBeginDragHandler, EventSystems.IDragHandler, EventSystems.IEndDragHandler
     {
@@ -148,9 +141,6 @@ namespace UnityEngine.UI
         public Vector2 spacing { get; set; }
     }
     public class VerticalLayoutGroup : MonoBehaviour { }
-    public class BaseMeshEffect : MonoBehaviour { }
-    public class Shadow : BaseMeshEffect { }
-    public class Outline : Shadow { }
 }
 namespace UnityEngine
 {
@@ -162,7 +152,6 @@ namespace UnityEngine
     {
         public float alpha { get; set; } = 1f;
         public bool interactable { get; set; } = true;
-        public bool blocksRaycasts { get; set; } = true;
     }
     public static class RectTransformUtility
     {
@@ -194,7 +183,6 @@ namespace UnityEngine.EventSystems
     {
         public PointerEventData(EventSystem eventSystem) { }
         public Vector2 position { get; set; }
-        public Vector2 delta { get; set; }
     }
     public interface IBeginDragHandler { void OnBeginDrag(PointerEventData eventData); }
     public interface IDragHandler { void OnDrag(PointerEventData eventData); }
@@ -210,7 +198,6 @@ namespace UnityEngine.Events
     {
         readonly List<UnityAction> calls = new List<UnityAction>();
         public void AddListener(UnityAction call) { calls.Add(call); }
-        public void RemoveListener(UnityAction call) { calls.Remove(call); }
         public void RemoveAllListeners() { calls.Clear(); }
         // A copy is walked, so a listener may add or remove listeners while the event runs.
         public void Invoke() { foreach (UnityAction call in calls.ToArray()) call(); }
@@ -219,7 +206,6 @@ namespace UnityEngine.Events
     {
         readonly List<UnityAction<T0>> calls = new List<UnityAction<T0>>();
         public void AddListener(UnityAction<T0> call) { calls.Add(call); }
-        public void RemoveListener(UnityAction<T0> call) { calls.Remove(call); }
         public void RemoveAllListeners() { calls.Clear(); }
         public void Invoke(T0 arg0) { foreach (UnityAction<T0> call in calls.ToArray()) call(arg0); }
     }
