@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Text;
 using UnityEngine;
 using UnityEngine.UI;
@@ -192,5 +193,102 @@ public class DungeonListTests
         var db = new connectDB();
         Assert.Equal(3, db.getStar(3077));
         db.close();
+    }
+
+    // playWinCardDetail.clickRankingList shows the server's first clears, equal times at one rank, "No Name" for no
+    // name, the rest of ten rows faded. clickFork with too little gold shows message 5; with enough, OK, an empty slot
+    // picked in makeListPanel: the dungeon is downloaded and copied there as the player's own, and once the done
+    // message is closed the price (5 times the play price) is taken and /Api/User/payFromFork sent.
+    [Fact]
+    public void TheFirstClearListShowsTheServersRowsAndAForkCopiesTheDungeonIntoAnEmptySlot()
+    {
+        main m = StartTests.Scene();
+        m.loadMessage();
+        CsvDataCached.CachedCsvFile<TranslationReplaceCsvData>("CSV/TranslationReplace"); // as main loads it
+        StartTests.Boxes(m);
+        GM.MyData.userId = "u7";
+        m.api = new GameObject("api").AddComponent<apiController>();
+        new GameObject("CloudSave").AddComponent<CloudSave>();
+        dungeonCard card = SavedDungeon("cave"); // the published dungeon, as the server keeps its files
+        string folder = GM.getPath() + card.getName() + "/";
+        var files = new Dictionary<string, byte[]> { ["mapData.bin"] = new byte[] { 1 }, ["thumb.png"] = new byte[] { 2 } };
+        foreach (string f in new[] { "card.bin", "map.bin" }) files[f] = File.ReadAllBytes(folder + f);
+        Directory.Delete(folder, true);
+        var firsts = new List<firster> { new firster("ann", "u1", 6150), new firster("", "u2", 6150), new firster("cid", "u3", 7000) };
+        using var server = new Listener(r => r.path == "/Api/Play/getFirsterList" ? Packed(firsts)
+            : r.path.StartsWith("/up/bin/map/00000003000/3077/") ? files.GetValueOrDefault(r.path.Substring(29)) : Encoding.UTF8.GetBytes("1"), 31111);
+        var row = (GameObject)Resources.Load("UIParts/rankfast");
+        row.AddComponent<Image>();
+        foreach (string text in new[] { "rankno", "name", "time" }) Child(row, text).AddComponent<Text>();
+        foreach (string medal in new[] { "i1", "i2", "i3" }) Child(row, medal).SetActive(false);
+        var slot = (GameObject)Resources.Load("maker/dungeonFileCard");
+        foreach (string part in new[] { "Imagebase/tx", "name", "no" }) Child(slot, part).AddComponent<Text>();
+        Child(slot, "image").AddComponent<RawImage>();
+        Child(slot, "white");
+        slot.AddComponent<Image>();
+        slot.AddComponent<Button>();
+        slot.AddComponent<dungeonCardBtn>();
+        GameObject makeGo = Child(m.frontCanvas, "makeListPanel");
+        makeGo.SetActive(false);
+        foreach (string text in new[] { "title", "gold/info", "selectHeader/textbox/Text", "selectHeader/close/Text", "tablist/GridGroup/btn1/tx", "tablist/GridGroup/btn2/tx" }) Child(makeGo, text).AddComponent<Text>();
+        foreach (string image in new[] { "tablist/GridGroup/btn1", "tablist/GridGroup/btn2", "bar" }) Child(makeGo, image).AddComponent<Image>();
+        foreach (string part in new[] { "alert", "Scrollbar", "filebox/GridGroup" }) Child(makeGo, part);
+        Child(makeGo, "filebox").AddComponent<ScrollRect>();
+        Child(makeGo, "gold").AddComponent<goldviewer>();
+        var make = makeGo.AddComponent<makeListPanel>();
+        make.mainController = m; // its showStart reads it before its show() sets it
+        make.makePanel = Child(m.frontCanvas, "makePanel");
+        make.selectHeader = makeGo.transform.Find("selectHeader").gameObject;
+        GameObject listGo = Child(m.frontCanvas, "playListPanel");
+        Child(listGo, "gold/info").AddComponent<Text>();
+        Child(listGo, "gold").AddComponent<goldviewer>();
+        var list = listGo.AddComponent<playDungeonList>();
+        var detail = Child(listGo, "detail").AddComponent<playWinCardDetail>();
+        list.GC = detail.GC = m.GC; // as their show() sets them
+        list.mainController = detail.mainController = m;
+        detail.inputController = m.IC;
+        detail.playDungeonListRef = list;
+        detail.makeListPanel = makeGo;
+        card.id = 3077; // as the search's page gives it
+        card.editable = true;
+        card.userName = "ann";
+        Set(detail, "card", card);
+        GameObject ranks = Child(listGo, "detail/infobox/ranking/rankbase/ranklist");
+        Child(listGo, "detail/infobox/ranking/rankbase/connect");
+        GM.DEBUG = GM.LOCAL = true;
+        try
+        {
+            detail.clickRankingList();
+            Assert.True(FrameLoop.RunUntil(() => ranks.transform.childCount == 10, 10));
+            GM.MyData.gold = 49;
+            detail.clickFork();
+            Assert.Equal(GM.message[5], m.mainMessage.comment.text);
+            m.mainMessage.clickOK();
+            GM.MyData.gold = 1000;
+            detail.clickFork();
+            FrameLoop.Run(0.5f);
+            m.mainDialog.clickOK();
+            Assert.True(FrameLoop.RunUntil(() => makeGo.transform.Find("filebox/GridGroup/card2") != null && !GM.blackScreenON, 10));
+            Transform picked = makeGo.transform.Find("filebox/GridGroup/card2");
+            picked.GetComponent<Button>().onClick.Invoke();
+            Assert.True(FrameLoop.RunUntil(() => picked.Find("name").GetComponent<Text>().text == "cave", 10)); // the copy in its slot
+            Assert.Equal(GM.message[206], m.mainMessage.comment.text);
+            Assert.Equal(1000, GM.MyData.gold);
+            m.mainMessage.clickOK();
+            Assert.True(FrameLoop.RunUntil(() => server.got.Exists(r => r.path == "/Api/User/payFromFork"), 10));
+        }
+        finally { GM.DEBUG = GM.LOCAL = false; }
+
+        string Row(int i, string part) => ranks.transform.GetChild(i).Find(part).GetComponent<Text>().text;
+        Assert.Equal(new[] { "1 ann", "1 No Name", "3 cid" }, new[] { 0, 1, 2 }.Select(i => Row(i, "rankno") + " " + Row(i, "name")));
+        Assert.Equal("1" + GM.message[258] + "01" + GM.message[259] + "50", Row(0, "time"));
+        Assert.Equal(0.4f, ranks.transform.GetChild(3).GetComponent<Image>().color.a);
+        Assert.Contains("3077", server.got.Find(r => r.path == "/Api/Play/getFirsterList").body);
+        dungeonCard copy = make.loadLocalFile(GM.MyData.myBox[2]);
+        Assert.Equal("cave", copy.name);
+        Assert.Equal(-1, copy.id);
+        Assert.Equal("ann", copy.originalUserName);
+        Assert.Equal(950, GM.MyData.gold);
+        Assert.Contains("3077", server.got.Find(r => r.path == "/Api/User/payFromFork").body);
     }
 }
