@@ -415,16 +415,7 @@ public class DungeonTests
         main m = MainScreenParts(GC);
         m.SteamController = m.gameObject.AddComponent<SteamController>();
         m.gameObject.AddComponent<CloudSave>();
-        m.mainDialog = new GameObject("dialog").AddComponent<dialog>();
-        m.mainDialog.comment = Child(m.mainDialog.gameObject, "comment").AddComponent<Text>();
-        m.mainDialog.nodeItemList = Child(m.mainDialog.gameObject, "items");
-        m.mainDialog.gameObject.AddComponent<CanvasGroup>();
-        foreach (string part in new[] { "waku/input", "waku/page", "waku/OK/Text", "waku/CANCEL/Text" })
-        {
-            Child(m.mainDialog.gameObject, part).AddComponent<Text>();
-        }
-        m.mainDialog.transform.Find("waku/OK").gameObject.AddComponent<controllerButton>();
-        m.mainDialog.transform.Find("waku/CANCEL").gameObject.AddComponent<controllerButton>();
+        TestWorld.Dialog(m);
         GC.card = card;
         Set(GC, "challengeMode", true);
         GC.audioSourceBGM = GC.gameObject.AddComponent<AudioSource>();

@@ -17,50 +17,14 @@ using static TestWorld;
 // Menu jobs: copy and share, the data transfer and its restore, the input scenes, the app update check.
 public class MenuTests
 {
-    // main with the gameController (never started), the input controller, the message box and the message table
+    // the start scene's main, with the cursor hidden and the message table loaded
     static main Scene()
     {
-        TestWorld.Fresh("menu");
-        GM.transitLock = GM.winbaseON = GM.blackScreenON = false;
-        var m = new GameObject("main").AddComponent<main>();
-        m.enabled = false;
-        var gc = new GameObject("gameController").AddComponent<gameController>();
-        gc.enabled = false;
-        gc.mainController = m;
-        m.GC = gc;
-        gc.Player0 = Rewired.ReInput.players.GetPlayer(0);
-        gc.audioSource = gc.gameObject.AddComponent<AudioSource>();
-        gc.SE = Enumerable.Range(0, 100).Select(i => new AudioClip()).ToArray();
-        m.frontCanvas = new GameObject("frontCanvas");
-        m.IC = Child(m.frontCanvas, "inputController").AddComponent<inputController>();
-        m.IC.GC = gc;
-        m.IC.mainController = m;
-        m.IC.CursorObj = new GameObject("cursor");
+        main m = StartTests.Scene();
+        GM.blackScreenON = false;
         m.IC.CursorObj.SetActive(false);
-        Child(m.frontCanvas, "play/playListPanel/btngroup/scroll/Panel/btn5").AddComponent<controllerButton>();
-        Child(m.frontCanvas, "topPanel/shopPanel");
-        m.IC.init();
-        m.mainMessage = new GameObject("message").AddComponent<messageView>();
-        m.mainMessage.comment = Child(m.mainMessage.gameObject, "comment").AddComponent<Text>();
         m.loadMessage();
         return m;
-    }
-
-    // the question box, hidden until asked
-    static dialog Dialog(main m)
-    {
-        m.mainDialog = new GameObject("dialog").AddComponent<dialog>();
-        m.mainDialog.comment = Child(m.mainDialog.gameObject, "comment").AddComponent<Text>();
-        m.mainDialog.nodeItemList = Child(m.mainDialog.gameObject, "items");
-        m.mainDialog.gameObject.AddComponent<CanvasGroup>();
-        foreach (string part in new[] { "waku/input", "waku/page", "waku/OK/Text", "waku/CANCEL/Text" })
-        {
-            Child(m.mainDialog.gameObject, part).AddComponent<Text>();
-        }
-        m.mainDialog.transform.Find("waku/OK").gameObject.AddComponent<controllerButton>();
-        m.mainDialog.transform.Find("waku/CANCEL").gameObject.AddComponent<controllerButton>();
-        m.mainDialog.gameObject.SetActive(false);
-        return m.mainDialog;
     }
 
     // playWinCardDetail.clickID copies the card's id with its notice; a share to an app this machine lacks says so

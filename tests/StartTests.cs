@@ -63,13 +63,7 @@ public class StartTests
     // the question box (OK and Cancel), the help line and the connecting overlay, as main and gameController hold them
     internal static void Boxes(main m)
     {
-        m.mainDialog = new GameObject("dialog").AddComponent<dialog>();
-        m.mainDialog.comment = Child(m.mainDialog.gameObject, "comment").AddComponent<Text>();
-        m.mainDialog.nodeItemList = Child(m.mainDialog.gameObject, "items");
-        m.mainDialog.gameObject.AddComponent<CanvasGroup>();
-        foreach (string part in new[] { "waku/input", "waku/page", "waku/OK/Text", "waku/CANCEL/Text" }) Child(m.mainDialog.gameObject, part).AddComponent<Text>();
-        Child(m.mainDialog.gameObject, "waku/OK").AddComponent<controllerButton>();
-        Child(m.mainDialog.gameObject, "waku/CANCEL").AddComponent<controllerButton>();
+        Dialog(m);
         var black = new GameObject("blackScreen");
         black.AddComponent<Image>();
         black.AddComponent<CanvasGroup>();

@@ -8,6 +8,7 @@ using System.Reflection;
 using System.Text;
 using System.Threading;
 using UnityEngine;
+using UnityEngine.UI;
 
 // What the tests share: a fresh world for each case, objects found or made by path as a scene holds them, and a local server.
 static class TestWorld
@@ -51,6 +52,23 @@ static class TestWorld
             GC.SE[i] = new AudioClip();
         }
         return GC;
+    }
+
+    // main's question box as the scene holds it, hidden until asked.
+    public static dialog Dialog(main m)
+    {
+        m.mainDialog = new GameObject("dialog").AddComponent<dialog>();
+        m.mainDialog.comment = Child(m.mainDialog.gameObject, "comment").AddComponent<Text>();
+        m.mainDialog.nodeItemList = Child(m.mainDialog.gameObject, "items");
+        m.mainDialog.gameObject.AddComponent<CanvasGroup>();
+        foreach (string part in new[] { "waku/input", "waku/page", "waku/OK/Text", "waku/CANCEL/Text" })
+        {
+            Child(m.mainDialog.gameObject, part).AddComponent<Text>();
+        }
+        Child(m.mainDialog.gameObject, "waku/OK").AddComponent<controllerButton>();
+        Child(m.mainDialog.gameObject, "waku/CANCEL").AddComponent<controllerButton>();
+        m.mainDialog.gameObject.SetActive(false);
+        return m.mainDialog;
     }
 
     // A field as the inspector sets it.
