@@ -19,11 +19,6 @@ public class DungeonListTests
         GM.MyData.userName = "maker";
     }
 
-    static byte[] Packed(object o)
-    {
-        return new Crypt.AES().EncryptAES(new MsgPack.ObjectPacker().Pack(o));
-    }
-
     static void Run(Func<apiController, System.Collections.IEnumerator> call, Func<bool> done)
     {
         apiController api = new GameObject("api").AddComponent<apiController>();

@@ -102,7 +102,7 @@ public class NetworkTests
         Fresh();
         GM.VERSION = 123;
         GM.MyData.userId = "u42";
-        using var server = new Listener(r => new Crypt.AES().EncryptAES(new MsgPack.ObjectPacker().Pack(new[] { "cave", "boss" })), 31111);
+        using var server = new Listener(r => Packed(new[] { "cave", "boss" }), 31111);
         var api = new GameObject("api").AddComponent<apiController>();
         string[] tags = null;
 

@@ -9,11 +9,6 @@ using static TestWorld;
 // server at 127.0.0.1:31111.
 public class ShopTests
 {
-    static byte[] Packed(object o)
-    {
-        return new Crypt.AES().EncryptAES(new MsgPack.ObjectPacker().Pack(o));
-    }
-
     // The bank's sales tab: with nothing deposited its collect button sends nothing; with a deposit it asks for a
     // withdrawal key, withdraws with it and adds the deposit to the gold.
     [Fact]

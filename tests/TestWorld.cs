@@ -71,6 +71,12 @@ static class TestWorld
         return m.mainDialog;
     }
 
+    // A reply as apiController reads it: packed by the game's ObjectPacker and encrypted by its AES.
+    public static byte[] Packed(object o)
+    {
+        return new Crypt.AES().EncryptAES(new MsgPack.ObjectPacker().Pack(o));
+    }
+
     // A field as the inspector sets it.
     public static void Set(object o, string field, object value)
     {
