@@ -21,6 +21,6 @@ public class ArenaOpponentListItem : MonoBehaviour
 
 	public void ClickView()
 	{
-		_ = battleArenaPanel.nowSelecting;
+		_ = battleArenaPanel?.nowSelecting;
 	}
 }
