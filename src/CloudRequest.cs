@@ -80,7 +80,11 @@ public class CloudRequest : RequestBase<CloudRequest>
 		{
 			_uploadedCount++;
 			Debug.Log("UploadSingleSave: " + data + "\r\ntype:" + type + "\r\nfile:" + serializedData);
-		}, null, false, true, true));
+		}, delegate
+		{
+			_lastFileString.Remove(type);
+			_uploadedCount++;
+		}, false, true, true));
 	}
 
 	public void UploadSingleFile(string path, string bkkey, System.Action<string> callback, string fileType = "")
@@ -111,7 +115,11 @@ public class CloudRequest : RequestBase<CloudRequest>
 			_uploadedCount++;
 			callback?.Invoke(data);
 			Debug.Log("UploadSingleFile: " + data + "\r\ntype:" + type + "\r\nfile:" + serializedData);
-		}, null, false, true, true));
+		}, delegate
+		{
+			_lastFileString.Remove(bkkey + fileInfo.Name);
+			_uploadedCount++;
+		}, false, true, true));
 	}
 
 	public void GetBytes(string url, System.Action<byte[]> callback, System.Action onError = null)
