@@ -215,7 +215,11 @@ public class CloudSave : SingletonBehaviour<CloudSave>
 		StartCoroutine(SingletonBehaviour<CloudRequest>.Instance.GetRequest(path, delegate(DownloadHandler _data)
 		{
 			callback(_data.data);
-		}, OnDownloadFailed, forcedReload: false, useWWW: false));
+		}, delegate
+		{
+			OnDownloadFailed();
+			analyzCount++;
+		}, forcedReload: false, useWWW: false));
 		requestSend++;
 	}
 
