@@ -31,7 +31,7 @@ public class DungeonListHelper
 	public static void BufferCardInSearchList(searchList _searchList)
 	{
 		if(_searchList.cards.Count > 28)
-			for(int i = 28;i < 30;i++)
+			for(int i = 28;i < 30 && i < _searchList.cards.Count;i++)
 			{
 				cards.Add(_searchList.cards[i]);
 				excards.Add(_searchList.extCards[i]);
