@@ -51,6 +51,10 @@ public class HeartCounter : MonoBehaviour
         {
             spriteRender.sprite = halfHealth;
         }
+        else if (num == 4)
+        {
+            spriteRender.sprite = fullHealth;
+        }
         else
         {
             spriteRender.sprite = threeQuarterHealth;
