@@ -168,6 +168,7 @@ public class IdleBattle : MonoBehaviour
             Destroy(v.Value.gameObject);
         listMyChar.Clear();
         listEnemy.Clear();
+        P1 = P2 = P3 = E1 = E2 = E3 = null;
     }
 
     /// <summary>
@@ -185,13 +186,13 @@ public class IdleBattle : MonoBehaviour
 
         // Each hero uses three equipping slots: shield, sword, body. An id shorter than 6
         // characters is a plain numeric id: 2000 is taken off a shield, 1000 off a sword, and the
-        // body is used as it is. A longer id is kept as an avatar string instead. A null slot
-        // becomes "-1", which gives -2001, -1001 or -1.
+        // body is used as it is. A longer id is kept as an avatar string instead. A null or empty
+        // slot becomes "-1", which gives -2001, -1001 or -1.
         Action<int> equip = delegate (int start_i)
         {
-            _avatarShield = Idledata.Instance.equipping[start_i + 0] ?? "-1";     //这里拿到的装备id
-            _avatarSword = Idledata.Instance.equipping[start_i + 1] ?? "-1";
-            _avatarBody = Idledata.Instance.equipping[start_i + 2] ?? "-1";
+            _avatarShield = string.IsNullOrEmpty(Idledata.Instance.equipping[start_i + 0]) ? "-1" : Idledata.Instance.equipping[start_i + 0];     //这里拿到的装备id
+            _avatarSword = string.IsNullOrEmpty(Idledata.Instance.equipping[start_i + 1]) ? "-1" : Idledata.Instance.equipping[start_i + 1];
+            _avatarBody = string.IsNullOrEmpty(Idledata.Instance.equipping[start_i + 2]) ? "-1" : Idledata.Instance.equipping[start_i + 2];
 
             _shield = -1;//默认为-1 未装备  如果还是-1则根据_avatar来生成我的角色
             _sword = -1;
@@ -402,11 +403,11 @@ public class IdleBattle : MonoBehaviour
     /// <param name="fightlog"></param>
     void RectiftAtt(IdleFightLog.FightLogCommunication fightlog)
     {
-        var charlist = new IdleChara[] { P1, P2, P3, E1, E2, E3 };
+        var charlist = new IdleChara[] { P1, P2, P3 }.Where(p => p != null).Concat(new IdleChara[] { E1, E2, E3 });
 
         Action<IdleFightLog.CharacterInfo[], IdleChara> checkAtk = delegate (IdleFightLog.CharacterInfo[] group, IdleChara chara) {
-            // First throws if the server sent no entry for this position. Every unit in all six
-            // slots must be present in both info arrays.
+            // First throws if the server sent no entry for this position. Every hero placed and
+            // all three enemies must be present in both info arrays.
             var info = group.First(item => item.position == chara.pos);
             chara.HP = info.HP;
             chara.ATK = (int)info.ATK;
