@@ -65,8 +65,8 @@ namespace MSDKHelper {
 
         //バックキーを押した場合の判定処理
         private void Update() {
-            // This flag is never cleared here. Once a return from settings has also been flagged,
-            // FixedUpdate repeats its check on every fixed step.
+            // This flag is not cleared here. Once a return from settings has also been flagged,
+            // FixedUpdate runs its check once and clears both flags.
             if (Input.GetKeyDown(KeyCode.Escape) || Input.GetKey(KeyCode.Escape)) {
                 _isKeyEscape = true;
                 DebugTest.Log($"触发 权限设置");
@@ -74,6 +74,8 @@ namespace MSDKHelper {
         }
         private void FixedUpdate() {
             if (_isKeyEscape && _isOpenSetting) {
+                _isKeyEscape = false;
+                _isOpenSetting = false;
                 bool isPermission = IsPermission(_requestPermissionArray);
                 DebugTest.Log($"触发 权限设置=> {isPermission}");
                 if (isPermission)
@@ -176,9 +178,9 @@ namespace MSDKHelper {
                 if (result)
                     OpenSettingAndChangePermission();
 
-                // With _isLeaveGame set, the game quits after either button, including right after
-                // opening settings.
-                if (_isLeaveGame)
+                // With _isLeaveGame set, the game quits after the second button; opening settings
+                // keeps it running.
+                else if (_isLeaveGame)
                     // ゲームを終了
                     LeaveGame();
             }
