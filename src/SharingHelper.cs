@@ -174,8 +174,8 @@ public class SharingHelper : MonoBehaviour
 		txtBestTime.text = card.firstPlayTime.ToString();
 		txtAvgTime.text = card.avaragePlayTime.ToString();
 		// This takes unfinished plays over all plays, in per mille floored to one decimal: 200
-		// plays and 150 clears give 25. With zero plays the float division yields NaN.
-		txtPassRate.text = (Mathf.Floor((float)(card.playCount - card.clearCount) / card.playCount * 1000) / 10).ToString();
+		// plays and 150 clears give 25. With zero plays it shows "-", as the card details do.
+		txtPassRate.text = card.playCount == 0 ? "-" : (Mathf.Floor((float)(card.playCount - card.clearCount) / card.playCount * 1000) / 10).ToString();
 		txtDungeonNumber.text = card.id.ToString();
 
 		// Thumbnail lookup order is the cache folder, then the save folder, then the temp
