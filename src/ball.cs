@@ -93,6 +93,11 @@ public class ball : MonoBehaviour
         }
     }
 
+	private void FixedUpdate()
+	{
+		fixedUpdate();
+	}
+
     public void setActive(bool s)
 	{
 		if (s)
