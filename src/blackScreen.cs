@@ -99,7 +99,9 @@ public class blackScreen : MonoBehaviour {
             screen.alpha = 1f;
             if (savedCallback != null)
             {
-                savedCallback();
+                dialogCallback cb = savedCallback;
+                savedCallback = null;
+                cb();
             }
         }
         else
@@ -126,9 +128,10 @@ public class blackScreen : MonoBehaviour {
 
 	public void endShowCallback(){
 		if (savedCallback != null) {
-			savedCallback();
-			// Cleared after the call so each callback fires once.
+			dialogCallback cb = savedCallback;
+			// Cleared before the call so each callback fires once.
 			savedCallback = null;
+			cb();
 		}
 	}
 
@@ -158,9 +161,10 @@ public class blackScreen : MonoBehaviour {
 	}
 	void endFadeConnect(){
 		GM.blackScreenON=false;
+		dialogCallback pending = savedCallback;
 		// endFade runs and clears the callback, so the check below does not repeat it.
 		endFade ();
-		if (savedCallback != null) {
+		if (savedCallback != null && pending == null) {
 			savedCallback ();
 		}
 	}
@@ -199,8 +203,9 @@ public class blackScreen : MonoBehaviour {
 
 		// The callback runs after the overlay is deactivated, so it may show it again.
 		if (savedCallback != null) {
-			savedCallback();
+			dialogCallback cb = savedCallback;
 			savedCallback = null;
+			cb();
 		}
 		this.GetComponent<Image>().color=new Color(0f,0f,0f,1f);
 
