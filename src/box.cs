@@ -1310,6 +1310,7 @@ public class box : MonoBehaviour
         moveEndFunc(true, false);
         if (RetryDownFromRaft)
         {
+            RetryDownFromRaft = false;
             onRaft = false;
             raftObj = null;
             x = (int)((transform.position.x + 0.81f) / 1.6f);
