@@ -62,7 +62,7 @@ public class config : _UIbase
 		// active, so those overlays keep their own input.
 		if (!nowkeyConfig && !staffroll.staffnow && !GC.dialogueON && !GM.blackScreenON)
 		{
-			if (Input.GetKeyUp(KeyCode.Escape) || GC.Player0.GetButtonUp("DASH") || GC.Player0.GetButtonUp("CANCEL") || Input.GetKeyUp(KeyCode.Z))
+			if (Input.GetKeyUp(KeyCode.Escape) || GC.Player0.GetButtonUp("DASH") || GC.Player0.GetButtonUp("CANCEL") || (Input.GetKeyUp(KeyCode.Z) && !Array.Exists(GetComponentsInChildren<InputField>(), f => f.isFocused)))
 			{
 				if (mainController.IC.scene == 13)
 				{
@@ -493,9 +493,13 @@ public class config : _UIbase
 
 	public void chengeCachemax()
 	{
-		// Throws FormatException on an empty or non-numeric field; int.Parse runs before any
-		// clamping, so changeHistory must have left a parsable number here.
-		int num = int.Parse(base.transform.Find("configGroup/pnl/history/input").GetComponent<InputField>().text);
+		// An empty or non-numeric field keeps the current GM.CACHEMAX; parsing runs before any
+		// clamping.
+		int num;
+		if (!int.TryParse(base.transform.Find("configGroup/pnl/history/input").GetComponent<InputField>().text, out num))
+		{
+			num = GM.CACHEMAX;
+		}
 		// Cap depends on account state: up to 120 entries when checkUnLimited() holds, otherwise
 		// 10. Example: typing 50 becomes 50 for an unlimited account and 10 for a limited one. No
 		// lower bound is applied here; changeHistory supplies the floor of 0.
