@@ -56,7 +56,7 @@ public class dialog : MonoBehaviour
         {
             // pushAttackBtn swallows one release so the attack press that opened the dialog does
             // not also confirm it.
-            if (GC.Player0.GetButtonUp("OK") || GC.Player0.GetButtonUp("ATTACK") || Input.GetKeyUp(KeyCode.KeypadEnter) || Input.GetKeyUp(KeyCode.Return) || Input.GetKeyUp(KeyCode.X))
+            if (GC.Player0.GetButtonUp("OK") || GC.Player0.GetButtonUp("ATTACK") || Input.GetKeyUp(KeyCode.KeypadEnter) || Input.GetKeyUp(KeyCode.Return) || (!nowinput && Input.GetKeyUp(KeyCode.X)))
             {
                 Debug.Log(GC.playerScript.pushAttackBtn);
                 if (!GC.playerScript.pushAttackBtn)
@@ -70,7 +70,7 @@ public class dialog : MonoBehaviour
             }
             // With only an OK button, cancel keys confirm instead, so the caller still gets a
             // callback.
-            if (!GC.Player0.GetButtonUp("CANCEL") && !Input.GetKeyUp(KeyCode.Escape) && !Input.GetKeyUp(KeyCode.Z))
+            if (!GC.Player0.GetButtonUp("CANCEL") && !Input.GetKeyUp(KeyCode.Escape) && (nowinput || !Input.GetKeyUp(KeyCode.Z)))
                 return;
             if (onlyOK)
             {
@@ -201,6 +201,7 @@ public class dialog : MonoBehaviour
 
         if (shortmsg == true)
         {
+            nowtab = 0;
             this.transform.Find("waku/page").gameObject.SetActive(false);
             this.transform.Find("waku/input").GetComponent<InputField>().text = message;
         }
@@ -321,6 +322,7 @@ public class dialog : MonoBehaviour
 
                 // Text is first sent to the remote content check, then to the local word filter;
                 // either failure keeps the dialog open with a message.
+                this.btnClick = true;
                 SingletonBehaviour<HealthyPlayRequest>.Instance.CheckText(ECheckText.Search, messageMulti[0],
                     new Action<bool, string>((res, msg) =>
                     {
@@ -328,6 +330,7 @@ public class dialog : MonoBehaviour
                         {
                             // エラー
                             messageMulti[0] = backup;
+                            this.btnClick = false;
                             main.View(msg);
                             return;
                         }
@@ -336,6 +339,7 @@ public class dialog : MonoBehaviour
                             mainController.mainMessage.view(GM.message[336], true);
 
                             messageMulti[0] = backup;
+                            this.btnClick = false;
                             return;
                         }
 
@@ -461,7 +465,13 @@ public class dialog : MonoBehaviour
         }
 
         // Callbacks run after state is restored, so a callback may open another dialog;
-        // messageMulti is cleared after it returns.
+        // messageMulti is cleared before it runs.
+        string[] pages = (string[])messageMulti.Clone();
+        for (int i = 0; i < 4; i++)
+        {
+            messageMulti[i] = "";
+        }
+
         switch (this.mode)
         {
             case 0:
@@ -471,28 +481,23 @@ public class dialog : MonoBehaviour
             case 2:
                 if (this.callbackSW)
                 {
-                    messageMulti[nowtab] = this.transform.Find("waku/input").GetComponent<InputField>().text;
+                    pages[nowtab] = this.transform.Find("waku/input").GetComponent<InputField>().text;
 
                     if (!shortmsg)
                     {
                         for (int i = 1; i < 4; i++)
                         {
-                            messageMulti[0] = messageMulti[0] + "|*pg-~|" + messageMulti[i];
+                            pages[0] = pages[0] + "|*pg-~|" + pages[i];
                         }
                     }
 
-                    this.savedCallbackInput(messageMulti[0]);
+                    this.savedCallbackInput(pages[0]);
                 }
                 else
                 {
                     this.savedCallbackInput(originalmessage);
                 }
                 break;
-        }
-
-        for (int i = 0; i < 4; i++)
-        {
-            messageMulti[i] = "";
         }
     }
 
