@@ -1480,6 +1480,7 @@ public class editAvatarController : _UIbase {
     
     void SaveUndo() {
         voxelEditor.SaveUndo();
+        lastModify = true;
         transform.Find("toppanel/toolList/GridGroup/undo").GetComponent<UnityEngine.UI.Image>().color = GM.COL_BLUE;
     }
     
@@ -1979,6 +1980,7 @@ public class editAvatarController : _UIbase {
         CancelTap();
         // Moving an arm leaves preview mode, and the arm is then realigned with its new offset.
         TunroffPreviewMode();
+        changeThisMap();
         if (isSelectLeftArm) {
             avatar.left_arm_offseet.x = slider.value;
         } else {
@@ -1990,6 +1992,7 @@ public class editAvatarController : _UIbase {
     public void OnSliderY(UnityEngine.UI.Slider slider) {
         CancelTap();
         TunroffPreviewMode();
+        changeThisMap();
         if (isSelectLeftArm) {
             avatar.left_arm_offseet.y = slider.value;
         } else {
@@ -2001,6 +2004,7 @@ public class editAvatarController : _UIbase {
     public void OnSliderZ(UnityEngine.UI.Slider slider) {
         CancelTap();
         TunroffPreviewMode();
+        changeThisMap();
         if (isSelectLeftArm) {
             avatar.left_arm_offseet.z = slider.value;
         } else {
