@@ -187,7 +187,7 @@ public class favoritPanel : _UIbase {
     }
 
     /// <summary>
-    /// Links each entry's up/down/left/right neighbours on a fixed 5-column grid, found by child
+    /// Links each entry's up/down/left/right neighbours on the grid's column count, found by child
     /// name; entries must already be renamed 0..count-1.
     /// </summary>
     private IEnumerator setController(int count) {
@@ -195,7 +195,7 @@ public class favoritPanel : _UIbase {
         yield return new WaitForSeconds(0.01f);
         sceneID = 22;
         controllerButton temp;
-        int viewCount = 5;
+        int viewCount = Mathf.FloorToInt((GM.ScreenWidth-40) / 460f);
 
         // Index of the last row, e.g. 12 entries at 5 per row gives ceil(2.4)-1 = 2; with 0
         // entries it is -1.
