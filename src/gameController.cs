@@ -2106,7 +2106,11 @@ public class gameController : MonoBehaviour
             {
                 capturePanel.GetComponent<CanvasGroup>().alpha = val;
             }
-            ).setOnComplete(pauseActive);
+            ).setOnComplete(() =>
+            {
+                setScreenShotThumbCapture();
+                pauseGame(true);
+            });
     }
 
     public void captureClose()
