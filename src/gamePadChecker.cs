@@ -28,16 +28,21 @@ public class gamePadChecker : MonoBehaviour
         {
             string[] names = Input.GetJoystickNames();
 
-            // Some platforms report an empty name for a removed pad, so Length alone decides here
-            // and an empty entry still counts as connected.
-            if (!connected && names.Length > 0)
+            // Some platforms report an empty name for a removed pad, so only non-empty names count
+            // as connected.
+            bool anyPad = false;
+            foreach (string n in names)
+            {
+                if (!string.IsNullOrEmpty(n)) { anyPad = true; break; }
+            }
+            if (!connected && anyPad)
             {
                 Debug.Log("Connected");
                 connected = true;
                 // -1 is SleepTimeout.NeverSleep, keeping the screen awake while a pad is used.
                 Screen.sleepTimeout = -1;
             }
-            else if (connected && names.Length == 0)
+            else if (connected && !anyPad)
             {
                 Debug.Log("Disconnected");
                 connected = false;
