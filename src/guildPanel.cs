@@ -121,7 +121,7 @@ public class guildPanel : _UIbase{
 	}
 
 	void setFukidashi(){
-		// Playtickets alone also enable the button, but clickOK only checks depositGold.
+		// Playtickets alone also enable the button, and clickOK accepts them as well.
 		if(depositData.totalGold > 0 || depositData.totalPlayTicket > 0){
 			string temp = GM.message[264];
 			temp = temp.Replace("*", depositData.totalGold.ToString() );
@@ -198,7 +198,7 @@ public class guildPanel : _UIbase{
 
 	public void clickOK(){
 		//回収するものが無い時は今すぐ回収出来ません
-		if(GM.MyData.depositGold == 0){
+		if(GM.MyData.depositGold == 0 && (depositData == null || depositData.totalPlayTicket == 0)){
 			mainController.IC.moveCursor();
 			return;
 		}
