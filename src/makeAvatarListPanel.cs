@@ -966,15 +966,13 @@ public class makeAvatarListPanel : _UIbase
 						if (!string.IsNullOrEmpty(GM.MyData.avatarData.myAvatar[i]))
 						{
 							// loadLocalFile returns null for a missing or undecodable card, so a
-							// broken card in this tab makes this line throw before anything is
-							// saved.
-							list.Add(new sortListCard(loadLocalFile(GM.MyData.avatarData.myAvatar[i]).dateModify, GM.MyData.avatarData.myAvatar[i]));
+							// broken card is kept and sorted as the oldest.
+							avatarCard sortCard = loadLocalFile(GM.MyData.avatarData.myAvatar[i]);
+							list.Add(new sortListCard((sortCard != null) ? sortCard.dateModify : 0L, GM.MyData.avatarData.myAvatar[i]));
 						}
 					}
-					// The comparison casts the difference of two long dates to int, so
-					// newest-first order only holds while any two dates differ by less than int
-					// range.
-					list.Sort((sortListCard a, sortListCard b) => (int)(b.time - a.time));
+					// The comparison orders the long dates directly, newest first.
+					list.Sort((sortListCard a, sortListCard b) => b.time.CompareTo(a.time));
 					int num = 0;
 					foreach (sortListCard item in list)
 					{
@@ -995,10 +993,11 @@ public class makeAvatarListPanel : _UIbase
 					{
 						if (!string.IsNullOrEmpty(GM.MyData.avatarData.publishedAvatar[k]))
 						{
-							list.Add(new sortListCard(loadLocalFile(GM.MyData.avatarData.publishedAvatar[k]).dateModify, GM.MyData.avatarData.publishedAvatar[k]));
+							avatarCard sortCardPublished = loadLocalFile(GM.MyData.avatarData.publishedAvatar[k]);
+							list.Add(new sortListCard((sortCardPublished != null) ? sortCardPublished.dateModify : 0L, GM.MyData.avatarData.publishedAvatar[k]));
 						}
 					}
-					list.Sort((sortListCard a, sortListCard b) => (int)(b.time - a.time));
+					list.Sort((sortListCard a, sortListCard b) => b.time.CompareTo(a.time));
 					int num2 = 0;
 					foreach (sortListCard item2 in list)
 					{
