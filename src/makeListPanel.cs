@@ -1086,10 +1086,11 @@ public class makeListPanel : _UIbase
                     {
                         if (!string.IsNullOrEmpty(GM.MyData.myBox[i]))
                         {
-                            dataList.Add(new sortListCard(loadLocalFile(GM.MyData.myBox[i]).dateModify, GM.MyData.myBox[i]));
+                            dungeonCard sc = loadLocalFile(GM.MyData.myBox[i]);
+                            dataList.Add(new sortListCard(sc != null ? sc.dateModify : 0, GM.MyData.myBox[i]));
                         }
                     }
-                    dataList.Sort((sortListCard a, sortListCard b) => (int)(b.time - a.time));
+                    dataList.Sort((sortListCard a, sortListCard b) => b.time.CompareTo(a.time));
                     int count = 0;
                     foreach (sortListCard dc in dataList)
                     {
@@ -1110,10 +1111,11 @@ public class makeListPanel : _UIbase
                     {
                         if (!string.IsNullOrEmpty(GM.MyData.publishedBox[i]))
                         {
-                            dataList.Add(new sortListCard(loadLocalFile(GM.MyData.publishedBox[i]).dateModify, GM.MyData.publishedBox[i]));
+                            dungeonCard sc = loadLocalFile(GM.MyData.publishedBox[i]);
+                            dataList.Add(new sortListCard(sc != null ? sc.dateModify : 0, GM.MyData.publishedBox[i]));
                         }
                     }
-                    dataList.Sort((sortListCard a, sortListCard b) => (int)(b.time - a.time));
+                    dataList.Sort((sortListCard a, sortListCard b) => b.time.CompareTo(a.time));
                     int count = 0;
                     foreach (sortListCard dc in dataList)
                     {
