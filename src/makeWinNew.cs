@@ -93,6 +93,16 @@ public class makeWinNew : _WINbase {
 	{
 	}
 
+	int readSize(string path)
+	{
+		int n;
+		if (!int.TryParse(transform.Find(path).GetComponent<InputField>().text, out n))
+		{
+			n = 10;
+		}
+		return n;
+	}
+
 	/// <summary>
 	/// name and comment are read before the asynchronous check, so text changed later is not
 	/// checked by it.
@@ -117,9 +127,9 @@ public class makeWinNew : _WINbase {
 				}
 				GC.blackScreen.showConnecting(new blackScreen.dialogCallback(() =>
 				{
-					// Comment and size are read again from the fields at this point. int.Parse
-					// throws if X or Y is not an integer.
-					mainController.editMap.newFile(name, transform.Find("infobox/InputComment").GetComponent<InputField>().text, int.Parse(transform.Find("infobox/InputX").GetComponent<InputField>().text), int.Parse(transform.Find("infobox/InputY").GetComponent<InputField>().text));
+					// Comment and size are read again from the fields at this point. X or Y
+					// that is not an integer falls back to the default size of 10.
+					mainController.editMap.newFile(name, transform.Find("infobox/InputComment").GetComponent<InputField>().text, readSize("infobox/InputX"), readSize("infobox/InputY"));
 				}));
 			}
 			else {
