@@ -88,7 +88,9 @@ public class makeWinPublished : _WINbase {
             StartCoroutine(GC.mainController.api.getDyingMessage(card.id,
             delegate(List<dyingMessageData> setDyingMessages) {
                 dyingMessages = setDyingMessages;
-                startShowDying();
+                if (dyingMessages.Count > 0) {
+                    startShowDying();
+                }
                 Debug.Log("死亡MES "+dyingMessages.Count);
             }, delegate() {
                 dyingMessages = null;
@@ -251,6 +253,7 @@ public class makeWinPublished : _WINbase {
         // controls otherwise.
         transform.Find("infobox/active").gameObject.SetActive(card.active);
         transform.Find("infobox/nonactive").gameObject.SetActive(!card.active);
+        transform.Find("infobox/nonactive/Toggle1").GetComponent<Toggle>().isOn = card.graveMessage;
 
         if (card.active) {
             System.DateTime apiTime = timeUtil.getDateTime(card.datePublished);
@@ -532,6 +535,7 @@ public class makeWinPublished : _WINbase {
         HealthyPlayRequest.Instance.CheckText(ECheckText.Search, name+comment, (bool res, string msg) => {
             if (res) {
                 if(!checkAllInput()) {
+                    main.Instance.blackscreen.hideConnecting();
                     return;
                 }
                 // With no thumbnail on disk, null is passed to the image check.
@@ -545,10 +549,12 @@ public class makeWinPublished : _WINbase {
                     if (resImg) {
                         PostAction();
                     } else {
+                        main.Instance.blackscreen.hideConnecting();
                         main.View("图片违规！");
                     }
                 });
             } else {
+                main.Instance.blackscreen.hideConnecting();
                 main.View(msg);
             }
         });
