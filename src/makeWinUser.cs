@@ -181,6 +181,7 @@ public class makeWinUser : _WINbase
     private void checkNameChange(System.Action successCallback)
     {
         string name = transform.Find("infobox/name").GetComponent<InputField>().text;
+        if (!string.IsNullOrEmpty(GM.MyData.userName) && name == SplitNameByUTF8(GM.MyData.userName)) name = GM.MyData.userName;
 
         /* セキュリティチェック */
         SingletonBehaviour<HealthyPlayRequest>.Instance.CheckText(ECheckText.Search, name, (res, msg) =>
