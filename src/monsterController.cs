@@ -781,7 +781,7 @@ public class monsterController : MonoBehaviour
 			// With a range attack the monster picks the y axis when the x offset is within range
 			// and otherwise the x axis when the y offset is, so it lines up with the player; if
 			// neither is within range it does not move.
-			if(px <= monsterLib.attackRange)
+			if(Mathf.Abs(px) <= monsterLib.attackRange)
 			{
 				if(py >= 0)
 				{
@@ -792,7 +792,7 @@ public class monsterController : MonoBehaviour
 					degree = 2;
 				}
 			}
-			else if(py <= monsterLib.attackRange)
+			else if(Mathf.Abs(py) <= monsterLib.attackRange)
 			{
 				if(px >= 0)
 				{
@@ -909,7 +909,7 @@ public class monsterController : MonoBehaviour
 		{
 			return false;
 		}
-		if(!GC.checkDoor2side(xt,yt,direction))
+		if(!GC.checkDoor2side(xt,yt,dir))
 		{
 			return false;
 		}
@@ -1312,6 +1312,10 @@ public class monsterController : MonoBehaviour
 	IEnumerator beforRangeAttack()
 	{
 		yield return new WaitForSeconds(monsterLib.attackWaitBefore);
+		if(hp <= 0)
+		{
+			yield break;
+		}
 		animatorBody.SetBool("isAttack",true);
 		if(animatorArm != null)
 		{
@@ -1365,9 +1369,8 @@ public class monsterController : MonoBehaviour
 	IEnumerator beforAttack()
 	{
 		yield return new WaitForSeconds(monsterLib.attackWaitBefore);
-		// The attack is skipped if hp went negative during the wind-up; hp of exactly 0 still
-		// attacks.
-		if(hp >= 0)
+		// The attack is skipped if hp dropped to 0 or below during the wind-up.
+		if(hp > 0)
 		{
 			atok = true;
 			if(animatorBody != null)
