@@ -455,20 +455,25 @@ public class playDungeonList : _UIbase {
 
 
 
+		List<dungeonCard> unsortedCards = new List<dungeonCard> (dungeonSearchList.cards);
+		List<extendCard> unsortedEx = new List<extendCard> (dungeonSearchList.extCards);
 		dungeonSearchList.cards.Sort(
 			delegate(dungeonCard a, dungeonCard b) {
 
-				return (int)(b.dateLastPlay-a.dateLastPlay);
+				return b.dateLastPlay.CompareTo(a.dateLastPlay);
 			}
 		);
 		//ダンジョンの拡張データも同じ順番にしておこう
 		dungeonSearchList.extCards.Sort(
 			delegate(extendCard a, extendCard b) {
 
-				return (int)(b.dateModify-a.dateModify);
+				return b.dateModify.CompareTo(a.dateModify);
 			}
 		);
 
+		for (int k = 0; k < dungeonSearchList.cards.Count; k++) {
+			dungeonSearchList.extCards [k] = unsortedEx [unsortedCards.IndexOf (dungeonSearchList.cards [k])];
+		}
 		makeList ();
 	}
 		
@@ -533,7 +538,7 @@ public class playDungeonList : _UIbase {
 		// taken from the first result. This reads element 0 and expects at least one card.
 		if (listName == "search" && listSearchValue.Length > 0 && listSearchValue.Substring (0, 1) == "@") {
 
-			if (listSearchValue.Substring (listSearchValue.Length - 2, 2) == "-f") {
+			if (listSearchValue.EndsWith ("-f", StringComparison.Ordinal)) {
 				if (dungeonSearchList.extCards [0].stringData.Count > 0) {
 					transform.Find ("title").GetComponent<Text> ().text = dungeonSearchList.extCards [0].stringData [0] + " " + listSearchValue;
 				}
@@ -634,7 +639,7 @@ public class playDungeonList : _UIbase {
 					if (ex != null) {
 						// Element 1 of the extension is compared with the player's id to show the
 						// extra badge on the player's own clears.
-						if( ex.stringData[1] == GM.MyData.GetMyId()){
+						if( ex.stringData.Count > 1 && ex.stringData[1] == GM.MyData.GetMyId()){
 							card.transform.Find ("fs").gameObject.SetActive (true);
 						}
 					}
@@ -734,7 +739,7 @@ public class playDungeonList : _UIbase {
 
 
 		controllerButton tempScript;
-		int bedge = (dungeonSearchList.currentPage % 2) == 1 ? dungeonSearchList.cards.Count - 2 : dungeonSearchList.cards.Count + DungeonListHelper.monoObj.Count;
+		int bedge = (dungeonSearchList.currentPage % 2) == 1 ? Math.Min (dungeonSearchList.cards.Count, 28) : dungeonSearchList.cards.Count + DungeonListHelper.monoObj.Count;
 		int yy = (int)(GM.ScreenWidth/228);
 		int edgeY = ((int)Math.Ceiling((float)bedge/(float)yy)) -1;
 		Debug.Log (yy+" : "+edgeY +"   "+bedge + " "+returnWin);
@@ -1062,6 +1067,7 @@ public class playDungeonList : _UIbase {
 							if(cardnum != -1)
 								log.Remove(log [cardnum]);
 							mainController.makeListController.deleteFolder (dir);
+							continue;
 						}
 					}
 
@@ -1106,7 +1112,7 @@ public class playDungeonList : _UIbase {
 			log.Sort(
 				delegate(dungeonCard a, dungeonCard b) {
 
-					return (int)(b.dateLastPlay-a.dateLastPlay);
+					return b.dateLastPlay.CompareTo(a.dateLastPlay);
 				}
 			);
 			for (int i = log.Count - 1; i >= GM.CACHEMAX; i--) {
