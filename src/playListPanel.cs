@@ -134,7 +134,7 @@ public class playListPanel:_UIbase
 					if(Input.GetKeyUp(KeyCode.Escape)||GC.Player0.GetButtonUp("DASH")||GC.Player0.GetButtonDown("CANCEL")||Input.GetKeyUp(KeyCode.Z)||Input.GetKeyUp(KeyCode.RightShift)||Input.GetKeyUp(KeyCode.LeftShift)||Input.GetMouseButtonUp(1)){
 						// Skipped while the search field has focus, so typing Z or Shift into it
 						// does not close the panel.
-						if(!transform.Find("btngroup/scroll/input/InputField").GetComponent<InputField>().isFocused){
+						if(!transform.Find(GM.Landscape==1?"input/InputField":"btngroup/scroll/input/InputField").GetComponent<InputField>().isFocused){
 							Debug.Log("sceneID"+sceneID);
 							map2dview.checkAndStopCoroutin();
 							hideStart();
