@@ -166,9 +166,9 @@ public class playWinCardDetail : _WINbase {
 		transform.Find("infobox/firstTime/name").gameObject.SetActive(false);
 		transform.Find("infobox/rankClick").gameObject.SetActive(false);
 		// stringData[0] is shown as the first clearer's name, and stringData[1] is compared with
-		// the player's own id further down. The Count > 0 test is the only guard, so a list with
-		// exactly one entry throws when index 1 is read.
-		if (extcard.stringData.Count > 0 && !string.IsNullOrEmpty(extcard.stringData[1])) {
+		// the player's own id further down. Both are read only when the list holds at least two
+		// entries.
+		if (extcard.stringData.Count > 1 && !string.IsNullOrEmpty(extcard.stringData[1])) {
 			transform.Find("infobox/firstTime/name").GetComponent<Text>().text = extcard.stringData[0];
 			transform.Find("infobox/firstTime/name").gameObject.SetActive(true);
 			if (!GM.CHINESEREVIEW) {
@@ -252,7 +252,7 @@ public class playWinCardDetail : _WINbase {
 		// that first clearer is this player. It is then written back so later openings read it
 		// from the record DB.
 		if (record == -1) {
-			if (extcard.stringData.Count > 0 && extcard.stringData[1] == GM.MyData.GetMyId()) {
+			if (extcard.stringData.Count > 1 && extcard.stringData[1] == GM.MyData.GetMyId()) {
 				Debug.Log("更新");
 				record = card.firstPlayTime;
 				cr.setFastest(card.id, record);
