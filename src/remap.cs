@@ -82,8 +82,10 @@ public class remap : MonoBehaviour
         inputMapper.options.ignoreMouseXAxis = true;
         inputMapper.options.ignoreMouseYAxis = true;
 
-        // Connect and disconnect both rebuild the whole view. Each call to initialize subscribes
-        // these handlers again.
+        // Connect and disconnect both rebuild the whole view. Each call to initialize replaces
+        // any earlier subscription of these handlers.
+        ReInput.ControllerConnectedEvent -= OnControllerChanged;
+        ReInput.ControllerDisconnectedEvent -= OnControllerChanged;
         ReInput.ControllerConnectedEvent += OnControllerChanged;
         ReInput.ControllerDisconnectedEvent += OnControllerChanged;
 
@@ -279,6 +281,12 @@ public class remap : MonoBehaviour
     {
         Debug.Log("<color=#00e6ff>REWIRED </color>" + selectedControllerType);
         setView();
+    }
+
+    private void OnDestroy()
+    {
+        ReInput.ControllerConnectedEvent -= OnControllerChanged;
+        ReInput.ControllerDisconnectedEvent -= OnControllerChanged;
     }
 
     /// <summary>
