@@ -101,6 +101,7 @@ public class shooter : MonoBehaviour {
 			case 90:
 				dir = 0;
 				break;
+			case -180:
 			case 180:
 				dir = 270;
 				break;
