@@ -330,17 +330,18 @@ public class shopPanel : _UIbase
     //发现选中的不在显示区，自动滚动显示区域
     public void checkScroll(controllerButton nowSelectedBtn, GameObject CursorObj)
     {
-        int temp = (int)((nowSelectedBtn.GetComponent<RectTransform>().anchoredPosition.y * -1 - 215) / 456);
+        int pitch = nowTab == 2 ? 356 : 456;
+        int temp = (int)((nowSelectedBtn.GetComponent<RectTransform>().anchoredPosition.y * -1 - (pitch - 26) / 2) / pitch);
         Debug.Log("dada " + gameObject.activeSelf);
         float nowY = transform.Find("filebox/GridGroup").GetComponent<RectTransform>().anchoredPosition.y;
         var height = transform.Find("filebox").GetComponent<RectTransform>().sizeDelta.y;
-        if ((temp * 456) + 456 > (nowY + height))
+        if ((temp * pitch) + pitch > (nowY + height))
         {
-            nowY = (temp * 456) + 456 - height;
+            nowY = (temp * pitch) + pitch - height;
         }
-        else if ((temp * 456) < nowY)
+        else if ((temp * pitch) < nowY)
         {
-            nowY = temp * 456;
+            nowY = temp * pitch;
         }
         else
         {
