@@ -33,7 +33,7 @@ public class _WINbase : MonoBehaviour {
         if (!GC.dialogueON && !GM.blackScreenON && sceneID == inputController.scene)
         {
             if (Input.GetKeyUp(KeyCode.Escape) || GC.Player0.GetButtonUp("DEFENCE") || GC.Player0.GetButtonUp("CANCEL") ||
-                 Input.GetKeyUp(KeyCode.Z) || Input.GetKeyUp(KeyCode.LeftAlt) || Input.GetKeyUp(KeyCode.RightAlt) ||  Input.GetMouseButtonUp(1) )
+                 (Input.GetKeyUp(KeyCode.Z) && !System.Array.Exists(GetComponentsInChildren<InputField>(), f => f.isFocused)) || Input.GetKeyUp(KeyCode.LeftAlt) || Input.GetKeyUp(KeyCode.RightAlt) ||  Input.GetMouseButtonUp(1) )
 			{
 
                 hide();
