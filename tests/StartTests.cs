@@ -198,6 +198,11 @@ public class StartTests
         Assert.Equal(50, GM.CACHEMAX);
         // main.Start turns the stored name back into the language
         Assert.Equal("ChineseTraditional", PlayerPrefs.GetString("configLanguage"));
+
+        // a cleared history field keeps the count
+        before.transform.Find("configGroup/pnl/history/input").GetComponent<InputField>().text = "";
+        before.setPref();
+        Assert.Equal(50, PlayerPrefs.GetInt("CACHEMAX"));
     }
 
     [Fact]
@@ -226,7 +231,7 @@ public class StartTests
     }
 
     // Settings, change of user: answered Cancel nothing changes; answered OK the save (signed out) goes up to the cloud
-    // and the player is back at the sign-in window.
+    // and the player is back at the sign-in window, also when the server refuses the upload.
     [Fact]
     public void ChangingUserSignsOutAfterTheCloudSaveAndCancelKeepsThePlayerIn()
     {
@@ -240,7 +245,8 @@ public class StartTests
         player.enabled = false;
         player.VirtualPad = new GameObject("pad");
         m.GC.playerScript = player;
-        using var server = new Listener(r => "{\"State\":200,\"Msg\":\"\",\"files\":[]}");
+        bool refuse = false;
+        using var server = new Listener(r => refuse && r.path == "/SysApi/SaveProgress" ? null : "{\"State\":200,\"Msg\":\"\",\"files\":[]}");
         RequestBase<CloudRequest>.URLPrefix = RequestBase<HealthyPlayRequest>.URLPrefix = server.Prefix;
         new GameObject("CloudRequest").AddComponent<CloudRequest>().GC = m.GC;
         new GameObject("TestRequest").AddComponent<TestRequest>();
@@ -286,5 +292,22 @@ public class StartTests
         Assert.Equal("登出成功！", m.mainMessage.comment.text);
         FrameLoop.Run(0.5f);
         Assert.False(c.gameObject.activeSelf);
+
+        // signed in again with new data, the server refusing the upload: the player is back at the sign-in window all the same
+        m.mainMessage.clickOK();
+        login.SetActive(false);
+        MSDKHelper.MSDKHandler.IsLoggedIn = true;
+        GM.MyData.IsAccountLogined = true;
+        loaded = null;
+        cloud.Load((ok, msg) => loaded = ok);
+        Assert.True(FrameLoop.RunUntil(() => loaded == true, 10));
+        GM.MyData.gold += 10;
+        refuse = true;
+        c.showStart();
+        FrameLoop.Run(0.5f);
+        c.OnChangeUserNameHandler();
+        FrameLoop.Run(0.5f);
+        m.mainDialog.clickOK();
+        Assert.True(FrameLoop.RunUntil(() => login.activeSelf, 10));
     }
 }
