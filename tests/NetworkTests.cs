@@ -142,6 +142,38 @@ public class NetworkTests
         Assert.Equal("bad words", Field(body, "text"));
     }
 
+    // makeWinUser shows a long name cut with "..."; OK, with the server's check passed, keeps the name whole
+    [Fact]
+    public void OKOnTheUserWindowKeepsALongNameWhole()
+    {
+        main m = StartTests.Scene();
+        m.loadMessage();
+        GM.MyData.userName = "一二三四五六七八九十一二三四五六"; // 32 counted bytes, shown as the first 15 and "..."
+        using var server = new Listener(r => "{\"State\":200,\"Msg\":\"\"}");
+        RequestBase<HealthyPlayRequest>.URLPrefix = server.Prefix;
+        new GameObject("healthy").AddComponent<HealthyPlayRequest>();
+        new GameObject("cloudSave").AddComponent<CloudSave>();
+        GameObject go = Child(m.frontCanvas, "makeWinUser");
+        go.SetActive(false);
+        foreach (string t in "name/Placeholder ShareGroup/urltx titleUrl btnOK/tx id/tx".Split(' ')) Child(go, "infobox/" + t).AddComponent<Text>();
+        foreach (string t in "play death clear mine mon nuku bigmine mineGold gold".Split(' ')) Child(go, "infobox/StatisticsGroup/" + t + "/tx").AddComponent<Text>();
+        var field = Child(go, "infobox/name").AddComponent<InputField>();
+        Child(go, "infobox/btnOK").AddComponent<controllerButton>();
+        var win = go.AddComponent<makeWinUser>();
+        win.mainController = m;
+        win.imgAvatar = Child(go, "avatar").AddComponent<RawImage>();
+        win.makeListPanelRef = new GameObject("makeListPanel").AddComponent<makeListPanel>();
+
+        win.showStart();
+        FrameLoop.Run(0.5f);
+        Assert.Equal("一二三四五六七八九十一二三四五...", field.text);
+        win.clickOK();
+
+        Assert.True(FrameLoop.RunUntil(() => !go.activeSelf, 10));
+        Assert.Equal("一二三四五六七八九十一二三四五六", GM.MyData.userName);
+        Assert.Equal("一二三四五六七八九十一二三四五六", Field(server.got[0].body, "text"));
+    }
+
     [Fact]
     public void LoginReplyWithState200SetsTheTokenAndAnotherStateDoesNot()
     {
@@ -308,5 +340,26 @@ public class NetworkTests
             Assert.Single(server.got, r => r.path == "/SysApi/SaveProgress" && Field(r.body, "fileType") == "savedata");
         }
         finally { Idledata.Instance = null; MSDKHelper.MSDKHandler.IsLoggedIn = false; }
+    }
+
+    // a save file the list names but the server no longer has: the load still ends, failed, and the error is shown
+    [Fact]
+    public void CloudLoadWithASaveFileThatIsGoneCallsBackFalse()
+    {
+        main m = StartTests.Scene();
+        StartTests.Boxes(m);
+        using var server = new Listener(r => r.path == "/f/1" ? null : "{\"State\":200,\"Msg\":\"\",\"files\":[" +
+            "{\"filepath\":\"http://" + r.headers["Host"] + "/f/1\",\"filetype\":\"idledata\",\"filekey\":\"prefs\",\"ts\":\"1\"}]}");
+        RequestBase<CloudRequest>.URLPrefix = server.Prefix;
+        new GameObject("cloudRequest").AddComponent<CloudRequest>().GC = m.GC;
+        new GameObject("testRequest").AddComponent<TestRequest>();
+        var cloud = new GameObject("cloudSave").AddComponent<CloudSave>();
+        bool? ok = null;
+
+        cloud.Load((r, msg) => ok = r);
+
+        Assert.True(FrameLoop.RunUntil(() => ok != null, 10));
+        Assert.False(ok);
+        Assert.StartsWith("网络错误！:404", m.mainMessage.comment.text);
     }
 }
