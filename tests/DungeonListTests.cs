@@ -139,6 +139,65 @@ public class DungeonListTests
         Assert.False(File.Exists(folder + "map.bin"));
     }
 
+    // playDungeonList.showStart("history"): the cache is tidied first (an editable dungeon cached without its map.bin is
+    // deleted), then the cached dungeons are listed, last played first, each with its own saved extension even when that
+    // is older than another's play; past 28 a card is kept for the next pad, not shown.
+    [Fact]
+    public void TheHistoryListShowsTheCachedDungeonsLastPlayedFirstEachWithItsOwnExtension()
+    {
+        main m = StartTests.Scene();
+        m.loadMessage();
+        StartTests.Boxes(m);
+        new GameObject("CloudSave").AddComponent<CloudSave>();
+        GameObject makeGo = Child(m.frontCanvas, "makeListPanel");
+        makeGo.SetActive(false);
+        m.makeListController = makeGo.AddComponent<makeListPanel>();
+        GM.CACHEMAX = 30; // as configSetting starts it
+        GM.ScreenWidth = 1955; // as main.setOrienLandPort sets it for the 1920x1080 landscape screen
+        var aes = new Crypt.AES();
+        var packer = new MsgPack.ObjectPacker();
+        string stale = null, newest = null;
+        for (int i = 0; i < 30; i++)
+        {
+            dungeonCard c = new dungeonCard("d" + i, "", 5) { dateLastPlay = 100 + i, editable = i == 29 };
+            Assert.True(c.saveCache());
+            string dir = GM.getCashPath() + c.getName() + "/";
+            File.WriteAllBytes(dir + "mapData.bin", aes.EncryptAESLocal(packer.Pack(new mapData(c))));
+            File.WriteAllBytes(dir + "thumb.png", new byte[0]);
+            if (i == 29) stale = dir; // its map.bin missing
+            if (i == 28) newest = dir;
+        }
+        extendCard ext = new extendCard(1); // saved at an earlier play than the others' last
+        ext.stringData.Add("ann");
+        File.WriteAllBytes(newest + "cardEx.bin", aes.EncryptAESLocal(packer.Pack(ext)));
+        var row = (GameObject)Resources.Load("maker/dungeonFileWorld");
+        foreach (string text in new[] { "name", "creator", "death/tx", "price/Text" }) Child(row, text).AddComponent<Text>();
+        foreach (GameObject image in new[] { row, Child(row, "death") }) image.AddComponent<Image>();
+        Child(row, "star");
+        Child(row, "rank");
+        row.AddComponent<Button>();
+        row.AddComponent<dungeonCardBtnWorld>();
+        row.AddComponent<controllerButton>();
+        GameObject listGo = Child(m.frontCanvas, "playListPanel");
+        foreach (string text in new[] { "title", "chaceclear/Text", "language", "gold/info", "niku/info" }) Child(listGo, text).AddComponent<Text>();
+        foreach (string image in new[] { "back", "world" }) Child(listGo, image).AddComponent<Image>();
+        foreach (string part in new[] { "pagebtn", "share", "filebox/GridGroup" }) Child(listGo, part);
+        Child(listGo, "gold").AddComponent<goldviewer>();
+        var list = listGo.AddComponent<playDungeonList>();
+        list.mainController = m; // its showStart reads it before its show() sets it
+
+        list.showStart("history", 0);
+        FrameLoop.Run(0.5f);
+
+        Assert.False(Directory.Exists(stale));
+        Transform grid = listGo.transform.Find("filebox/GridGroup");
+        Assert.Equal(28, grid.childCount);
+        Assert.Equal("d28", grid.Find("dc0/name").GetComponent<Text>().text);
+        Assert.Equal("d28", list.dungeonSearchList.cards[0].name);
+        Assert.Equal(new[] { "ann" }, list.dungeonSearchList.extCards[0].stringData);
+        Assert.Equal(new[] { "d0" }, DungeonListHelper.cards.Select(c => c.name));
+    }
+
     // playWinSetStar, from a listed dungeon's detail: OK with no star tapped sends nothing; 3 stars are kept in
     // playdata.db and sent to the server.
     [Fact]
@@ -190,10 +249,11 @@ public class DungeonListTests
         db.close();
     }
 
-    // playWinCardDetail.clickRankingList shows the server's first clears, equal times at one rank, "No Name" for no
-    // name, the rest of ten rows faded. clickFork with too little gold shows message 5; with enough, OK, an empty slot
-    // picked in makeListPanel: the dungeon is downloaded and copied there as the player's own, and once the done
-    // message is closed the price (5 times the play price) is taken and /Api/User/payFromFork sent.
+    // playWinCardDetail opens for a listed dungeon whose extension holds one entry. clickRankingList shows the server's
+    // first clears, equal times at one rank, "No Name" for no name, the rest of ten rows faded. clickFork with too
+    // little gold shows message 5; with enough, OK, an empty slot picked in makeListPanel: the dungeon is downloaded
+    // and copied there as the player's own, and once the done message is closed the price (5 times the play price) is
+    // taken and /Api/User/payFromFork sent. Sorting the own slots, one with an unreadable card, puts the copy first.
     [Fact]
     public void TheFirstClearListShowsTheServersRowsAndAForkCopiesTheDungeonIntoAnEmptySlot()
     {
@@ -219,6 +279,7 @@ public class DungeonListTests
         var slot = (GameObject)Resources.Load("maker/dungeonFileCard");
         foreach (string part in new[] { "Imagebase/tx", "name", "no" }) Child(slot, part).AddComponent<Text>();
         Child(slot, "image").AddComponent<RawImage>();
+        Child(slot, "Imagebase").AddComponent<Image>();
         Child(slot, "white");
         slot.AddComponent<Image>();
         slot.AddComponent<Button>();
@@ -244,15 +305,31 @@ public class DungeonListTests
         detail.inputController = m.IC;
         detail.playDungeonListRef = list;
         detail.makeListPanel = makeGo;
-        card.id = 3077; // as the search's page gives it
+        card.id = 3077; // as the search's page gives it, with an extension of one entry
         card.editable = true;
         card.userName = "ann";
-        Set(detail, "card", card);
+        card.userID = "1";
+        extendCard ext = new extendCard(0);
+        ext.stringData.Add("ann");
         GameObject ranks = Child(listGo, "detail/infobox/ranking/rankbase/ranklist");
         Child(listGo, "detail/infobox/ranking/rankbase/connect");
+        GameObject info = Child(listGo, "detail/infobox");
+        foreach (string stat in new[] { "creator", "playCount", "deathCount", "clearCount", "clearAv", "clearTime", "mapsize", "myBest" })
+        {
+            Child(info, stat).AddComponent<Text>();
+            Child(info, stat + "/tx").AddComponent<Text>();
+        }
+        foreach (string text in new[] { "name", "combox/comment", "firstTime/name", "firstTime/tx", "id/tx", "starBtn/tx", "btnPlay/tx", "btnFork/tx", "btnPlay/price/tx", "btnFork/price/tx" }) Child(info, text).AddComponent<Text>();
+        foreach (string button in new[] { "starBtn", "sendBtn" }) Child(info, button).AddComponent<Button>();
+        foreach (string button in new[] { "btnShare", "btnPlay" }) Child(info, button).AddComponent<controllerButton>();
+        foreach (string part in new[] { "image", "favd/on", "favb/on", "rankClick", "original", "star", "tagList/tagGroup" }) Child(info, part);
+        detail.btnReport = Child(info, "report");
         GM.DEBUG = GM.LOCAL = true;
         try
         {
+            detail.showStart(card, ext, null); // as playDungeonList.clickCard opens it
+            FrameLoop.Run(0.5f);
+            Assert.Equal("cave", info.transform.Find("name").GetComponent<Text>().text);
             detail.clickRankingList();
             Assert.True(FrameLoop.RunUntil(() => ranks.transform.childCount == 10, 10));
             GM.MyData.gold = 49;
@@ -285,5 +362,17 @@ public class DungeonListTests
         Assert.Equal("ann", copy.originalUserName);
         Assert.Equal(950, GM.MyData.gold);
         Assert.Contains("3077", server.got.Find(r => r.path == "/Api/User/payFromFork").body);
+
+        Directory.CreateDirectory(GM.getPath() + "broken"); // a filled slot whose card file cannot be read
+        File.WriteAllBytes(GM.getPath() + "broken/card.bin", new byte[] { 1, 2, 3 });
+        GM.MyData.myBox[0] = "broken";
+        Assert.True(FrameLoop.RunUntil(() => !GM.transitLock && !make.selectMode, 10)); // the slot picker gone
+        make.showStart(false); // the maker's list again, as main.pressMake opens it
+        FrameLoop.Run(0.5f);
+        make.clickSortCard();
+        FrameLoop.Run(0.5f);
+        m.mainDialog.clickOK();
+        FrameLoop.Run(0.5f);
+        Assert.Equal(new[] { copy.getName(), "broken", "" }, GM.MyData.myBox.Take(3));
     }
 }
