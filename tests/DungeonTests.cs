@@ -397,6 +397,36 @@ public class DungeonTests
         Assert.Equal(7, GC.mainController.IC.scene);
     }
 
+    // The player takes a screenshot: after the flash the capture panel shows the shot with its share and close buttons,
+    // the game held paused behind it.
+    [Fact]
+    public void AScreenshotShowsTheCapturePanelWithTheGamePaused()
+    {
+        TestWorld.Fresh("dungeontest");
+        dungeonCard card = new dungeonCard("capture", "", 4, 1);
+        gameController GC = Play(Compiled(card, Floor(card)));
+        GC.capturePanel = new GameObject("capturePanel");
+        GC.capturePanel.SetActive(false);
+        GC.capturePanel.AddComponent<CanvasGroup>();
+        Child(GC.capturePanel, "shareButton/Text").AddComponent<Text>();
+        Child(GC.capturePanel, "closeButton");
+        Child(GC.capturePanel, "thumbnail").AddComponent<RawImage>();
+        Child(GC.capturePanel, "thumbBorder");
+        GC.flash = new GameObject("flash");
+        GC.flash.AddComponent<CanvasGroup>();
+        GC.viewButton = new GameObject("viewButton");
+
+        GC.captureClick();
+        FrameLoop.Run(0.7f);
+
+        Assert.False(GC.flash.activeSelf);
+        foreach (string part in new[] { "shareButton", "closeButton", "thumbnail", "thumbBorder" })
+        {
+            Assert.True(GC.capturePanel.transform.Find(part).gameObject.activeSelf, part);
+        }
+        Assert.Equal(0f, Time.timeScale);
+    }
+
     // Another player's dungeon: the player reaches the goal stairs 83.5 s in and confirms the clear question (a challenge
     // run, which sends nothing to the server): the time becomes the best record, and the gold found plus the clear prize
     // go to the save data.
@@ -450,12 +480,14 @@ public class DungeonTests
         Assert.Equal(gold + 4 + prize, GM.MyData.gold);
     }
 
-    // A monster linked to a door: killed by the player, its cell is freed, its blood levels the player up, and the door opens.
+    // A monster linked to a door: killed by the player while it winds up a strike at the player, it does not strike; its
+    // cell is freed, its blood levels the player up, and the door opens.
     [Fact]
     public void KillingALinkedMonsterOpensTheDoorAndLevelsUp()
     {
         TestWorld.Fresh("dungeontest");
         GM.monsterLibraryData = new MsgPack.ObjectPacker().Unpack<List<monsterLibrary>>(new Crypt.AES().DecryptAES(new localData().load("_Data/monster/Japanese")));
+        GM.monsterLibraryData[0].attackmethod = 1; // it strikes at a player beside it
         GameObject monsterArt = (GameObject)Resources.Load("monsters/mon" + GM.monsterLibraryData[0].objectID);
         monsterArt.AddComponent<monsterController>();
         Child(monsterArt, "body").AddComponent<MeshRenderer>();
@@ -496,9 +528,16 @@ public class DungeonTests
         monsterController monster = GC.newdungeon.monster[0];
         Assert.Equal(0, GC.newdungeon.map.monsterXY[1]);
         ulong kills = GM.MyData.counter[3];
+        GC.nowPlaying = true;
+        GC.playerStatus.speed = 0; // no dodge
+        int hp = GC.playerStatus.hp;
 
+        Assert.True((bool)Call(monster, "IsPlayerNearAttack")); // the player stands beside it, at (0, 0)
+        FrameLoop.Run(0.1f);
         Assert.True(monster.attackedFromPlayer(1000));
-        FrameLoop.Run(2f);
+        FrameLoop.Run(0.3f); // the 0.3 s wind-up ends before the level-up refills the player's hp
+        Assert.Equal(hp, GC.playerStatus.hp);
+        FrameLoop.Run(1.7f);
 
         Assert.Equal(-1, GC.newdungeon.map.monsterXY[1]);
         Assert.Equal(1, GC.newdungeon.defeated);
