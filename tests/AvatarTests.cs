@@ -111,6 +111,31 @@ public class AvatarTests
         Assert.Equal(new Vector3(20, 0, 0), editor.partLeftArm.transform.localPosition);
     }
 
+    // An avatar that already has its thumbnail is edited (cleared) and quit: the editor asks whether to save it.
+    [Fact]
+    public void QuittingAnEditedAvatarAsksToSaveIt()
+    {
+        main m = StartTests.Scene();
+        m.loadMessage();
+        Avatardata.Instance = new Avatardata();
+        Dialog(m);
+        VoxelEditor editor = Editor();
+        GameObject panel = new GameObject("editAvatar");
+        panel.SetActive(false);
+        Child(panel, "toppanel/toolList/GridGroup/undo").AddComponent<Image>();
+        editAvatarController controller = panel.AddComponent<editAvatarController>();
+        controller.voxelEditor = editor;
+        controller.mainController = m;
+        editor.SetData(controller.newFile("knight", "", AvatarType.BODY));
+        controller.card.thumbKey = "thumb";
+
+        controller.ClickCleanAll();
+        controller.quit();
+
+        Assert.True(m.mainDialog.gameObject.activeSelf);
+        Assert.Equal(GM.Message(154), m.mainDialog.comment.text);
+    }
+
     // A listener on 127.0.0.1 that answers each request with the bytes kept for its path; its address goes to URLPrefix.
     static Listener Serve<T>(Dictionary<string, byte[]> files) where T : RequestBase<T>
     {
