@@ -83,6 +83,38 @@ public class MenuTests
         Assert.Equal(99, ic.lastScene);
     }
 
+    // The text box (dialog.viewInput) as the map editor's message buttons open it: a message of four tabs left on its third
+    // tab, then a sign's one-line message (shortmsg) typed and OK pressed twice before the server's text check answers:
+    // the caller gets the typed text, once.
+    [Fact]
+    public void AOneLineMessageTypedAfterATabbedOneReachesItsCallerOnce()
+    {
+        main m = Scene();
+        dialog box = Dialog(m);
+        InputField input = Child(box.gameObject, "waku/input").AddComponent<InputField>();
+        Child(box.gameObject, "waku/input/Placeholder").AddComponent<Text>();
+        for (int i = 0; i < 4; i++) Child(box.gameObject, "waku/page/p" + i).AddComponent<Image>();
+        using var server = new Listener(r => "{\"State\":200,\"Msg\":\"\"}");
+        RequestBase<HealthyPlayRequest>.URLPrefix = server.Prefix;
+        new GameObject("HealthyPlayRequest").AddComponent<HealthyPlayRequest>();
+        var got = new List<string>();
+
+        box.viewInput(s => { }, "", "a|*pg-~|b|*pg-~|c|*pg-~|d", 150, false);
+        FrameLoop.Run(0.5f);
+        box.clickTab(2);
+        box.clickCancel();
+        FrameLoop.Run(0.5f);
+        box.viewInput(s => got.Add(s), "", "sign", 150, true);
+        FrameLoop.Run(0.5f);
+        input.text = "keep out";
+        box.clickOK();
+        box.clickOK();
+
+        Assert.True(FrameLoop.RunUntil(() => got.Count == 1, 10));
+        Assert.False(FrameLoop.RunUntil(() => got.Count > 1, 1));
+        Assert.Equal("keep out", got[0]);
+    }
+
     // config.clickTransfer, the question answered OK: the user data and each dungeon go up, the key comes back and the
     // local data is cleared. config.clickRetrive: a short ID or a PW not 5 long is refused unsent; the ID and key bring the
     // files back. apiController's local server is 127.0.0.1:31111 (GM.DEBUG && GM.LOCAL): the test listens there.
