@@ -128,6 +128,45 @@ public class IdleTests
         Assert.True(armAnimator.GetBool("isPrepare"));
     }
 
+    // A team with only a front hero: the idle field makes that one hero, and the boss fight takes a log of one hero and three enemies.
+    [Fact]
+    public void OneHeroTeamIdlesAndTakesTheBossFight()
+    {
+        LoadTablesAsMainDoes();
+        GM.MyData = new savedata();
+        gameController GC = TestWorld.GameControllerWithSounds();
+        GC.enabled = false;
+        GC.gameObject.SetActive(true);
+        // the body prefabs of the hero (3001) and of the first level's boss lineup (3004..3006)
+        foreach (int body in new[] { 3001, 3004, 3005, 3006 })
+        {
+            GameObject art = (GameObject)Resources.Load("players/p" + (body - Idledata.BodyIDFix) + "/player");
+            art.AddComponent<bodyData>();
+            TestWorld.Child(art, "body").AddComponent<Animator>();
+        }
+        IdleBattle battle = new GameObject("battle").AddComponent<IdleBattle>();
+        battle.playerController = new GameObject("playerController").AddComponent<playerController>();
+        battle.playerController.enabled = false;
+        battle.prefab = new GameObject("chara").AddComponent<IdleChara>();
+        battle.prefab.heartCounter = battle.prefab.gameObject.AddComponent<HeartCounter>();
+        battle.prefab.heartCounter.spriteRender = battle.prefab.gameObject.AddComponent<SpriteRenderer>();
+        Idledata.Instance = new Idledata { level = 1, ap = 0, equipping = new[] { "2001", "1001", "3001", null, null, null, null, null, null } };
+        string json = "{\"GamerCharacterInfo\":[{\"HP\":110,\"ATK\":12,\"DE\":6,\"Owner\":0,\"position\":0}]," +
+            "\"SysCharacterInfo\":[{\"HP\":144,\"Owner\":1,\"position\":0},{\"HP\":150,\"Owner\":1,\"position\":1},{\"HP\":160,\"Owner\":1,\"position\":2}]," +
+            "\"fightlog\":[{\"Owner\":0,\"AtkIndex\":0,\"DeIndex\":0,\"damage\":10}],\"isPlayerWin\":false,\"State\":200}";
+
+        try
+        {
+            battle.StartIdle();
+            Assert.Single(battle.listMyChar);
+
+            battle.StartBattle(LitJson.JsonMapper.ToObject<IdleFightLog.FightLogCommunication>(json));
+            Assert.Equal(12, battle.P1.ATK);
+            Assert.Equal(3, battle.listEnemy.Count);
+        }
+        finally { Idledata.Instance = null; }
+    }
+
     [Fact]
     public void TeamLevelComesFromExpAndTheTopLevelHasItsRow()
     {
