@@ -26,8 +26,8 @@ public class makeListPanel : _UIbase
     private bool joystick;
     private Coroutine listCoroutine;
     private List<long> publisedCardID;
-    private long a;
-    private long b;
+    private long dateA;
+    private long dateB;
     private selectHeaderCallback savedCallback;
     private int backupnowSelectedTab;
     public bool selectCancel;
@@ -585,11 +585,11 @@ public class makeListPanel : _UIbase
 
     private int compareDC(dungeonCard x, dungeonCard y)
     {
-        a = x.dateModify;
-        b = y.dateModify;
+        dateA = x.dateModify;
+        dateB = y.dateModify;
 
-        if (a < b) return 1;
-        else if (a > b) return -1;
+        if (dateA < dateB) return 1;
+        else if (dateA > dateB) return -1;
         else return 1;
     }
 
