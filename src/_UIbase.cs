@@ -91,18 +91,18 @@ public class _UIbase : MonoBehaviour {
                             {
 
 
-                                float xxx = GetComponent<RectTransform>().anchoredPosition.x;
+                                float panelX = GetComponent<RectTransform>().anchoredPosition.x;
 
-                                if (xxx + Input.GetTouch(0).deltaPosition.x > 300)
+                                if (panelX + Input.GetTouch(0).deltaPosition.x > 300)
                                 {
-                                    xxx = 300f;
+                                    panelX = 300f;
                                 }
                                 else
                                 {
-                                    xxx += Input.GetTouch(0).deltaPosition.x;
+                                    panelX += Input.GetTouch(0).deltaPosition.x;
                                 }
 
-								GetComponent<RectTransform>().anchoredPosition = new Vector2(xxx, 0);
+								GetComponent<RectTransform>().anchoredPosition = new Vector2(panelX, 0);
                             }
 
                             break;

@@ -1887,16 +1887,16 @@ public class apiController : MonoBehaviour
         comment = comment.Replace("\n", " ");
 
         string[] words = comment.Split(new string[] { " " }, System.StringSplitOptions.RemoveEmptyEntries);
-        string ssss = "";
+        string tagText = "";
         foreach (string w in words)
         {
-            ssss = w.Substring(0, 1);
-            if (ssss == "#")
+            tagText = w.Substring(0, 1);
+            if (tagText == "#")
             {
-                ssss = w.TrimStart('#');
-                if (!string.IsNullOrEmpty(ssss) && !string.IsNullOrEmpty(ssss) && ssss.IndexOf("#") == -1)
+                tagText = w.TrimStart('#');
+                if (!string.IsNullOrEmpty(tagText) && !string.IsNullOrEmpty(tagText) && tagText.IndexOf("#") == -1)
                 {
-                    tags.Add(ssss);
+                    tags.Add(tagText);
                 }
             }
         }

@@ -2910,7 +2910,7 @@ public class gameController : MonoBehaviour
             // always go through.
             if (!movetemp & playerAction || !playerAction)
             {
-                bool a2eb = false;
+                bool linkedEventStarted = false;
                 playSE(37);
 
                 Animator lever = ea.eventObj.transform.Find("lever").GetComponent<Animator>();
@@ -2929,12 +2929,12 @@ public class gameController : MonoBehaviour
                     ea.active = true;
                     newdungeon.dungeonFlag[(int)ea.option[0]]++;
 
-                    if (ea.option[3] != 0 && !a2eb)
+                    if (ea.option[3] != 0 && !linkedEventStarted)
                     {
                         // Linked event ids in options are 1-based. 0 means none, so −1 turns them
                         // into a table index.
                         coroutines[coroutinesCounter()] = StartCoroutine(lateEvent(0.6f, newdungeon.map.eventTableData[(int)ea.option[3] - 1].getEventNum()));
-                        a2eb = true;
+                        linkedEventStarted = true;
                     }
 
                 }
@@ -2952,10 +2952,10 @@ public class gameController : MonoBehaviour
                     lever.SetBool("onswitch", false);
                     newdungeon.dungeonFlag[(int)ea.option[0]]--;
 
-                    if (ea.option[4] != 0 && !a2eb)
+                    if (ea.option[4] != 0 && !linkedEventStarted)
                     {
                         coroutines[coroutinesCounter()] = StartCoroutine(lateEvent(0.6f, newdungeon.map.eventTableData[(int)ea.option[4] - 1].getEventNum()));
-                        a2eb = true;
+                        linkedEventStarted = true;
                     }
                 }
             }

@@ -175,10 +175,10 @@ public class makeWinDetail : _WINbase {
 	/// </summary>
 	public void changeThumb()
 	{
-		string ppp = GM.getPath();
-		if (System.IO.File.Exists(ppp + card.getName() + "/thumb.png"))
+		string dataPath = GM.getPath();
+		if (System.IO.File.Exists(dataPath + card.getName() + "/thumb.png"))
 		{
-			byte[] readBinary = System.IO.File.ReadAllBytes(ppp + card.getName() + "/thumb.png");
+			byte[] readBinary = System.IO.File.ReadAllBytes(dataPath + card.getName() + "/thumb.png");
 
 			// Textureのサイズは仮です。サイズは自動で変更されます。
 			Texture2D readTexture = new Texture2D(0, 0);
@@ -264,14 +264,14 @@ public class makeWinDetail : _WINbase {
 			if (!checkAllInput()) return;//入力チェック
 			if (card.permit)
 			{
-				string ppp = GM.getPath();
+				string dataPath = GM.getPath();
 				// A thumbnail is required. When thumbKey is set, the key made from the current
 				// file must match it, or publishing stops with message 180.
-				if (System.IO.File.Exists(ppp + card.getName() + "/thumb.png"))
+				if (System.IO.File.Exists(dataPath + card.getName() + "/thumb.png"))
 				{
 					if (!string.IsNullOrEmpty(card.thumbKey))
 					{
-						byte[] readBinary = System.IO.File.ReadAllBytes(ppp + card.getName() + "/thumb.png");
+						byte[] readBinary = System.IO.File.ReadAllBytes(dataPath + card.getName() + "/thumb.png");
 						if (card.thumbKey != mainController.editMap.makeThumbKey(readBinary))
 						{
 							mainController.mainMessage.view(GM.message[180], true);
@@ -400,13 +400,13 @@ public class makeWinDetail : _WINbase {
 			m.prefix = newcard.prefix;
 			if (m.save())
 			{
-				string ppp = GM.getPath();
+				string dataPath = GM.getPath();
 				//サムネが無い時も考慮
 				try
 				{
-					if (System.IO.File.Exists(ppp + card.getName() + "/thumb.png"))
+					if (System.IO.File.Exists(dataPath + card.getName() + "/thumb.png"))
 					{
-						System.IO.File.Copy(ppp + card.getName() + "/thumb.png", ppp + newcard.getName() + "/thumb.png");
+						System.IO.File.Copy(dataPath + card.getName() + "/thumb.png", dataPath + newcard.getName() + "/thumb.png");
 					}
 				}
 				catch (System.IO.IOException e)
