@@ -111,9 +111,9 @@ public class IdleRewardPanel : MonoBehaviour
 
         foreach (var item in list_reward)
         {
-            var eam = Instantiate(prefabItem, nodeItem).GetComponent<IdleReward>();
-            eam.data = item;
-            eam.UpdateContent(out bool isDisablePanel);
+            var reward = Instantiate(prefabItem, nodeItem).GetComponent<IdleReward>();
+            reward.data = item;
+            reward.UpdateContent(out bool isDisablePanel);
             if (!isDisablePanel)
             {
                 IsNeedHide = false;

@@ -80,39 +80,39 @@ public class IdleEquipData : IComparable
     /// </summary>
     public int GetGrewValue(EIdleEquipAttType type)
     {
-        int rst;
-        int g;
-        int mark = -1;
+        int grow;
+        int baseValue;
+        int result = -1;
         switch (type)
         {
             case EIdleEquipAttType.Hp:
             case EIdleEquipAttType.HpGrow:
                 // First throws if the matching base or Grow entry is missing, so both must be in
                 // attribute for these three stats.
-                g = attribute.First(item => item.type == EIdleEquipAttType.Hp).value;
-                rst = attribute.First(item => item.type == EIdleEquipAttType.HpGrow).value;
-                mark = Idledata.GetGrewValue(g, rst, Idledata.Instance.team_lv);
+                baseValue = attribute.First(item => item.type == EIdleEquipAttType.Hp).value;
+                grow = attribute.First(item => item.type == EIdleEquipAttType.HpGrow).value;
+                result = Idledata.GetGrewValue(baseValue, grow, Idledata.Instance.team_lv);
                 break;
             case EIdleEquipAttType.Attack:
             case EIdleEquipAttType.AttackGrow:
-                g = attribute.First(item => item.type == EIdleEquipAttType.Attack).value;
-                rst = attribute.First(item => item.type == EIdleEquipAttType.AttackGrow).value;
-                mark = Idledata.GetGrewValue(g, rst, Idledata.Instance.team_lv);
+                baseValue = attribute.First(item => item.type == EIdleEquipAttType.Attack).value;
+                grow = attribute.First(item => item.type == EIdleEquipAttType.AttackGrow).value;
+                result = Idledata.GetGrewValue(baseValue, grow, Idledata.Instance.team_lv);
                 break;
             case EIdleEquipAttType.Defence:
             case EIdleEquipAttType.DefenceGrow:
-                g = attribute.First(item => item.type == EIdleEquipAttType.Defence).value;
-                rst = attribute.First(item => item.type == EIdleEquipAttType.DefenceGrow).value;
-                mark = Idledata.GetGrewValue(g, rst, Idledata.Instance.team_lv);
+                baseValue = attribute.First(item => item.type == EIdleEquipAttType.Defence).value;
+                grow = attribute.First(item => item.type == EIdleEquipAttType.DefenceGrow).value;
+                result = Idledata.GetGrewValue(baseValue, grow, Idledata.Instance.team_lv);
                 break;
             default:
                 // Every other type returns its stored value as is; First throws when no such entry
                 // exists.
-                mark = attribute.First(item => item.type == type).value;
+                result = attribute.First(item => item.type == type).value;
                 break;
         }
 
-        return mark;
+        return result;
     }
 
     /// <summary>

@@ -148,14 +148,14 @@ public class ScheduleBar : MonoBehaviour
     }
     void makeAddText(string text)
     {
-        var eam = Instantiate(pfbAddText, new Vector3(0, 0, 0), Quaternion.identity);
-        eam.transform.SetParent(transform);
-        eam.transform.localScale = new Vector3(1, 1, 1);
-        eam.GetComponent<Text>().text = "+" + text;
-        eam.GetComponent<destroyAnime>().setLifeTime(0.6f);
+        var addText = Instantiate(pfbAddText, new Vector3(0, 0, 0), Quaternion.identity);
+        addText.transform.SetParent(transform);
+        addText.transform.localScale = new Vector3(1, 1, 1);
+        addText.GetComponent<Text>().text = "+" + text;
+        addText.GetComponent<destroyAnime>().setLifeTime(0.6f);
         // The "+" text starts at y 56 and rises to 160 over 0.7 s, but it is destroyed after 0.6
         // s.
-        eam.GetComponent<RectTransform>().anchoredPosition = new Vector2(14f, 56f);
-        LeanTween.move(eam.GetComponent<RectTransform>(), new Vector2(14, 160), 0.7f);
+        addText.GetComponent<RectTransform>().anchoredPosition = new Vector2(14f, 56f);
+        LeanTween.move(addText.GetComponent<RectTransform>(), new Vector2(14, 160), 0.7f);
     }
 }

@@ -547,10 +547,10 @@ public class ball : MonoBehaviour
 		if (!destroyed)
 		{
 			GC.playSE(61);
-			GameObject ber;
-			ber = Instantiate((GameObject)Resources.Load("effects/steamEffects"), transform.position + new Vector3(0, 0, 0), Quaternion.identity);
-			ber.transform.eulerAngles = new Vector3(-90, 0, 0);
-			Destroy(ber, 2f);
+			GameObject steam;
+			steam = Instantiate((GameObject)Resources.Load("effects/steamEffects"), transform.position + new Vector3(0, 0, 0), Quaternion.identity);
+			steam.transform.eulerAngles = new Vector3(-90, 0, 0);
+			Destroy(steam, 2f);
 
 			GetComponent<Collider>().enabled = false;
 
@@ -622,10 +622,10 @@ public class ball : MonoBehaviour
 			{
 				LeanTween.scale(gameObject, new Vector3(0.6f, 0.6f, 0.6f), 3f).setOnComplete(endMelt);
 				GC.playSE(61);
-				GameObject ber;
-				ber = Instantiate((GameObject)Resources.Load("effects/steamEffects"), transform.position + new Vector3(0, 0, 0), Quaternion.identity);
-				ber.transform.eulerAngles = new Vector3(-90, 0, 0);
-				Destroy(ber, 2.5f);
+				GameObject steam;
+				steam = Instantiate((GameObject)Resources.Load("effects/steamEffects"), transform.position + new Vector3(0, 0, 0), Quaternion.identity);
+				steam.transform.eulerAngles = new Vector3(-90, 0, 0);
+				Destroy(steam, 2.5f);
 			}
 
 			GC.newdungeon.ballXY.Add(x + ((y * GC.newdungeon.map.xsize)));
@@ -671,7 +671,7 @@ public class ball : MonoBehaviour
 
 		GC.pitfallCheck(x + ((y * GC.newdungeon.map.xsize)));
 
-		bool mk = false;
+		bool otherBallHere = false;
 		for (int i = 0; i < GC.newdungeon.activeEvents.Count; i++)
 		{
 			switch (GC.newdungeon.activeEvents[i].action)
@@ -685,24 +685,24 @@ public class ball : MonoBehaviour
 							if (GC.newdungeon.activeEvents[i].eventObj.GetComponent<ball>().x == x
 							&& GC.newdungeon.activeEvents[i].eventObj.GetComponent<ball>().y == y)
 							{
-								mk = true;
+								otherBallHere = true;
 							}
 						}
 					}
 					break;
 			}
 		}
-        if (!mk)
+        if (!otherBallHere)
         {
 			GC.newdungeon.map.ball[x + ((y * GC.newdungeon.map.xsize))] = false;
 		}
-		int aza =x + ((y * GC.newdungeon.map.xsize));
+		int cellXY =x + ((y * GC.newdungeon.map.xsize));
 
 		// Timed-floor entries for this cell are set to -1, not removed, which keeps the list
 		// indices stable.
 		for (int i = 0; i < GC.newdungeon.ballXY.Count; i++)
 		{
-			if (GC.newdungeon.ballXY[i] == aza)
+			if (GC.newdungeon.ballXY[i] == cellXY)
 			{
 				GC.newdungeon.ballXY[i] = -1;
 			}

@@ -335,7 +335,7 @@ captureWindow = false;
         hideRotationArrow();
         lastParts = -1;
         DrawTarget(false);
-        int era = selectedTool;
+        int previousTool = selectedTool;
         selectedTool = tool;
         if (msg)
         {
@@ -397,7 +397,7 @@ captureWindow = false;
         {
             case 0:
             case 1:
-                if (era != 6 || era != 7)
+                if (previousTool != 6 || previousTool != 7)
                 {
                     DrawTarget(true);
                 }

@@ -33,10 +33,10 @@ public class icewallEnemy : MonoBehaviour
         // Collapses after 3 s; the effect it leaves is cleared 2 s later.
         yield return new WaitForSeconds(3);
 
-        GameObject coul = Instantiate(Resources.Load("effects/iceboxCollapse"),
+        GameObject collapse = Instantiate(Resources.Load("effects/iceboxCollapse"),
                             transform.position + new Vector3(0, 0, 0), Quaternion.identity) as GameObject;
-        coul.transform.eulerAngles = new Vector3(-90, 0, 0);
-        Destroy(coul, 2f);
+        collapse.transform.eulerAngles = new Vector3(-90, 0, 0);
+        Destroy(collapse, 2f);
         Destroy(gameObject);
         Destroy(this);
     }

@@ -930,11 +930,11 @@ public class main : MonoBehaviour{
     /// that already has keta or more digits is returned unchanged.
     /// </summary>
     public string zeroText(int num, int keta) {
-        string zt = "";
+        string zeros = "";
         for (int i = num.ToString().Length; i < keta; i++) {
-            zt += "0";
+            zeros += "0";
         }
-        return (zt + num.ToString());
+        return (zeros + num.ToString());
     }
 
     /// <summary>

@@ -119,8 +119,8 @@ public class savedata
 	}
 
 	public void		setFlag(int b) {
-		int backup = (((int)1)<< (b-1));
-		challengeMode = challengeMode | backup;
+		int bit = (((int)1)<< (b-1));
+		challengeMode = challengeMode | bit;
 	}
 
 	public bool		isAfter1028() {
