@@ -30,7 +30,7 @@ public class dialog : MonoBehaviour
     public bool btnClick;
     public bool result;
     public Text comment;
-    private bool tmp;
+    private bool tempPlaying;
     private int mode;
     private bool callbackSW;
     private int minNum;
@@ -258,7 +258,7 @@ public class dialog : MonoBehaviour
         this.btnClick = false;
         // Saves nowPlaying and dialogueON so closing can restore them; dialogueON is reset to
         // false on close rather than to the saved value.
-        this.tmp = this.GC.nowPlaying;
+        this.tempPlaying = this.GC.nowPlaying;
         this.GC.nowPlaying = false;
         this.tmpdialog = this.GC.dialogueON;
         this.GC.dialogueON = true;
@@ -455,7 +455,7 @@ public class dialog : MonoBehaviour
         // Restores time scale to 1, not to timeScaleOriginal.
         Time.timeScale = 1;
         this.GC.dialogueEndDelay();
-        this.GC.nowPlaying = this.tmp;
+        this.GC.nowPlaying = this.tempPlaying;
         this.GC.dialogueON = false;
 
         if (this.GC.playerScript != null)

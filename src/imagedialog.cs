@@ -17,7 +17,7 @@ public class imagedialog : MonoBehaviour {
     private bool endOpen;
     public bool btnClick;
     public bool result;
-    private bool tmp;
+    private bool tempPlaying;
     private float timeScaleOriginal;
     private string clickUrl;
 
@@ -28,7 +28,7 @@ public class imagedialog : MonoBehaviour {
         GameObject gameObject = GameObject.Find("gameController");
 
         GC = gameObject.GetComponent<gameController>();
-        this.tmp = this.GC.nowPlaying;
+        this.tempPlaying = this.GC.nowPlaying;
         this.GC.nowPlaying = false;
 
         this.GC.dialogueON = true;
@@ -76,7 +76,7 @@ public class imagedialog : MonoBehaviour {
         Time.timeScale = 1;
         base.gameObject.SetActive(false);
         this.GC.dialogueEndDelay();
-        this.GC.nowPlaying = this.tmp;
+        this.GC.nowPlaying = this.tempPlaying;
 
         if (this.GC.playerScript != null) {
             this.GC.playerScript.attack = false;

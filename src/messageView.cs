@@ -19,7 +19,7 @@ public class messageView : MonoBehaviour
     private messageView.dialogCallback savedCallback;
     private string[] pages;
     private int nowPage;
-    private bool tmp;
+    private bool tempPlaying;
     private List<System.Action> viewStack = new List<System.Action>();
     private bool stackRunning;
 
@@ -135,7 +135,7 @@ public class messageView : MonoBehaviour
         pages = messages;
         nowPage = 0;
         // Keeps nowPlaying to give it back on close; the text stays in comment after closing.
-        tmp = GC.nowPlaying;
+        tempPlaying = GC.nowPlaying;
         GC.nowPlaying = false;
         GC.dialogueON = true;
         comment.text = pages[0];
@@ -153,7 +153,7 @@ public class messageView : MonoBehaviour
         }
         gameObject.SetActive(false);
         GC.dialogueEndDelay();
-        GC.nowPlaying = tmp;
+        GC.nowPlaying = tempPlaying;
         savedCallback(true);
     }
 }
