@@ -1169,13 +1169,13 @@ public class editAvatarController : _UIbase {
     Vector3 checkObj(string layername) {
         Ray ray = mapCamera.ScreenPointToRay(AppUtil.GetTouchPosition(0));
         int mask = 1 << LayerMask.NameToLayer(layername);
-        RaycastHit test = new RaycastHit();
-        if (Physics.Raycast(ray, out test, float.PositiveInfinity, mask)) {
-            GameObject moveobj = test.collider.gameObject;
+        RaycastHit hit = new RaycastHit();
+        if (Physics.Raycast(ray, out hit, float.PositiveInfinity, mask)) {
+            GameObject moveobj = hit.collider.gameObject;
             // A hit on a child named "wall" is moved to its parent, so the position is the parent
             // object's.
-            if (test.collider.gameObject.name == "wall") {
-                moveobj = test.collider.gameObject.transform.parent.gameObject;
+            if (hit.collider.gameObject.name == "wall") {
+                moveobj = hit.collider.gameObject.transform.parent.gameObject;
             }
             Vector3 pos = moveobj.transform.localPosition;
             // Same snapping as checkGrid, applied to the hit object's local position instead of
@@ -1531,12 +1531,12 @@ public class editAvatarController : _UIbase {
             } else {
                 v = target.GetCoord(hit);
             }
-            var dummy = new AvatarEditBuffer() { edit_unit = target, pos = v };
+            var mark = new AvatarEditBuffer() { edit_unit = target, pos = v };
             // Duplicate cells along a stroke are filtered by List.Contains on the buffer value, so
             // each cell gets one mark and one edit.
-            if (!list_marktodo.Contains(dummy)) {
+            if (!list_marktodo.Contains(mark)) {
                 NewMarkObject();                                                    
-                list_marktodo.Add(dummy);                                            
+                list_marktodo.Add(mark);                                            
             }
         }
     }
@@ -1564,8 +1564,8 @@ public class editAvatarController : _UIbase {
                 SelectedFunction = (VoxelEditData editunit, Vector3 pos) => { editunit.RemoveCell(pos); };
             }
             
-            foreach (var dummy in list_marktodo) {
-                SelectedFunction(dummy.edit_unit, dummy.pos);
+            foreach (var mark in list_marktodo) {
+                SelectedFunction(mark.edit_unit, mark.pos);
             }
 
             // Colliders are rebuilt once after the batch instead of after every cell. The arms
@@ -1577,8 +1577,8 @@ public class editAvatarController : _UIbase {
             }
         }
         list_marktodo.Clear();                                                      
-        foreach (GameObject dummy in list_markobject) {
-            Destroy(dummy);
+        foreach (GameObject marker in list_markobject) {
+            Destroy(marker);
         }
     }
     

@@ -35,18 +35,18 @@ public class mapTable : System.Object
 	/// used.
 	/// </summary>
 	public Vector3 getChip() {
-		int get = UnityEngine.Random.Range(0, 10000);
-		int wei = 0, rag = 0, la = 0;
-		for (rag = 0; rag < rand.Length; rag++) {
-			wei += rand[rag];
-			if (get <= wei) {
-				la = rag;
+		int roll = UnityEngine.Random.Range(0, 10000);
+		int weightSum = 0, index = 0, picked = 0;
+		for (index = 0; index < rand.Length; index++) {
+			weightSum += rand[index];
+			if (roll <= weightSum) {
+				picked = index;
 				break;
 			}
 		}
-		int w = walkable[la] ? 1 : 0;
-		int p = pitfall[la] ? 1 : 0;
+		int w = walkable[picked] ? 1 : 0;
+		int p = pitfall[picked] ? 1 : 0;
 
-		return new Vector3(chip[la], w, p);
+		return new Vector3(chip[picked], w, p);
 	}
 }
