@@ -309,7 +309,7 @@ public class DungeonTests
     public void AGraveShowsItsMessageAndGivesItsGoldOnce()
     {
         TestWorld.Fresh("dungeontest");
-        bool graves = GM.gravestoneMSG;
+        bool gravestoneMsgBefore = GM.gravestoneMSG;
         GM.gravestoneMSG = true;
         dungeonCard card = new dungeonCard("grave", "", 4, 1);
         gameController GC = Play(Compiled(card, Floor(card)));
@@ -329,7 +329,7 @@ public class DungeonTests
         StepOn(GC, 2, 0);
         StepOn(GC, 2, 0);
         FrameLoop.Run(1f);
-        GM.gravestoneMSG = graves;
+        GM.gravestoneMSG = gravestoneMsgBefore;
 
         Assert.Equal("beware", GC.damagePanel.transform.Find("DM2").GetComponent<Text>().text);
         Assert.Equal(3, GC.tempGold);
@@ -505,9 +505,9 @@ public class DungeonTests
         main m = MainScreenParts(GC);
         m.SteamController = m.gameObject.AddComponent<SteamController>();
         Child(GC.newdungeon.activeEvents[0].eventObj, "door").AddComponent<Animator>();
-        GameObject eye = new GameObject("mainCamera");
-        eye.AddComponent<Camera>();
-        eye.tag = "MainCamera";
+        GameObject mainCamera = new GameObject("mainCamera");
+        mainCamera.AddComponent<Camera>();
+        mainCamera.tag = "MainCamera";
         GameObject canvas = new GameObject("canvas");
         canvas.AddComponent<Canvas>();
         GC.damagePanel.transform.SetParent(Child(canvas, "game").transform);

@@ -8,7 +8,7 @@ using UnityEngine.UI;
 using Xunit;
 using static TestWorld;
 
-// Sign-in (J2) through MSDKHandler with the sign-in stand-in, and a top-up (J20) answered by the billing stand-in.
+// Sign-in through MSDKHandler with the sign-in stand-in, and a top-up answered by the billing stand-in.
 public class LoginPayTests
 {
     // main with what the login and pay handlers touch; no frame is run, so main's start-up does not

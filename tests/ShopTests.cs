@@ -22,8 +22,8 @@ public class ShopTests
         GM.MyData.userId = "u7";
         GM.NOSTEAM = true;
         int deposited = 0;
-        using var server = new Listener(r => r.path == "/Api/User/withdrawAllKey" ? Encoding("k123456789") : r.path == "/Api/User/withdrawAll" ? Encoding("1")
-            : r.path.StartsWith("/SysApi/") ? Encoding("[]") : Packed(new deposit { totalGold = deposited, lastId = 41, depositList = new() }), 31111);
+        using var server = new Listener(r => r.path == "/Api/User/withdrawAllKey" ? Utf8("k123456789") : r.path == "/Api/User/withdrawAll" ? Utf8("1")
+            : r.path.StartsWith("/SysApi/") ? Utf8("[]") : Packed(new deposit { totalGold = deposited, lastId = 41, depositList = new() }), 31111);
         RequestBase<IdleQuestRequest>.URLPrefix = server.Prefix;
         CsvDataCached.CachedCsvFile<QuestCsvData>("CSV/IdleQuest");
         new GameObject("questRequest").AddComponent<IdleQuestRequest>().GC = m.GC;
@@ -177,5 +177,5 @@ public class ShopTests
         return t;
     }
 
-    static byte[] Encoding(string s) => System.Text.Encoding.UTF8.GetBytes(s);
+    static byte[] Utf8(string s) => System.Text.Encoding.UTF8.GetBytes(s);
 }

@@ -22,25 +22,25 @@ public class TweenTests
         gc.SetActive(false);
         var loading = root.AddComponent<loadingPanel>();
         loading.GC = gc.AddComponent<gameController>();
-        RectTransform size = mask.GetComponent<RectTransform>();
+        RectTransform maskRect = mask.GetComponent<RectTransform>();
         bool shown = false, hidden = false;
 
         loading.show(() => shown = true, 1.5f);
         FrameLoop.RunFrames(24);
         Assert.False(shown);
-        Assert.InRange(size.sizeDelta.x, 100f, 1000f); // easeInCubic: an eighth of the way at half time
+        Assert.InRange(maskRect.sizeDelta.x, 100f, 1000f); // easeInCubic: an eighth of the way at half time
         FrameLoop.RunFrames(30);
         Assert.True(shown);
-        Assert.Equal(2423.2f, size.sizeDelta.x, 1);
+        Assert.Equal(2423.2f, maskRect.sizeDelta.x, 1);
         Assert.True(GM.transitLock);
 
         loading.hide(() => hidden = true);
         FrameLoop.Run(1.0f); // the uncover starts 1.5 s after the show and takes 0.8 s
         Assert.False(hidden);
-        Assert.InRange(size.sizeDelta.x, 1f, 2400f);
+        Assert.InRange(maskRect.sizeDelta.x, 1f, 2400f);
         FrameLoop.Run(0.6f);
         Assert.True(hidden);
-        Assert.Equal(0f, size.sizeDelta.x);
+        Assert.Equal(0f, maskRect.sizeDelta.x);
         Assert.False(root.activeSelf);
         Assert.False(GM.transitLock);
     }
