@@ -62,7 +62,7 @@ namespace GameServer
         /// <summary>The folder of apiController.getMapParentPath, under map/.</summary>
         static string MapFolder(long id)
         {
-            return Path.Combine(data, "map", (id / 3000 * 3000).ToString().PadLeft(11, '0'), id.ToString());
+            return Path.Combine(dataFolder, "map", (id / 3000 * 3000).ToString().PadLeft(11, '0'), id.ToString());
         }
 
         /// <summary>card.bin as the game saves it, with the server's id and counts, so a downloaded card is the listed one.</summary>

@@ -20,9 +20,9 @@ namespace GameServer
 {
     public static partial class Program
     {
-        static string data;
+        static string dataFolder;
         static Store store = new Store();
-        static readonly JsonSerializerOptions keep = new JsonSerializerOptions { IncludeFields = true };
+        static readonly JsonSerializerOptions stateJsonOptions = new JsonSerializerOptions { IncludeFields = true };
         static readonly ObjectPacker packer = new ObjectPacker();
         static readonly Crypt.AES aes = new Crypt.AES();
         static readonly Regex safeName = new Regex("^[A-Za-z0-9_-][A-Za-z0-9_.-]*$");
@@ -31,16 +31,16 @@ namespace GameServer
         public static void Main(string[] args)
         {
             int port = args.Length > 0 ? int.Parse(args[0]) : 31111;
-            data = Environment.GetEnvironmentVariable("GAME_SERVER_DATA")
+            dataFolder = Environment.GetEnvironmentVariable("GAME_SERVER_DATA")
                 ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "voxeldungeon-server");
-            Directory.CreateDirectory(data);
-            string stateFile = Path.Combine(data, "state.json");
-            if (File.Exists(stateFile)) store = JsonSerializer.Deserialize<Store>(File.ReadAllText(stateFile), keep);
+            Directory.CreateDirectory(dataFolder);
+            string stateFile = Path.Combine(dataFolder, "state.json");
+            if (File.Exists(stateFile)) store = JsonSerializer.Deserialize<Store>(File.ReadAllText(stateFile), stateJsonOptions);
 
             HttpListener http = new HttpListener();
             http.Prefixes.Add("http://127.0.0.1:" + port + "/");
             http.Start();
-            Console.WriteLine("game server on http://127.0.0.1:" + port + "/, data in " + data);
+            Console.WriteLine("game server on http://127.0.0.1:" + port + "/, data in " + dataFolder);
             while (true)
             {
                 HttpListenerContext c = http.GetContext();
@@ -50,7 +50,7 @@ namespace GameServer
                 {
                     answer = r.path.StartsWith("/up/bin/") ? Download(r.path.Substring(8))
                         : routes.TryGetValue(r.path, out Func<Request, byte[]> route) ? route(r) : null;
-                    if (!r.path.StartsWith("/up/bin/")) File.WriteAllText(stateFile, JsonSerializer.Serialize(store, keep));
+                    if (!r.path.StartsWith("/up/bin/")) File.WriteAllText(stateFile, JsonSerializer.Serialize(store, stateJsonOptions));
                 }
                 catch (Exception e)
                 {
@@ -110,7 +110,7 @@ namespace GameServer
         static string Under(params string[] names)
         {
             if (names.Any(n => n == null || !safeName.IsMatch(n) || n == "..")) return null;
-            return Path.Combine(new[] { data }.Concat(names).ToArray());
+            return Path.Combine(new[] { dataFolder }.Concat(names).ToArray());
         }
 
         static void Save(string file, byte[] bytes)

@@ -149,8 +149,8 @@ namespace GameServer
         static byte[] Upload(Request r)
         {
             string id = "P" + (++store.lastProduct).ToString("D7");
-            Save(Path.Combine(data, "product", id, "avatar.bin"), Convert.FromBase64String(r["file"] ?? ""));
-            Save(Path.Combine(data, "product", id, "thumb.png"), Convert.FromBase64String(r["imagfile"] ?? ""));
+            Save(Path.Combine(dataFolder, "product", id, "avatar.bin"), Convert.FromBase64String(r["file"] ?? ""));
+            Save(Path.Combine(dataFolder, "product", id, "thumb.png"), Convert.FromBase64String(r["imagfile"] ?? ""));
             store.products[id] = new Product
             {
                 Productid = id, ProductName = r["ProductName"], SalePrice = (int)r.Long("SalePrice"), ModelDetail = r["ModelDetail"],

@@ -259,7 +259,7 @@ namespace UnityEngine
             if (p != null)
             {
                 p.children.Add(this);
-                if (p.gameObject.registered) gameObject.Register(true);
+                if (p.gameObject.registered) gameObject.Register();
             }
             if (worldPositionStays)
             {

@@ -74,7 +74,7 @@ namespace UnityEngine
             // copy fields: references into the copied hierarchy point into the copy
             foreach (var kv in map)
                 if (kv.Key is Component sc && !(sc is Transform)) CopyFields(sc, (Component)kv.Value, map);
-            go.Register(true);
+            go.Register();
             go.AwakeTree();
             return map[original];
         }
@@ -266,7 +266,7 @@ namespace UnityEngine
             m_transform = new RectTransform();
             m_transform.m_gameObject = this;
             components.Add(m_transform);
-            if (register) Register(true);
+            if (register) Register();
         }
         internal static GameObject CreateAsset(string name)
         {
@@ -274,12 +274,12 @@ namespace UnityEngine
             go.isAsset = true;
             return go;
         }
-        internal void Register(bool _)
+        internal void Register()
         {
             if (registered) return;
             registered = true; isAsset = false;
             all.Add(this);
-            foreach (Transform c in transform.children) c.gameObject.Register(true);
+            foreach (Transform c in transform.children) c.gameObject.Register();
         }
 
         public Transform transform => m_transform;
