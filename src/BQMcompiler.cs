@@ -84,7 +84,7 @@ public class BQMcompiler
         Debug.Log(map.mapchip.Length + ", " + BQmapData.mapchip.Length);
         // Runs over the source length, so the destination arrays must be at least
         // map.mapchip.Length long.
-        for (int i = 0; i < (int)map.mapchip.Length; i++)
+        for (int i = 0; i < map.mapchip.Length; i++)
         {
             BQmapData.mapchip[i] = map.mapchip[i];
             BQmapData.rotate[i] = 0;

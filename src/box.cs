@@ -128,8 +128,7 @@ public class box : MonoBehaviour
             default:
                 break;
         }
-        GameObject ggg = GameObject.Find("gameController");
-        GC = ggg.GetComponent<gameController>();
+        GC = GameObject.Find("gameController").GetComponent<gameController>();
         // Keeps the cell's walkable value from before the box took it, so bomExplosion can put it
         // back; the cell is then marked as blocked.
         mapWalkabale = GC.newdungeon.map.walkable[x + y * GC.newdungeon.map.xsize];

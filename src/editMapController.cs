@@ -1945,8 +1945,7 @@ captureWindow = false;
     void checkDrawLine()
     {
         DeleteLinkLine();
-        localEvent tmp = getLastTarget(nowSelectedEvent);
-        checkDrawLine(tmp, null);
+        checkDrawLine(getLastTarget(nowSelectedEvent), null);
     }
     /// <summary>
     /// Follows linkTarget to the end of the chain. Like checkLoopLink, it relies on links never
@@ -1978,8 +1977,7 @@ captureWindow = false;
                 // just came through.
                 if (e.linkTarget != null && e.linkTarget != pre && e.linkTarget == le)
                 {
-                    Point tmpp = checkDrawLine(e, le);
-                    ip += tmpp;
+                    ip += checkDrawLine(e, le);
                 }
             }
         }

@@ -1967,7 +1967,7 @@ public class gameController : MonoBehaviour
             {
                 //初回
                 myFastestTime = gametime;
-                db.setFastest(card.id, (int)gametime);
+                db.setFastest(card.id, gametime);
                 if (!GM.CHINESE)
                 {
                     clearPanel.transform.Find("backblack/tmb/newrecord").gameObject.SetActive(true);
@@ -1979,7 +1979,7 @@ public class gameController : MonoBehaviour
                 {
                     //アップデート
                     myFastestTime = gametime;
-                    db.setFastest(card.id, (int)gametime);
+                    db.setFastest(card.id, gametime);
                     if (!GM.CHINESE)
                     {
                         clearPanel.transform.Find("backblack/tmb/newrecord").gameObject.SetActive(true);

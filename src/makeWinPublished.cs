@@ -276,7 +276,7 @@ public class makeWinPublished : _WINbase {
                 // Multiplying by 1000, flooring and dividing by 10 keeps exactly one digit after
                 // the point. For example, 7 plays with 2 clears gives 5/7 = 0.714…, which becomes
                 // 714.28, then 714, then 71.4%.
-                transform.Find("infobox/active/clearAv/tx").GetComponent<Text>().text = ((float)Mathf.Floor((float)(card.playCount - card.clearCount) / (float)card.playCount * 1000) / 10).ToString() + "%";
+                transform.Find("infobox/active/clearAv/tx").GetComponent<Text>().text = (Mathf.Floor((float)(card.playCount - card.clearCount) / card.playCount * 1000) / 10).ToString() + "%";
             } else {
                 transform.Find("infobox/active/clearAv/tx").GetComponent<Text>().text = "-";
             }

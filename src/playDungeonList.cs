@@ -968,7 +968,7 @@ public class playDungeonList : _UIbase {
 			StartCoroutine( setICscene() );
         }, 0.3f);
 
-		((Transform)transform.parent).gameObject.SetActive(true);
+		transform.parent.gameObject.SetActive(true);
 
 		setGold ();
 		GC.playBGM (1);

@@ -119,7 +119,7 @@ public class savedata
 	}
 
 	public void		setFlag(int b) {
-		int bit = (((int)1)<< (b-1));
+		int bit = (1<< (b-1));
 		challengeMode = challengeMode | bit;
 	}
 
