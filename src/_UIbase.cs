@@ -182,7 +182,7 @@ public class _UIbase : MonoBehaviour {
 			LeanTween.move(this.gameObject.GetComponent<RectTransform>(), new Vector3(0, 0, 0), 0.2f).setOnComplete(showEnd);// do something on complete
 
 
-	        if(se)GC.playSE(1);
+	        if(se)GC.PlaySE(SEType.Enter);
 		}
 
     }
@@ -235,7 +235,7 @@ public class _UIbase : MonoBehaviour {
         //解説
         if(!GM.transitLock){
 
-			GC.playSE(73);
+			GC.PlaySE(SEType.Back);
 			GM.transitLock = true;
 
 			if(parentObj!=null)LeanTween.move(parentObj.GetComponent<RectTransform>(), new Vector3(0, 0, 0), 0.2f);

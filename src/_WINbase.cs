@@ -84,7 +84,7 @@ public class _WINbase : MonoBehaviour {
             
             GM.winbaseON = true;
 			this.gameObject.SetActive(true);
-	        GC.playSE(1);
+	        GC.PlaySE(SEType.Enter);
 	        GM.transitLock = true;
             GM.nowOpenWin = true;
 
@@ -149,7 +149,7 @@ public class _WINbase : MonoBehaviour {
 			//解説
 			GM.transitLock = true;
             
-			GC.playSE(1);
+			GC.PlaySE(SEType.Enter);
 			LeanTween.scale(this.gameObject,new Vector3(0.15f,0.15f,0.15f) , 0.2f).setOnComplete(hideEnd).setEase(LeanTweenType.easeInQuad);// do something on complete
 
 		}

@@ -63,7 +63,7 @@ public class config_bar : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDr
                 setPositionFromData(GM.seVolume);
                 GC.audioSource.volume = GM.seVolume;// ソースの音量を更新
                 // Plays a sample at the new SE volume.
-                GC.playSE(1);
+                GC.PlaySE(SEType.Enter);
                 break;
 
 

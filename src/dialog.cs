@@ -305,7 +305,7 @@ public class dialog : MonoBehaviour
         // change or close finishes.
         if (this.endOpen && !this.btnClick)
         {
-            this.GC.playSE(1);
+            this.GC.PlaySE(SEType.Enter);
             if (this.mode == 2)
             {
                 messageMulti[nowtab] = this.transform.Find("waku/input").GetComponent<InputField>().text;
@@ -394,7 +394,7 @@ public class dialog : MonoBehaviour
         if (this.endOpen && !this.btnClick)
         {
             this.btnClick = true;
-            this.GC.playSE(1);
+            this.GC.PlaySE(SEType.Enter);
             this.callbackSW = false;
             this.closeDialog();
         }

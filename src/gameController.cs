@@ -2038,7 +2038,7 @@ public class gameController : MonoBehaviour
     public void clickReturnTown()
     {
         nowClearView = false;
-        playSE(1);
+        PlaySE(SEType.Enter);
         clearPanel.SetActive(false);
         mainController.IC.moveScene(-1);
         screenShotFiledelete();

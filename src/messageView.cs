@@ -144,7 +144,7 @@ public class messageView : MonoBehaviour
 
     public void clickOK()
     {
-        GC.playSE(1);
+        GC.PlaySE(SEType.Enter);
         nowPage++;
         if (nowPage < pages.Length)
         {

@@ -25,7 +25,7 @@ namespace MSDKHelper {
                     slider.value = GM.seVolume;
                     GC.audioSource.volume = GM.seVolume;
 
-                    GC.playSE(1);
+                    GC.PlaySE(SEType.Enter);
 
                     break;
                 case SliderTypeEnum.Touch:
