@@ -71,11 +71,11 @@ public class AvatarMarketFilter {
     public bool IsMatchType(int avatar_type) {
         // Type IDs 0, 1 and 2 match the bits 1, 2 and 4, in the same order that GetSearchUrlArgu
         // uses.
-        if (avatar_type == 0) {
+        if (avatar_type == AvatarType.SWORD) {
             return IsWeaponOn();
-        } else if (avatar_type == 1) {
+        } else if (avatar_type == AvatarType.SHIELD) {
             return IsShieldOn();
-        } else if (avatar_type == 2) {
+        } else if (avatar_type == AvatarType.BODY) {
             return IsBodyOn();
         } else {
             Debug.LogWarning("出现了意料之外的装扮类型ID");

@@ -46,13 +46,13 @@ public class VoxelEditor : MonoBehaviour
     {
         data = avatar;
         partBody.SetData(avatar.data, avatar.xsize, avatar.ysize, avatar.zsize);
-        if (avatar.avatar_type == 2)
+        if (avatar.avatar_type == AvatarType.BODY)
         {
             partRightArm.SetData(avatar.normal_arm_data, avatarDataLocal.arm_x_size, avatarDataLocal.arm_y_size, avatarDataLocal.arm_z_size);
             partLeftArm.SetData(avatar.shield_arm_data, avatarDataLocal.arm_x_size, avatarDataLocal.arm_y_size, avatarDataLocal.arm_z_size);
         }
-        partRightArm.gameObject.SetActive(avatar.avatar_type == 2);
-        partLeftArm.gameObject.SetActive(avatar.avatar_type == 2);
+        partRightArm.gameObject.SetActive(avatar.avatar_type == AvatarType.BODY);
+        partLeftArm.gameObject.SetActive(avatar.avatar_type == AvatarType.BODY);
     }
 
     /// <summary>
@@ -62,7 +62,7 @@ public class VoxelEditor : MonoBehaviour
     {
         data.data.cell.Clear();
         partBody.vRender.UpdateCollider();
-        if (data.avatar_type == 2)
+        if (data.avatar_type == AvatarType.BODY)
         {
             data.normal_arm_data.cell.Clear();
             data.shield_arm_data.cell.Clear();

@@ -48,7 +48,7 @@ public class avatarDataLocal : _localIO
 		ysize = (ushort)dc.SizeY;
 		zsize = (ushort)dc.SizeZ;
 		avatar_type = (ushort)dc.avatarType;
-		if (avatar_type == 2)
+		if (avatar_type == AvatarType.BODY)
 		{
 			this.data = new VoxelData(VBaseType.Cube_Two);
 			this.normal_arm_data = new VoxelData(VBaseType.Cube_One);

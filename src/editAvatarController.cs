@@ -277,11 +277,11 @@ public class editAvatarController : _UIbase {
     void ChangeUIByAvatarType() {
         // The part switch buttons exist only for type 2, the body with arms; type 2 starts on the
         // body.
-        ImgAvatarPartBody.gameObject.SetActive(avatar.avatar_type == 2);
-        ImgAvatarPartShield.gameObject.SetActive(avatar.avatar_type == 2);
-        ImgAvatarPartSword.gameObject.SetActive(avatar.avatar_type == 2);
+        ImgAvatarPartBody.gameObject.SetActive(avatar.avatar_type == AvatarType.BODY);
+        ImgAvatarPartShield.gameObject.SetActive(avatar.avatar_type == AvatarType.BODY);
+        ImgAvatarPartSword.gameObject.SetActive(avatar.avatar_type == AvatarType.BODY);
         
-        if (avatar.avatar_type == 2) {
+        if (avatar.avatar_type == AvatarType.BODY) {
             ClickBody(ImgAvatarPartBody);
         }
     }
@@ -1571,7 +1571,7 @@ public class editAvatarController : _UIbase {
             // Colliders are rebuilt once after the batch instead of after every cell. The arms
             // exist only for type 2 avatars.
             voxelEditor.partBody.vRender.UpdateCollider();
-            if (voxelEditor.data.avatar_type == 2) {
+            if (voxelEditor.data.avatar_type == AvatarType.BODY) {
                 voxelEditor.partLeftArm.vRender.UpdateCollider();
                 voxelEditor.partRightArm.vRender.UpdateCollider();
             }
@@ -1800,7 +1800,7 @@ public class editAvatarController : _UIbase {
     
     
     public override void showDone() {
-        ImgPreview.gameObject.SetActive(avatar.avatar_type == 2);
+        ImgPreview.gameObject.SetActive(avatar.avatar_type == AvatarType.BODY);
         
         HealthyPlayRequest.State = ERestartProtectType.Edit;
         // If the game is closed mid-edit the quit check saves the avatar first.

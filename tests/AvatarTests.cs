@@ -98,7 +98,7 @@ public class AvatarTests
         string folder = GM.getPath() + controller.card.getName() + "/";
         Assert.True(File.Exists(folder + "avatarcard.bin") && File.Exists(folder + "avatar.bin"));
         avatarDataLocal loaded = avatarDataLocal.LoadDataByName(controller.card.getName());
-        Assert.Equal(2, loaded.avatar_type);
+        Assert.Equal(AvatarType.BODY, loaded.avatar_type);
         Assert.Equal(avatar.data.cell.Count, loaded.data.cell.Count);
         Assert.Equal(new Vector3(1, -3, 0), loaded.normal_arm_data.FindFrontier(Vector3.down));
         Assert.Equal(new Vector3(6, -4, 1), avatarDataLocal.FixArmOffset(loaded.left_arm_offseet, false));
