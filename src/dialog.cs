@@ -114,7 +114,7 @@ public class dialog : MonoBehaviour
 
         if (string.IsNullOrEmpty(b1))
         {
-            this.transform.Find("waku/OK/Text").GetComponent<UnityEngine.UI.Text>().text = GM.message[23];
+            this.transform.Find("waku/OK/Text").GetComponent<UnityEngine.UI.Text>().text = GM.message[(int)GM.messageCode.OK_COMMENT];
         }
         else
         {
@@ -157,7 +157,7 @@ public class dialog : MonoBehaviour
 
         this.transform.Find("waku/input").gameObject.SetActive(false);
         this.transform.Find("waku/page").gameObject.SetActive(false);
-        this.transform.Find("waku/OK/Text").GetComponent<UnityEngine.UI.Text>().text = GM.message[23];
+        this.transform.Find("waku/OK/Text").GetComponent<UnityEngine.UI.Text>().text = GM.message[(int)GM.messageCode.OK_COMMENT];
         this.transform.Find("waku/CANCEL/Text").GetComponent<UnityEngine.UI.Text>().text = GM.message[24];
         this.transform.Find("waku/OK").gameObject.SetActive(true);
         // Links OK to CANCEL for controller navigation; the one-button view clears it so the
@@ -188,7 +188,7 @@ public class dialog : MonoBehaviour
     {
         this.originalmessage = message;
         this.transform.Find("waku/input").gameObject.SetActive(true);
-        this.transform.Find("waku/OK/Text").GetComponent<UnityEngine.UI.Text>().text = GM.message[23];
+        this.transform.Find("waku/OK/Text").GetComponent<UnityEngine.UI.Text>().text = GM.message[(int)GM.messageCode.OK_COMMENT];
         this.transform.Find("waku/CANCEL/Text").GetComponent<UnityEngine.UI.Text>().text = GM.message[24];
         this.transform.Find("waku/OK").gameObject.SetActive(true);
         this.transform.Find("waku/CANCEL").gameObject.SetActive(true);
@@ -336,7 +336,7 @@ public class dialog : MonoBehaviour
                         }
                         if (!(new ngword(messageMulti[0])).result)
                         {
-                            mainController.mainMessage.view(GM.message[336], true);
+                            mainController.mainMessage.view(GM.message[(int)GM.messageCode.NGWORD_WARNING], true);
 
                             messageMulti[0] = backup;
                             this.btnClick = false;

@@ -293,9 +293,9 @@ public class main : MonoBehaviour{
         frontCanvas.transform.Find("play").gameObject.SetActive(false);
         frontCanvas.transform.Find("make").gameObject.SetActive(false);
 
-        frontCanvas.transform.Find("ClearPanel/backblack/clearMessage").GetComponent<Text>().text = GM.message[624];
-        frontCanvas.transform.Find("ClearPanel/backblack/QuitButton/Text").GetComponent<Text>().text = GM.message[625];
-        mainMessage.transform.Find("waku/OK/Text").GetComponent<Text>().text = GM.message[023];
+        frontCanvas.transform.Find("ClearPanel/backblack/clearMessage").GetComponent<Text>().text = GM.message[(int)GM.messageCode.CLEAR_MESSAGE];
+        frontCanvas.transform.Find("ClearPanel/backblack/QuitButton/Text").GetComponent<Text>().text = GM.message[(int)GM.messageCode.RETURN_COMMENT];
+        mainMessage.transform.Find("waku/OK/Text").GetComponent<Text>().text = GM.message[(int)GM.messageCode.OK_COMMENT];
 
         frontCanvas.transform.Find("make/editMap/loading/Text").GetComponent<Text>().text = GM.message[633];
 

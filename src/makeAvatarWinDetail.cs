@@ -660,7 +660,7 @@ public class makeAvatarWinDetail : _WINbase
 
 		if(new ngword(name).result == false || new ngword(comment).result == false)
 		{
-			mainController.mainMessage.view(GM.message[336], noop:true);		
+			mainController.mainMessage.view(GM.message[(int)GM.messageCode.NGWORD_WARNING], noop:true);		
 			return false;
 		}
 
@@ -677,14 +677,14 @@ public class makeAvatarWinDetail : _WINbase
 	{
 		if(new ngword(transform.Find("infobox/InputName").GetComponent<InputField>().text).result == false)
 		{
-			mainController.mainMessage.view(GM.message[336], noop:true);		
+			mainController.mainMessage.view(GM.message[(int)GM.messageCode.NGWORD_WARNING], noop:true);		
 		}
 	}
 	public void doneInputComment()
 	{
 		if(new ngword(transform.Find("infobox/InputComment").GetComponent<InputField>().text).result == false)
 		{
-			mainController.mainMessage.view(GM.message[336], noop:true);		
+			mainController.mainMessage.view(GM.message[(int)GM.messageCode.NGWORD_WARNING], noop:true);		
 		}
 	}
 

@@ -95,7 +95,7 @@ public class makeAvatarWinNew : _WINbase
 					// text.
 					if(new ngword(name).result == false || new ngword(comment).result == false)
 					{
-						mainController.mainMessage.view(GM.message[336], noop:true);		
+						mainController.mainMessage.view(GM.message[(int)GM.messageCode.NGWORD_WARNING], noop:true);		
 						return;
 					}
 
@@ -129,14 +129,14 @@ public class makeAvatarWinNew : _WINbase
 	{
 		if(new ngword(transform.Find("infobox/InputName").GetComponent<InputField>().text).result == false)
 		{
-			mainController.mainMessage.view(GM.message[336], noop:true);		
+			mainController.mainMessage.view(GM.message[(int)GM.messageCode.NGWORD_WARNING], noop:true);		
 		}
 	}
 	public void doneInputComment()
 	{
 		if(new ngword(transform.Find("infobox/InputComment").GetComponent<InputField>().text).result == false)
 		{
-			mainController.mainMessage.view(GM.message[336], noop:true);		
+			mainController.mainMessage.view(GM.message[(int)GM.messageCode.NGWORD_WARNING], noop:true);		
 		}
 	}
 

@@ -597,7 +597,7 @@ public class makeWinDetail : _WINbase {
         if (!new ngword(transform.Find("infobox/InputName").GetComponent<InputField>().text).result ||
             !new ngword(transform.Find("infobox/InputComment").GetComponent<InputField>().text).result)
         {
-            mainController.mainMessage.view(GM.message[336], true);
+            mainController.mainMessage.view(GM.message[(int)GM.messageCode.NGWORD_WARNING], true);
 			return false;
         }
 		return true;
@@ -607,14 +607,14 @@ public class makeWinDetail : _WINbase {
 	{
 		if (!new ngword(transform.Find("infobox/InputName").GetComponent<InputField>().text).result)
 		{
-			mainController.mainMessage.view(GM.message[336], true);
+			mainController.mainMessage.view(GM.message[(int)GM.messageCode.NGWORD_WARNING], true);
 		}
 	}
 	public void doneInputComment()
 	{
 		if (!new ngword(transform.Find("infobox/InputComment").GetComponent<InputField>().text).result)
 		{
-			mainController.mainMessage.view(GM.message[336], true);
+			mainController.mainMessage.view(GM.message[(int)GM.messageCode.NGWORD_WARNING], true);
 		}
 	}
 

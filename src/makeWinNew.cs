@@ -115,7 +115,7 @@ public class makeWinNew : _WINbase {
 			if (res) {
 				if (!new ngword(name).result || !new ngword(comment).result)
 				{
-					mainController.mainMessage.view(GM.message[336], true);
+					mainController.mainMessage.view(GM.message[(int)GM.messageCode.NGWORD_WARNING], true);
 					return;
 				}
 
@@ -142,7 +142,7 @@ public class makeWinNew : _WINbase {
 	{
 		if (!new ngword(transform.Find("infobox/InputName").GetComponent<InputField>().text).result)
 		{
-			mainController.mainMessage.view(GM.message[336], true);
+			mainController.mainMessage.view(GM.message[(int)GM.messageCode.NGWORD_WARNING], true);
 		}
 	}
 
@@ -150,7 +150,7 @@ public class makeWinNew : _WINbase {
 	{
 		if (!new ngword(transform.Find("infobox/InputComment").GetComponent<InputField>().text).result)
 		{
-			mainController.mainMessage.view(GM.message[336], true);
+			mainController.mainMessage.view(GM.message[(int)GM.messageCode.NGWORD_WARNING], true);
 		}
 	}
 

@@ -43,7 +43,7 @@ public class makeWinPublished : _WINbase {
         transform.Find("infobox/btnAddTag/btnAddTagTx").GetComponent<Text>().text = GM.message[360];
 
         transform.Find("infobox/active/btnCopy/tx").GetComponent<Text>().text = GM.message[228];
-        transform.Find("infobox/active/btnShare/tx").GetComponent<Text>().text = GM.message[28];
+        transform.Find("infobox/active/btnShare/tx").GetComponent<Text>().text = GM.message[(int)GM.messageCode.SHARE_COMMENT];
         transform.Find("infobox/active/play/tx").GetComponent<Text>().text = GM.message[239];
         transform.Find("infobox/active/playCount").GetComponent<Text>().text = GM.message[220];
         transform.Find("infobox/active/deathCount").GetComponent<Text>().text = GM.message[221];
@@ -284,14 +284,14 @@ public class makeWinPublished : _WINbase {
                 // The time is stored in hundredths of a second. Dividing by 100 and then 60 gives
                 // minutes, "/100 % 60" gives seconds and "% 100" gives hundredths. With integer
                 // 12345 this prints 2, 03 and 45.
-                transform.Find("infobox/active/clearTime/tx").GetComponent<Text>().text = Mathf.Floor(card.avaragePlayTime / 100 / 60) + GM.message[258] + GM.zeroText((card.avaragePlayTime / 100) % 60, 2) + GM.message[259] + GM.zeroText(card.avaragePlayTime % 100, 2);
+                transform.Find("infobox/active/clearTime/tx").GetComponent<Text>().text = Mathf.Floor(card.avaragePlayTime / 100 / 60) + GM.message[(int)GM.messageCode.TIME_MIN] + GM.zeroText((card.avaragePlayTime / 100) % 60, 2) + GM.message[(int)GM.messageCode.TIME_SEC] + GM.zeroText(card.avaragePlayTime % 100, 2);
             } else {
                 transform.Find("infobox/active/clearTime/tx").GetComponent<Text>().text = "-";
             }
             // Uses the same hundredths-of-a-second layout as the average time above. A value of 0
             // or less means no time is recorded, so "-" is shown.
             if(card.firstPlayTime > 0) {
-                transform.Find("infobox/active/fastestTime/tx").GetComponent<Text>().text = Mathf.Floor(card.firstPlayTime / 100 / 60) + GM.message[258] + GM.zeroText((card.firstPlayTime / 100) % 60, 2) + GM.message[259] + GM.zeroText(card.firstPlayTime % 100, 2);
+                transform.Find("infobox/active/fastestTime/tx").GetComponent<Text>().text = Mathf.Floor(card.firstPlayTime / 100 / 60) + GM.message[(int)GM.messageCode.TIME_MIN] + GM.zeroText((card.firstPlayTime / 100) % 60, 2) + GM.message[(int)GM.messageCode.TIME_SEC] + GM.zeroText(card.firstPlayTime % 100, 2);
             } else {
                 transform.Find("infobox/active/fastestTime/tx").GetComponent<Text>().text = "-";
             }
@@ -512,7 +512,7 @@ public class makeWinPublished : _WINbase {
                                     mainController.SteamController.UnlockAchievement(1);
                                     StartCoroutine(GC.mainController.api.publishMap(card.getName(), sendSucseed, sendError, delegate() {
                                         mainController.GC.blackScreen.hide(0.2f);
-                                        mainController.mainMessage.view(GM.message[336], true);
+                                        mainController.mainMessage.view(GM.message[(int)GM.messageCode.NGWORD_WARNING], true);
                                     }));
                                 });
                             } else {
@@ -620,7 +620,7 @@ public class makeWinPublished : _WINbase {
                                     setEndButton();
                                 }, sendError, delegate () {
                                     mainController.GC.blackScreen.hide(0.2f);
-                                    mainController.mainMessage.view(GM.message[336], true);
+                                    mainController.mainMessage.view(GM.message[(int)GM.messageCode.NGWORD_WARNING], true);
                                 }));
                         }
                     }, GM.message[343]);
@@ -707,21 +707,21 @@ public class makeWinPublished : _WINbase {
     /// </summary>
     public bool checkAllInput() {
         if(!new ngword(transform.Find("infobox/InputName").GetComponent<InputField>().text).result || !new ngword(transform.Find("infobox/InputComment").GetComponent<InputField>().text).result) {
-            mainController.mainMessage.view(GM.message[336], true);
+            mainController.mainMessage.view(GM.message[(int)GM.messageCode.NGWORD_WARNING], true);
             return false;
         }
         return true;
     }
     public void doneInputName() {
         if(!new ngword(transform.Find("infobox/InputName").GetComponent<InputField>().text).result) {
-            mainController.mainMessage.view(GM.message[336], true);
+            mainController.mainMessage.view(GM.message[(int)GM.messageCode.NGWORD_WARNING], true);
             return;
         }
         setEndButtonChange();
     }
     public void doneInputComment() {
         if(!new ngword(transform.Find("infobox/InputComment").GetComponent<InputField>().text).result) {
-            mainController.mainMessage.view(GM.message[336], true);
+            mainController.mainMessage.view(GM.message[(int)GM.messageCode.NGWORD_WARNING], true);
             return;
         }
         setEndButtonChange();

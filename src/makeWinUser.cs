@@ -47,7 +47,7 @@ public class makeWinUser : _WINbase
                 transform.Find ("infobox/ShareGroup/urltx").GetComponent<Text> ().text = apiController.getShareUrlFromUserId (GM.MyData.GetMyId ());
             }
             transform.Find ("infobox/titleUrl").GetComponent<Text> ().text ="你的足迹";
-            transform.Find("infobox/btnOK/tx").GetComponent<Text>().text = GM.message[23];
+            transform.Find("infobox/btnOK/tx").GetComponent<Text>().text = GM.message[(int)GM.messageCode.OK_COMMENT];
             transform.Find("infobox/id/tx").GetComponent<Text>().text = GM.MyData.GetMyId();
 
             setData();
@@ -202,7 +202,7 @@ public class makeWinUser : _WINbase
                 }
                 else
                 {
-                    mainController.mainMessage.view(GM.message[336], true);
+                    mainController.mainMessage.view(GM.message[(int)GM.messageCode.NGWORD_WARNING], true);
                 }
             }
             else

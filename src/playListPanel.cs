@@ -344,7 +344,7 @@ public class playListPanel:_UIbase
 				return;
 			});
 		}else{
-			mainController.mainMessage.view(GM.message[336],true);
+			mainController.mainMessage.view(GM.message[(int)GM.messageCode.NGWORD_WARNING],true);
 		}
 
 	}

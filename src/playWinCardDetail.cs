@@ -199,7 +199,7 @@ public class playWinCardDetail : _WINbase {
 		transform.Find("infobox/clearAv").GetComponent<Text>().text = GM.message[223];
 		transform.Find("infobox/clearTime").GetComponent<Text>().text = GM.message[224];
 		transform.Find("infobox/mapsize").GetComponent<Text>().text = GM.message[225];
-		transform.Find("infobox/myBest").GetComponent<Text>().text = GM.message[364];
+		transform.Find("infobox/myBest").GetComponent<Text>().text = GM.message[(int)GM.messageCode.MY_BEST];
 		transform.Find("infobox/starBtn/tx").GetComponent<Text>().text = GM.message[226];
 		transform.Find("infobox/btnPlay/tx").GetComponent<Text>().text = GM.message[227];
 		transform.Find("infobox/btnFork/tx").GetComponent<Text>().text = GM.message[228];
@@ -236,12 +236,12 @@ public class playWinCardDetail : _WINbase {
 		if (card.avaragePlayTime > 0) {
 			// Times are stored in hundredths of a second. Example: 12345 gives 2 minutes
 			// (12345/100/60), 03 seconds (123%60) and 45 hundredths.
-			transform.Find("infobox/clearTime/tx").GetComponent<Text>().text = Mathf.Floor((card.avaragePlayTime / 100 / 60)).ToString() + GM.message[258] + GM.zeroText(card.avaragePlayTime / 100 % 60, 2) + GM.message[259] + GM.zeroText(card.avaragePlayTime % 100, 2);
+			transform.Find("infobox/clearTime/tx").GetComponent<Text>().text = Mathf.Floor((card.avaragePlayTime / 100 / 60)).ToString() + GM.message[(int)GM.messageCode.TIME_MIN] + GM.zeroText(card.avaragePlayTime / 100 % 60, 2) + GM.message[(int)GM.messageCode.TIME_SEC] + GM.zeroText(card.avaragePlayTime % 100, 2);
 		} else {
 			transform.Find("infobox/clearTime/tx").GetComponent<Text>().text = "-";
 		}
 		if (card.firstPlayTime > 0) {
-			transform.Find("infobox/firstTime/tx").GetComponent<Text>().text = Mathf.Floor((card.firstPlayTime / 100 / 60)).ToString() + GM.message[258] + GM.zeroText(card.firstPlayTime / 100 % 60, 2) + GM.message[259] + GM.zeroText(card.firstPlayTime % 100, 2);
+			transform.Find("infobox/firstTime/tx").GetComponent<Text>().text = Mathf.Floor((card.firstPlayTime / 100 / 60)).ToString() + GM.message[(int)GM.messageCode.TIME_MIN] + GM.zeroText(card.firstPlayTime / 100 % 60, 2) + GM.message[(int)GM.messageCode.TIME_SEC] + GM.zeroText(card.firstPlayTime % 100, 2);
 		} else {
 			transform.Find("infobox/firstTime/tx").GetComponent<Text>().text = "-";
 		}
@@ -261,7 +261,7 @@ public class playWinCardDetail : _WINbase {
 		cr.close();
 
 		if (record != -1) {
-			transform.Find("infobox/myBest/tx").GetComponent<Text>().text = Mathf.Floor((record / 100 / 60)).ToString() + GM.message[258] + GM.zeroText(record / 100 % 60, 2) + GM.message[259] + GM.zeroText(record % 100, 2);
+			transform.Find("infobox/myBest/tx").GetComponent<Text>().text = Mathf.Floor((record / 100 / 60)).ToString() + GM.message[(int)GM.messageCode.TIME_MIN] + GM.zeroText(record / 100 % 60, 2) + GM.message[(int)GM.messageCode.TIME_SEC] + GM.zeroText(record % 100, 2);
 		} else {
 			transform.Find("infobox/myBest/tx").GetComponent<Text>().text = "-";
 		}
@@ -595,7 +595,7 @@ public class playWinCardDetail : _WINbase {
 					firster.name = "No Name";
 				}
 				newobj.transform.Find("name").GetComponent<Text>().text = firster.name;
-				newobj.transform.Find("time").GetComponent<Text>().text = Mathf.Floor((firster.playTime / 100 / 60)).ToString() + GM.message[258] + GM.zeroText(firster.playTime / 100 % 60, 2) + GM.message[259] + GM.zeroText(firster.playTime % 100, 2);
+				newobj.transform.Find("time").GetComponent<Text>().text = Mathf.Floor((firster.playTime / 100 / 60)).ToString() + GM.message[(int)GM.messageCode.TIME_MIN] + GM.zeroText(firster.playTime / 100 % 60, 2) + GM.message[(int)GM.messageCode.TIME_SEC] + GM.zeroText(firster.playTime % 100, 2);
 				// Only ranks 1 to 3 get a medal icon, named i1 to i3.
 				if (rankview <= 3)
 					newobj.transform.Find("i" + rankview).gameObject.SetActive(true);

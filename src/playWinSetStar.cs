@@ -20,7 +20,7 @@ public class playWinSetStar : _WINbase {
 			transform.Find("infobox/s"+ i + "/on").GetComponent<Image>().enabled = false;
 		}
 
-		transform.Find("infobox/OK/tx").GetComponent<Text>().text = GM.message[23];
+		transform.Find("infobox/OK/tx").GetComponent<Text>().text = GM.message[(int)GM.messageCode.OK_COMMENT];
 		transform.Find("infobox/close/Text").GetComponent<Text>().text = GM.message[24];
 
         connectDB con = new connectDB();

@@ -353,7 +353,7 @@ public class DungeonListTests
 
         string Row(int i, string part) => ranks.transform.GetChild(i).Find(part).GetComponent<Text>().text;
         Assert.Equal(new[] { "1 ann", "1 No Name", "3 cid" }, new[] { 0, 1, 2 }.Select(i => Row(i, "rankno") + " " + Row(i, "name")));
-        Assert.Equal("1" + GM.message[258] + "01" + GM.message[259] + "50", Row(0, "time"));
+        Assert.Equal("1" + GM.message[(int)GM.messageCode.TIME_MIN] + "01" + GM.message[(int)GM.messageCode.TIME_SEC] + "50", Row(0, "time"));
         Assert.Equal(0.4f, ranks.transform.GetChild(3).GetComponent<Image>().color.a);
         Assert.Contains("3077", server.got.Find(r => r.path == "/Api/Play/getFirsterList").body);
         dungeonCard copy = make.loadLocalFile(GM.MyData.myBox[2]);
