@@ -464,13 +464,6 @@ public class playDungeonList : _UIbase {
 			}
 		);
 		//ダンジョンの拡張データも同じ順番にしておこう
-		dungeonSearchList.extCards.Sort(
-			delegate(extendCard a, extendCard b) {
-
-				return b.dateModify.CompareTo(a.dateModify);
-			}
-		);
-
 		for (int k = 0; k < dungeonSearchList.cards.Count; k++) {
 			dungeonSearchList.extCards [k] = unsortedEx [unsortedCards.IndexOf (dungeonSearchList.cards [k])];
 		}
