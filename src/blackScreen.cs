@@ -161,12 +161,7 @@ public class blackScreen : MonoBehaviour {
 	}
 	void endFadeConnect(){
 		GM.blackScreenON=false;
-		dialogCallback pending = savedCallback;
-		// endFade runs and clears the callback, so the check below does not repeat it.
 		endFade ();
-		if (savedCallback != null && pending == null) {
-			savedCallback ();
-		}
 	}
 	
 	public void hide(dialogCallback Callback,float time)
