@@ -1227,14 +1227,14 @@ public class main : MonoBehaviour{
     }
 
     /// <summary>
-    /// Shows a message with a callback. It returns at once when the message view already holds the
+    /// Shows a message with a callback. It returns at once when the message view is showing the
     /// same text, so the same message is never queued twice. While a dialogue is open, the call is
     /// pushed onto the view stack instead of shown, which keeps messages in the order they were
     /// asked for.
     /// </summary>
     public static void View(string s, messageView.dialogCallback Callback)
     {
-        if(Instance.mainMessage.comment.text == s)
+        if(Instance.mainMessage.gameObject.activeSelf && Instance.mainMessage.comment.text == s)
         {
             return;
         }

@@ -139,6 +139,23 @@ public class StartTests
         Assert.False(m.startGame);
     }
 
+    // main.View as the login's second step welcomes the player: a sign-in after a change of user, with the view still
+    // holding the first welcome's text, is welcomed again and goes on to the top panel.
+    [Fact]
+    public void ASecondSignInIsWelcomedAgainAndGoesOn()
+    {
+        main m = Scene();
+        var goneOn = new List<int>();
+        for (int signIn = 0; signIn < 2; signIn++)
+        {
+            int n = signIn;
+            main.View("登录成功", _ => goneOn.Add(n));
+            m.mainMessage.clickOK();
+            FrameLoop.Run(0.5f);
+        }
+        Assert.Equal(new[] { 0, 1 }, goneOn);
+    }
+
     [Fact]
     public void PresentsAreGrantedOnceAndNotOfferedAgain()
     {
