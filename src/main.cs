@@ -418,9 +418,8 @@ public class main : MonoBehaviour{
         MsgPack.ObjectPacker packer = new MsgPack.ObjectPacker();
         localData cl = new localData();
         Crypt.AES cp = new Crypt.AES();
-        // Loads the Simplified Chinese message table. loadInitData later replaces GM.message with
-        // the file named by GM.LANGUAGE_FILENAME.
-        GM.message = packer.Unpack<string[]>(cp.DecryptAES(cl.load("_Data/message/ChineseSimplified")));
+        // Loads the message table of the file named by GM.LANGUAGE_FILENAME, as loadInitData does.
+        GM.message = packer.Unpack<string[]>(cp.DecryptAES(cl.load("_Data/message/"+GM.LANGUAGE_FILENAME)));
     }
 
 

@@ -222,6 +222,22 @@ public class StartTests
         Assert.Equal(50, PlayerPrefs.GetInt("CACHEMAX"));
     }
 
+    // main.Start reads the chosen language's table in loadInitData and again in loadMessage, which the config
+    // panel's language change also calls: both read the chosen one.
+    [Fact]
+    public void TheMessagesAreThoseOfTheChosenLanguage()
+    {
+        main m = Scene();
+        string data = Path.Combine(Path.GetTempPath(), "lang-" + Guid.NewGuid());
+        Directory.CreateDirectory(Path.Combine(data, "Resources/_Data/message"));
+        File.WriteAllBytes(Path.Combine(data, "Resources/_Data/message/English.bytes"), Packed(new[] { "OK" }));
+        Environment.SetEnvironmentVariable("UNITY_DATA_PATH", data);
+        GM.LANGUAGE = "English";
+        try { m.loadMessage(); }
+        finally { Environment.SetEnvironmentVariable("UNITY_DATA_PATH", null); GM.LANGUAGE = "简体中文"; }
+        Assert.Equal(new[] { "OK" }, GM.message);
+    }
+
     [Fact]
     public void PlayTimeOverDuringADungeonIsShownAndTheQuitWaitsForTheRunToEnd()
     {
