@@ -325,7 +325,6 @@ public class map2dview : MonoBehaviour
 
     void ResetArguments()
     {
-        GM.MyData.stepPower = 0;
         nowstep = 0;
     }
 

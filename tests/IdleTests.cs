@@ -128,7 +128,8 @@ public class IdleTests
         Assert.True(armAnimator.GetBool("isPrepare"));
     }
 
-    // A team with only a front hero: the idle field makes that one hero, and the boss fight takes a log of one hero and three enemies.
+    // A team with only a front hero: the idle field makes that one hero, and the boss fight takes a log of one hero and three enemies;
+    // the idle map built again then walks that hero on.
     [Fact]
     public void OneHeroTeamIdlesAndTakesTheBossFight()
     {
@@ -163,6 +164,21 @@ public class IdleTests
             battle.StartBattle(LitJson.JsonMapper.ToObject<IdleFightLog.FightLogCommunication>(json));
             Assert.Equal(12, battle.P1.ATK);
             Assert.Equal(3, battle.listEnemy.Count);
+
+            // the idle screen's map (map2dview) built again with a move point kept: the hero walks it
+            Idledata.Instance.level = 2;
+            GM.MyData.stepPower = 1;
+            map2dview map = new GameObject("map2d").AddComponent<map2dview>();
+            foreach (string part in new[] { "IdleBattle", "map", "hero" }) TestWorld.Child(map.gameObject, part);
+            map.GC = GC;
+            map.idlebattle = battle;
+            map.canvas2d = new GameObject("2dBack");
+            map.playListPanel = new GameObject("playListPanel").AddComponent<playListPanel>();
+            TestWorld.Child(map.playListPanel.gameObject, "2dBack/step/info").AddComponent<Text>();
+            TestWorld.Child((GameObject)Resources.Load("maker/fukidashi"), "Text").AddComponent<Text>();
+            map.moveCheck();
+            Assert.True(FrameLoop.RunUntil(() => GM.MyData.stepPower == 0, 10));
+            Assert.Equal(-1.5f, map.transform.Find("map").localPosition.x, 3);
         }
         finally { Idledata.Instance = null; }
     }
