@@ -314,9 +314,6 @@ public class map2dview : MonoBehaviour
             mapContinueCreator_i = i;
             mapContinueCreator_startpos = startPos;
         }
-        // GenerateScene reads this field, so the level for any chip built after this line shifts
-        // by (24 + steps) / 16.
-        mapContinueCreator_start_level += (wayLength + steps) / 16;
         // GenerateRoad and GeneratePickItem reseed the shared UnityEngine.Random with fixed
         // values. Reseeding from the clock here keeps later random calls from repeating.
         Random.InitState(System.DateTime.Now.Millisecond);

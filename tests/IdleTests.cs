@@ -179,6 +179,7 @@ public class IdleTests
             map.moveCheck();
             Assert.True(FrameLoop.RunUntil(() => GM.MyData.stepPower == 0, 10));
             Assert.Equal(-1.5f, map.transform.Find("map").localPosition.x, 3);
+            Assert.Equal(82, map.transform.Find("map").childCount); // 40 road chips and their backs, and level 4's pair for the step
         }
         finally { Idledata.Instance = null; }
     }
