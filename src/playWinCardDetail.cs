@@ -362,15 +362,15 @@ public class playWinCardDetail : _WINbase {
 						if (selectID >= 0) {
 							if (string.IsNullOrEmpty(GM.MyData.myBox[selectID])) {
 								Debug.Log(selectID);
-								copyCard(selectID, card);
+								copyCard(selectID, card, () =>
 								mainController.mainMessage.view((bool ok) => {
 									makeListPanel.GetComponent<makeListPanel>().hideStart();
 									// The copy's gold is taken locally and reported to the server
-									// only after the success message is closed, and copyCard runs
-									// before that.
+									// only after the success message is closed, and copyCard shows
+									// that message only once the copy is in its slot.
 									playDungeonListRef.reduceGold(card.price*5);
 									StartCoroutine(GC.mainController.api.payFromFork(card.id));
-								}, GM.message[206]);
+								}, GM.message[206]));
 								
 							} else {
 								mainController.mainDialog.view((bool ok) => {
@@ -381,13 +381,12 @@ public class playWinCardDetail : _WINbase {
 											edittgtcard = null;
 										}
 
-										copyCard(selectID, card);
-
+										copyCard(selectID, card, () =>
 										mainController.mainMessage.view((bool okview) => {
 											makeListPanel.GetComponent<makeListPanel>().hideStart();
 											playDungeonListRef.reduceGold(card.price*5);
 											StartCoroutine(GC.mainController.api.payFromFork(card.id));
-										}, GM.message[206]);
+										}, GM.message[206]));
 									} else {
 										makeListPanel.GetComponent<makeListPanel>().hideStart();
 									}
@@ -405,7 +404,7 @@ public class playWinCardDetail : _WINbase {
 		}
 	}
 
-	public void copyCard(int selectID, dungeonCard card) {
+	public void copyCard(int selectID, dungeonCard card, System.Action copied) {
 		// The download lands in a folder named after the card and is then moved to prefix plus the
 		// current Unix time. This gives the copy a folder and name of its own.
 		string prefix = GM.getPath() + card.getName() + "/";
@@ -470,6 +469,7 @@ public class playWinCardDetail : _WINbase {
 
 					mainController.saveMydata();
 					makeListPanel.GetComponent<makeListPanel>().renewCard(selectID);
+					copied();
 				} catch (IOException e) {
 					Debug.LogError(e.Message);
 				}

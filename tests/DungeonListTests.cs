@@ -251,9 +251,9 @@ public class DungeonListTests
 
     // playWinCardDetail opens for a listed dungeon whose extension holds one entry. clickRankingList shows the server's
     // first clears, equal times at one rank, "No Name" for no name, the rest of ten rows faded. clickFork with too
-    // little gold shows message 5; with enough, OK, an empty slot picked in makeListPanel: the dungeon is downloaded
-    // and copied there as the player's own, and once the done message is closed the price (5 times the play price) is
-    // taken and /Api/User/payFromFork sent. Sorting the own slots, one with an unreadable card, puts the copy first.
+    // little gold shows message 5; with enough, OK, an empty slot picked in makeListPanel: a failed download shows its
+    // error and no done message; else the dungeon is downloaded and copied there as the player's own, and once the done
+    // message is closed the price (5 times the play price) is taken and /Api/User/payFromFork sent. Sorting the own slots, one with an unreadable card, puts the copy first.
     [Fact]
     public void TheFirstClearListShowsTheServersRowsAndAForkCopiesTheDungeonIntoAnEmptySlot()
     {
@@ -270,8 +270,9 @@ public class DungeonListTests
         foreach (string f in new[] { "card.bin", "map.bin" }) files[f] = File.ReadAllBytes(folder + f);
         Directory.Delete(folder, true);
         var firsts = new List<firster> { new firster("ann", "u1", 6150), new firster("", "u2", 6150), new firster("cid", "u3", 7000) };
+        bool gone = true; // the first fork's download fails
         using var server = new Listener(r => r.path == "/Api/Play/getFirsterList" ? Packed(firsts)
-            : r.path.StartsWith("/up/bin/map/00000003000/3077/") ? files.GetValueOrDefault(r.path.Substring(29)) : Encoding.UTF8.GetBytes("1"), 31111);
+            : r.path.StartsWith("/up/bin/map/00000003000/3077/") ? (gone ? null : files.GetValueOrDefault(r.path.Substring(29))) : Encoding.UTF8.GetBytes("1"), 31111);
         var row = (GameObject)Resources.Load("UIParts/rankfast");
         row.AddComponent<Image>();
         foreach (string text in new[] { "rankno", "name", "time" }) Child(row, text).AddComponent<Text>();
@@ -301,6 +302,7 @@ public class DungeonListTests
         var list = listGo.AddComponent<playDungeonList>();
         var detail = Child(listGo, "detail").AddComponent<playWinCardDetail>();
         list.GC = detail.GC = m.GC; // as their show() sets them
+        m.GC.loadingPanel = new GameObject("loadingPanel").AddComponent<loadingPanel>();
         list.mainController = detail.mainController = m;
         detail.inputController = m.IC;
         detail.playDungeonListRef = list;
@@ -337,12 +339,25 @@ public class DungeonListTests
             Assert.Equal(GM.message[5], m.mainMessage.comment.text);
             m.mainMessage.clickOK();
             GM.MyData.gold = 1000;
-            detail.clickFork();
-            FrameLoop.Run(0.5f);
-            m.mainDialog.clickOK();
-            Assert.True(FrameLoop.RunUntil(() => makeGo.transform.Find("filebox/GridGroup/card2") != null && !GM.blackScreenON, 10));
-            Transform picked = makeGo.transform.Find("filebox/GridGroup/card2");
-            picked.GetComponent<Button>().onClick.Invoke();
+            Transform picked = null;
+            foreach (bool fails in new[] { true, false })
+            {
+                gone = fails;
+                detail.clickFork();
+                FrameLoop.Run(0.5f);
+                m.mainDialog.clickOK();
+                Assert.True(FrameLoop.RunUntil(() => make.selectMode && makeGo.transform.Find("filebox/GridGroup/card2") != null && !GM.blackScreenON, 10));
+                picked = makeGo.transform.Find("filebox/GridGroup/card2");
+                picked.GetComponent<Button>().onClick.Invoke();
+                if (fails)
+                {
+                    Assert.NotEqual(GM.message[206], m.mainMessage.comment.text); // no success before a copy
+                    Assert.True(FrameLoop.RunUntil(() => m.mainMessage.comment.text == GM.message[187], 10));
+                    m.mainMessage.clickOK();
+                    make.hideStart();
+                    FrameLoop.Run(1f);
+                }
+            }
             Assert.True(FrameLoop.RunUntil(() => picked.Find("name").GetComponent<Text>().text == "cave", 10)); // the copy in its slot
             Assert.Equal(GM.message[206], m.mainMessage.comment.text);
             Assert.Equal(1000, GM.MyData.gold);
