@@ -43,9 +43,10 @@ public class inputController : MonoBehaviour
 
     public void init()
     {
-        // One placeholder for each scene, 0 to 30, as initBtn reads and setLastBtn writes savedPoint[scene].
+        // One slot for each scene, 0 to 30, as initBtn reads and setLastBtn writes savedPoint[scene]; a placeholder in
+        // each but scene 0's, which initBtn fills with the top panel's button.
         for(int i=0;i<31;i++){
-            savedPoint.Add( new GameObject().AddComponent<controllerButton>());
+            savedPoint.Add(i == 0 ? null : new GameObject().AddComponent<controllerButton>());
         }
 
         playListPanel = mainController.frontCanvas.transform.Find("play/playListPanel").GetComponent<playListPanel>();
@@ -107,8 +108,7 @@ public class inputController : MonoBehaviour
         {
             case 0:
                 nowSelectedBtn = savedPoint[0];
-                // Placeholders created in init are non-null, so this fallback runs only if the
-                // slot holds a destroyed object or was set to null.
+                // Empty until a button of scene 0 is saved, or when the saved one was destroyed.
                 if (nowSelectedBtn == null)
                 {
                     nowSelectedBtn = mainController.frontCanvas.transform.Find("topPanel/btns/btn2").GetComponent<controllerButton>();

@@ -352,6 +352,7 @@ public class DungeonTests
         m.IC.mainController = m;
         Child(m.frontCanvas, "play/playListPanel/btngroup/scroll/Panel/btn5");
         Child(m.frontCanvas, "topPanel/shopPanel");
+        Child(m.frontCanvas, "topPanel/btns/btn2").AddComponent<controllerButton>();
         m.IC.init();
         GC.Player0 = Rewired.ReInput.players.GetPlayer(0);
         GC.mainController = m;

@@ -61,7 +61,8 @@ public class MenuTests
     }
 
     // inputController.moveScene as the screens call it: a menu selects its saved button, its cursor shown only once a
-    // controller was used; play (99) takes the game's map and no cursor; the sign-in window (29) has its slot too.
+    // controller was used; play (99) takes the game's map and no cursor; the sign-in window (29) has its slot too; the top
+    // panel (0) starts on its default button.
     [Fact]
     public void AMenuSceneSelectsItsSavedButtonAndShowsTheCursorOnlyAfterControllerInput()
     {
@@ -81,6 +82,9 @@ public class MenuTests
         Assert.True(ic.CursorActive);
         Assert.Same(ic.savedPoint[MSDKLogin.sceneID], ic.nowSelectedBtn);
         Assert.Equal(99, ic.lastScene);
+        controllerButton top = ic.mainController.frontCanvas.transform.Find("topPanel/btns/btn2").GetComponent<controllerButton>();
+        ic.moveScene(0); // the top panel, on its default button
+        Assert.Same(top, ic.nowSelectedBtn);
     }
 
     // The text box (dialog.viewInput) as the map editor's message buttons open it: a message of four tabs left on its third

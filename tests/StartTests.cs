@@ -37,6 +37,7 @@ public class StartTests
         m.IC.CursorObj = new GameObject("cursor");
         Child(m.frontCanvas, "play/playListPanel/btngroup/scroll/Panel/btn5").AddComponent<controllerButton>();
         Child(m.frontCanvas, "topPanel/shopPanel");
+        Child(m.frontCanvas, "topPanel/btns/btn2").AddComponent<controllerButton>();
         m.IC.init();
         m.mainMessage = new GameObject("message").AddComponent<messageView>();
         m.mainMessage.comment = Child(m.mainMessage.gameObject, "comment").AddComponent<Text>();
