@@ -15,7 +15,7 @@ public class camera : MonoBehaviour {
 
 	public float originalY = 20f;
 	public float toY, ty, stY;
-	int Y1, Y2;
+	int Y1 = 28, Y2 = 42;
 
 	float elapsedTime;
 	public float OrthographicSizeOrigin;

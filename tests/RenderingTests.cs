@@ -73,4 +73,26 @@ public class RenderingTests
         Assert.Equal(40f, onScreen.z, 2);
         Assert.True(rotator.LineTrace(new Vector3(960, 540, 0)).collider == null);
     }
+
+    // The play camera as gameController's dungeon start sets it (camera.initialize): at the view's height from the first start.
+    [Fact]
+    public void ThePlayCameraStandsAtTheViewsHeightFromTheFirstDungeon()
+    {
+        TestWorld.Fresh("renderingtest");
+        gameController GC = TestWorld.GameControllerWithSounds();
+        GC.enabled = false;
+        GC.gameObject.SetActive(true);
+        new GameObject("playerController");
+        new GameObject("cameraTarget").AddComponent<cameraTarget>();
+        GameObject go = new GameObject("Main Camera");
+        go.tag = "MainCamera";
+        go.AddComponent<Camera>();
+        camera view = go.AddComponent<camera>();
+        FrameLoop.Step();
+        GM.viewRotMode = false;
+
+        view.initialize();
+
+        Assert.Equal(42f, view.transform.localPosition.y);
+    }
 }
