@@ -2334,11 +2334,11 @@ captureWindow = false;
                 e.linkTarget = null;
             }
         }
-        changeThisMap();
-        allResetTarget();
         // Captures the permit before changeThisMap clears it. This is the value the undo entry
         // restores.
         this.permitionBeforeDone = this.card.permit;
+        changeThisMap();
+        allResetTarget();
         this.saveEventToolUndoDone(2, tmpev);
         // Looks the event up again by cell and id so that this exact instance is removed from
         // eventData.

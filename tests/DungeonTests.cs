@@ -116,7 +116,8 @@ public class DungeonTests
 
 
 
-    // A stroke is painted as drawMapChip paints it (each cell's old chip kept, then the part put), closed as one undo step, and undone.
+    // A stroke is painted as drawMapChip paints it (each cell's old chip kept, then the part put), closed as one undo step, and undone;
+    // an event's delete keeps, for its undo, the publish permit that the delete clears.
     [Fact]
     public void UndoOfAPaintStrokeRestoresTheChips()
     {
@@ -139,7 +140,8 @@ public class DungeonTests
         chip.AddComponent<MeshRenderer>();
         Set(editor, "mapchip", new GameObject[] { chip });
         Set(editor, "mapTableData", new List<mapTable> { Chip(1, true), Chip(2, true), Chip(3, false) });
-        Set(editor, "undoData", new List<undo>());
+        var steps = new List<undo>();
+        Set(editor, "undoData", steps);
         editor.currentParts = editor.mapParts.getPartsByID(1);
         Call(editor, "putParts", new Vector3(0f, 0f, 0f), 0, 0, false);
 
@@ -161,6 +163,20 @@ public class DungeonTests
         Assert.NotNull(editor.mapEdit.transform.Find("mapLayer/m0"));
         Assert.Null(editor.mapEdit.transform.Find("mapLayer/m1"));
         Assert.Equal(3, editor.currentParts.id);
+
+        // an event deleted on a stage that may be published (clickDelete's OK): its undo step keeps that permit
+        Child(editor.mapEdit, "eventLayer");
+        foreach (string part in new[] { "rotDirection", "selectBox", "targetObj", "lineCanvas" }) Set(editor, part, new GameObject(part));
+        foreach (string part in new[] { "tab", "modify", "delete", "link", "titleTx", "descTx", "content", "init", "target", "message", "messageE", "message2", "fill" })
+        {
+            Child(panel, "bottompanel/" + part);
+        }
+        Child(panel, "tab");
+        editor.currentParts = editor.mapParts.getPartsByID(1002);
+        Call(editor, "putEvents", new Vector3(1.6f, 0f, 0f), 1, 0);
+        editor.card.permit = true;
+        Call(editor, "eraseEvent", 1, 0, editor.nowSelectedEvent);
+        Assert.True(steps[steps.Count - 1].permit); // what clickUndo puts back
     }
 
     // Play side: a compiled map built cell by cell as makeMap builds it, on a game controller and a player that are
