@@ -379,9 +379,9 @@ public class equipPanel : _UIbase {
     public void clickEquipBody(int id) {
         if(id == 0 || GM.MyData.checkBody(shopBody[ id ].ID)) {
             GM.MyData.nowBody = shopBody[ id ].ID;
+            GM.MyData.avatarData.EquiptingBody = "";
             setEquip();
             GC.playSE(25);
-            GM.MyData.avatarData.EquiptingBody = "";
         }
         mainController.IC.moveCursor();
         avatarCloset.UpdateCloset();

@@ -290,4 +290,37 @@ public class AvatarTests
         Assert.Equal(-1, GM.MyData.sword);
         Assert.Equal(GM.COL_ORANGE, closet.nodeCloset.GetChild(0).GetComponent<PurchasedAvatar>().imageBase.color);
     }
+
+    // equipPanel.clickEquipBody on a plain body while a bought costume body is worn: the costume comes off and the chosen
+    // body is lit and named.
+    [Fact]
+    public void APlainBodyChosenOverACostumeIsShownWorn()
+    {
+        main m = StartTests.Scene();
+        m.loadMessage();
+        GameObject go = new GameObject("equipPanel");
+        foreach (string grid in new[] { "eq1", "eq2" })
+        {
+            for (int i = 0; i < 12; i++) Child(go, "mask/group/" + grid + "/Grid/eq" + i + "/on").AddComponent<Image>();
+        }
+        foreach (string part in new[] { "eq1/Text", "eq2/Text", "eq3/Text" }) Child(go, "mask/group/" + part).AddComponent<Text>();
+        Image body1 = Child(go, "mask/group/eq3/Grid/body1/on").AddComponent<Image>();
+        Child(go, "mask/group/eq3/Grid/body0/on").AddComponent<Image>();
+        equipPanel panel = go.AddComponent<equipPanel>();
+        panel.mainController = m;
+        panel.GC = m.GC;
+        panel.avatarCloset = new GameObject("closet").AddComponent<AvatarCloset>();
+        panel.avatarCloset.nodeCloset = new GameObject("list").transform;
+        var bodies = new List<bodyData> { new GameObject("p0").AddComponent<bodyData>(), new GameObject("p1").AddComponent<bodyData>() };
+        bodies[1].ID = 1;
+        Set(panel, "shopBody", bodies);
+        GM.MyData.getBody(1);
+        GM.MyData.avatarData.EquiptingBody = "P0000002";
+
+        panel.clickEquipBody(1);
+
+        Assert.Equal("", GM.MyData.avatarData.EquiptingBody);
+        Assert.Equal(GM.CARDCOLOR[0], body1.color);
+        Assert.StartsWith(GM.message[346] + ": ", go.transform.Find("mask/group/eq3/Text").GetComponent<Text>().text);
+    }
 }
