@@ -253,7 +253,8 @@ public class DungeonListTests
     // first clears, equal times at one rank, "No Name" for no name, the rest of ten rows faded. clickFork with too
     // little gold shows message 5; with enough, OK, an empty slot picked in makeListPanel: a failed download shows its
     // error and no done message; else the dungeon is downloaded and copied there as the player's own, and once the done
-    // message is closed the price (5 times the play price) is taken and /Api/User/payFromFork sent. Sorting the own slots, one with an unreadable card, puts the copy first.
+    // message is closed the price (5 times the play price) is taken and /Api/User/payFromFork sent. Sorting the own
+    // slots, one with an unreadable card, puts the copy first.
     [Fact]
     public void TheFirstClearListShowsTheServersRowsAndAForkCopiesTheDungeonIntoAnEmptySlot()
     {
